@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component, carries no behaviour.
+/// </summary>
+public class BurnEffectVisual : MonoBehaviour
+{
+}

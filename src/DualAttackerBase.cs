@@ -1,0 +1,8 @@
+using UnityEngine;
+using StoreStructures;
+/// <summary>
+/// Empty subclass; all behaviour comes from TowerBase.
+/// </summary>
+public class DualAttackerBase : TowerBase
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Abstract base for infest hit-buff modules.
+/// </summary>
+public abstract class Infest : OnHitBuffModule
+{
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Balance data nested as waves, then spawns, then unit packs.
+/// </summary>
+[CreateAssetMenu(fileName = "startingBalance", menuName = "Balance/Create Starting Balance", order = 2)]
+public class StartingBalance : ScriptableObject
+{
+    //Waves -> spawns -> packs
+    public List<Helper3> Waves;
+
+
+
+    /// <summary>
+    /// Returns null when the wave has no spawn with that id; an out-of-range wave index throws.
+    /// </summary>
+    public Helper2 GetSpawn(short waveNum, short SpawnId)
+    {
+        return Waves[waveNum].Spawns.Find(x => x.SpawnId == SpawnId);
+    }
+
+    [Serializable]
+    public class Helper1
+    {
+        public UnitPack Pack;
+        public float Percentage;
+    }
+
+    [Serializable]
+    public class Helper2
+    {
+        public float Delay;
+        public int SpawnId;
+        public List<Helper1> Packs;
+    }
+
+    [Serializable]
+    public class Helper3
+    {
+        public List<Helper2> Spawns;
+    }
+}

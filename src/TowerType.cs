@@ -1,0 +1,48 @@
+/// <summary>
+/// Default is 0. If values are stored as numbers, append new towers only at the end so existing
+/// values keep their numbers.
+/// </summary>
+public enum TowerType
+{
+	Default,
+	DamageAuraTower,
+	SpeedAuraTower,
+	RangeAuraTower,
+	Mortar,
+	Gauss,
+	Tesla,
+	Laser,
+	Gatling,
+	VacuumMortar,
+	MultiRocket,
+	Flamethrower,
+	Rocket,
+	Sawblade,
+	Blaster,
+	GatlingV2,
+	SolidStateLaser,
+	TeslaV2,
+	LaserV2,
+	SawbladeV2,
+	Plasma,
+	Volcano,
+	Saboteur,
+	TacticalPoint,
+	Drones,
+	RocketDrones,
+	LaserDrones,
+	BlasterDrones,
+	StrategicPoint,
+	CommandPoint,
+	LiquidStateLaser,
+	EnergySwarm,
+	PlasmaV2,
+	VolcanoV2,
+	Seismic,
+	OrbitalPlatform,
+	OrbitalLaser,
+	OrbitalRocket,
+	OrbitalBlaster,
+	OrbitalPrism,
+	SaboteurV2
+}
