@@ -1,0 +1,13 @@
+// Stand-in for Unity's Rect: a screen rectangle (x, y, width, height).
+namespace UnityEngine
+{
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    }
+}
