@@ -94,6 +94,12 @@ namespace UnityEngine
                     yield return g;
         }
 
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            if (!SendMessageHere(methodName, value) && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
         public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
         {
             bool found = false;
@@ -117,8 +123,8 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            go.AddComponent<MeshRenderer>();
-            go.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule ? typeof(CapsuleCollider) : typeof(BoxCollider));
+            // AFTER-H-REST: go.AddComponent<MeshRenderer>();
+            // AFTER-H-REST: go.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule ? typeof(CapsuleCollider) : typeof(BoxCollider));
             return go;
         }
     }

@@ -1,0 +1,86 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+/// <summary>The player: builds the boot scene, runs frames and answers typed commands, one a line.</summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int script = Array.IndexOf(args, "--script");
+        TextReader input = script >= 0 ? new StreamReader(args[script + 1]) : Console.In;
+        Engine.Reset();
+        Scenes.Register();
+        Engine.LoadFirstScene();
+        Engine.Frame();
+        string line;
+        while ((line = input.ReadLine()) != null)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            if (words[0] == "quit") break;
+            try { Execute(words); }
+            catch (Exception e) { Console.WriteLine("Error: " + (e.InnerException ?? e).Message); }
+        }
+        return 0;
+    }
+
+    public static void Execute(string[] words)
+    {
+        string arg = words.Length > 1 ? words[1] : null;
+        switch (words[0])
+        {
+            case "run":
+                Engine.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "click":
+                GameObject target = GameObject.Find(arg) ?? throw new ArgumentException("no active object " + arg);
+                target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+                break;
+            case "call":
+                Call(arg, words.Skip(2).ToArray());
+                break;
+            case "show":
+                foreach (GameObject g in Engine.GameObjects.Where(g => g.transform.parent == null && g.activeInHierarchy).ToList())
+                    Show(g.transform, 0);
+                break;
+            case "prefs":
+                foreach (var kv in PlayerPrefs.All()) Console.WriteLine(kv.Key + " = " + kv.Value);
+                break;
+            default:
+                Console.WriteLine("commands: run SECONDS | click NAME | call Type.Method [args] | show | prefs | quit");
+                break;
+        }
+    }
+
+    static void Call(string target, string[] args)
+    {
+        int dot = target.LastIndexOf('.');
+        string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+        Component c = Engine.Objects.OfType<Component>().FirstOrDefault(x => x.GetType().Name == typeName && x.gameObject.activeInHierarchy)
+            ?? throw new ArgumentException("no active " + typeName);
+        MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length)
+            ?? throw new ArgumentException("no method " + target + " with " + args.Length + " arguments");
+        object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
+            : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+        object result = m.Invoke(m.IsStatic ? null : c, values);
+        if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+    }
+
+    static void Show(Transform t, int depth)
+    {
+        string extras = "";
+        foreach (Component c in t.gameObject.GetComponents<Component>())
+            foreach (string member in new[] { "text", "spriteName" })
+            {
+                object value = c.GetType().GetProperty(member)?.GetValue(c) ?? c.GetType().GetField(member)?.GetValue(c);
+                if (value is string s) extras += " " + member + "=\"" + s + "\"";
+            }
+        Console.WriteLine(new string(' ', depth * 2) + t.name + extras);
+        foreach (Transform child in t)
+            if (child.gameObject.activeSelf) Show(child, depth + 1);
+    }
+}
