@@ -1,0 +1,39 @@
+// Stand-ins for Unity's AudioSource and AudioClip: a source keeps its settings and plays its clip for the
+// clip's length on unscaled time (or until Stop, or forever when looping). No sound is made.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
+            new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public float volume = 1f;
+        public bool loop;
+        public bool mute;
+        bool playing;
+        float playStart;
+
+        public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime - playStart < clip.length);
+
+        public void Play()
+        {
+            playing = clip != null;
+            playStart = Time.unscaledTime;
+        }
+
+        public void Stop() => playing = false;
+
+        // A one-shot does not change the source's clip or isPlaying.
+        public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
+
+        public void PlayOneShot(AudioClip oneShot, float volumeScale)
+        {
+        }
+    }
+}

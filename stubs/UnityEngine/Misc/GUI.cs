@@ -1,0 +1,45 @@
+// Stand-ins for Unity's immediate-mode GUI (GUI.Label, GUIStyle, GUIStyleState, TextAnchor) and Gizmos: they
+// keep their settings and draw nothing.
+namespace UnityEngine
+{
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+
+    public class GUIStyleState
+    {
+        public Color textColor = Color.black;
+    }
+
+    public class GUIStyle
+    {
+        public TextAnchor alignment;
+        public int fontSize;
+        public GUIStyleState normal = new GUIStyleState();
+    }
+
+    public static class GUI
+    {
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+        }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color = Color.white;
+
+        public static void DrawWireCube(Vector3 center, Vector3 size)
+        {
+        }
+    }
+}
