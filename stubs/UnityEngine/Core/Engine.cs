@@ -76,7 +76,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 Broadcast("FixedUpdate");
-                // AFTER-H-REST: Physics.Step();
+                Physics.Step();
                 fixedSteps++;
                 Resume(co => co.wait is WaitForFixedUpdate && co.waitStep < fixedSteps);
                 Time.EndFixedStep();
