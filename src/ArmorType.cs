@@ -1,0 +1,6 @@
+/// <summary>
+/// Armour kind of a target; no member is named by the code yet.
+/// </summary>
+public enum ArmorType
+{
+}

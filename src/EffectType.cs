@@ -1,0 +1,9 @@
+/// <summary>
+/// OnHit is 0.
+/// </summary>
+public enum EffectType
+{
+	OnHit,
+	OnDie,
+	AOEOnKill
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a source of coal; nothing reads a coal factory through this interface.
+/// </summary>
+public interface ICoalFactory
+{
+}
