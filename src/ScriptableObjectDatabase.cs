@@ -75,7 +75,7 @@ public class ScriptableObjectDatabase : MonoBehaviour
     /// </summary>
     public int GetModuleCost(string name, int level)
     {
-        int cost = moduleCosts[Mathf.Clamp(level - 1, 0, moduleCosts.Count - 1)];
+        int cost = moduleCosts[Mathf.Max(0, Mathf.Min(level, moduleCosts.Count) - 1)];
         if (!ModImageFiller.IsModStable(name))
         {
             cost = (int)(cost * unstableCostFactor);
