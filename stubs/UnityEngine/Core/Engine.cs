@@ -56,7 +56,7 @@ namespace UnityEngine
         /// <summary>Loads the scene at build index 0 at once.</summary>
         public static void LoadFirstScene() => SceneManager.LoadNow(SceneName(0), LoadSceneMode.Single);
 
-        /// <summary>Runs frames for the given game time (scaled by Time.timeScale; at least one frame).</summary>
+        /// <summary>Runs frames covering the given seconds of unscaled time (at least one frame).</summary>
         public static void Run(float seconds)
         {
             int frames = Math.Max(1, (int)Math.Round(seconds / FrameStep));
