@@ -30,7 +30,6 @@ namespace UnityEngine
         public static void Register(string path, Object obj) => registered[Key(path)] = obj;
 
         public static Object Load(string path) => registered.TryGetValue(Key(path), out Object o) && o ? o : null;
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
         public static Object Load(string path, Type systemTypeInstance) => systemTypeInstance.IsInstanceOfType(Load(path)) ? Load(path) : null;
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.Live<T>().ToArray();
     }

@@ -15,8 +15,6 @@ namespace UnityEngine
         [NonSerialized] internal int sceneHandle;
         Transform tr;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -33,8 +31,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.ByHandle(transform.root.gameObject.sceneHandle);
 
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => activeSelfFlag && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);

@@ -17,7 +17,7 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal static readonly Scene dontDestroyScene = new Scene { handle = -1, name = "DontDestroyOnLoad", buildIndex = -1 };
+        internal const int DontDestroyHandle = -1;
         static List<Scene> loaded = new List<Scene>();
         static Scene active;
         static int nextHandle;
@@ -35,8 +35,6 @@ namespace UnityEngine.SceneManagement
             sceneLoaded = null;
             sceneUnloaded = null;
         }
-
-        internal static Scene ByHandle(int handle) => handle == -1 ? dontDestroyScene : loaded.FirstOrDefault(s => s.handle == handle);
 
         public static Scene GetActiveScene() => active;
 
@@ -100,7 +98,7 @@ namespace UnityEngine.SceneManagement
 
         static void Unload(Scene scene)
         {
-            foreach (GameObject g in Engine.Live<GameObject>().Where(g => g.transform.parent == null && g.sceneHandle != dontDestroyScene.handle
+            foreach (GameObject g in Engine.Live<GameObject>().Where(g => g.transform.parent == null && g.sceneHandle != DontDestroyHandle
                          && (g.sceneHandle == scene.handle || g.sceneHandle == 0)).ToList())
                 Engine.DestroyNow(g);
             loaded.RemoveAll(s => s.handle == scene.handle);
