@@ -115,7 +115,7 @@ namespace UnityEngine
                 foreach (object item in (IList)v) n.Add(Element(item, map));
                 return n;
             }
-            if (t.IsValueType || (t.IsDefined(typeof(SerializableAttribute)) && !(v is Delegate)))
+            if (t.IsValueType || (t.IsDefined(typeof(SerializableAttribute)) && !t.FullName.StartsWith("System.")))
             {
                 object n = New(t);
                 if (!t.IsValueType) map[v] = n;

@@ -50,7 +50,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             Type e = ElementType(t);
             if (e != null) return !inList && Serializable(e, true);
-            return !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t)
+            return !t.IsAbstract && !t.IsInterface && !t.FullName.StartsWith("System.")
                 && (t.IsDefined(typeof(SerializableAttribute)) || (t.IsValueType && t.Assembly == typeof(Object).Assembly));
         }
 
