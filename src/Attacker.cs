@@ -877,7 +877,7 @@ public class Attacker : MonoBehaviour, IAttacker, IAttackerInfo
             return false;
         }
 
-        if (MyTargetType != TargetType.EVERYTHING)
+        if (MyTargetType != TargetType.ALL)
         {
             if (MyTargetType == TargetType.BUILDINGS)
             {

@@ -1,4 +1,3 @@
-using DarkTonic.MasterAudio;
 using I2.Loc;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using MeshExtension;
 
 /// <summary>
 /// Basic AI for simple and minimal gameplay and development

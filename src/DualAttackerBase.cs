@@ -1,5 +1,4 @@
 using UnityEngine;
-using StoreStructures;
 /// <summary>
 /// Empty subclass; all behaviour comes from TowerBase.
 /// </summary>

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ArabicSupport;
 using DG.Tweening;
 using UnityEngine;
 

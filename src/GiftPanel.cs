@@ -77,9 +77,9 @@ public class GiftPanel : MonoBehaviour, IPanelControl
         index = 0;
         if (parametres != null && parametres[0] is TransactionData)
         {
-            // A MIX transaction is a bundle; its dataList entries are shown individually rather
+            // An ARRAY transaction is a bundle; its dataList entries are shown individually rather
             // than the bundle itself.
-            if ((parametres[0] as TransactionData).type == TransactionType.MIX)
+            if ((parametres[0] as TransactionData).type == TransactionType.ARRAY)
             {
                 tmpData.AddRange((parametres[0] as TransactionData).dataList);
             } 

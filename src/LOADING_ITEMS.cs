@@ -7,5 +7,6 @@ public enum LOADING_ITEMS
 	Core,
 	Path,
 	DopPath,
-	DropZones
+	DropZones,
+	GAME_DATA_PARSED
 }

@@ -51,7 +51,7 @@ public class LaserTowerVisualSolidState : LaserTowerVisual
         OnAttackConnected?.Invoke(shotDuration, 1, Vector3.zero, null);
         // The main target takes full damage; chained targets around it get half damage through
         // DoChainAttack.
-        DoChainAttack(MyBase, target, dist, countTarget, OnAttackConnected);
+        DoChainAttack((TowerBase)MyBase, target, dist, countTarget, OnAttackConnected);
         ActiveLaserStart.SetActive(true);
         ActiveLaserEnd.SetActive(true);
         lineRender.gameObject.SetActive(true);

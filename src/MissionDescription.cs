@@ -61,7 +61,7 @@ public class MissionDescription : MonoBehaviour
         // last mission set.
         if (miv.MyMission.modules != null && miv.MyMission.modules.Count > 0)
         {
-            modImage.Init(ModImageFiller.ParseModuleObjectName(miv.MyMission.modules[0]),true);
+            modImage.Init(ModImageFiller.ParseModuleObjectName(miv.MyMission.modules[0]),true, 1, ModImageFiller.ParseModLevel(miv.MyMission.modules[0]));
         }
 
         // An earned star is full opacity while its reward dims to half. The "gained" mark follows

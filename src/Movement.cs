@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.AI;
-using Euphoria.GameSettings;
 
 /// <summary>
 /// Awake leaves the agent disabled; FollowPath and MoveToTarget enable it before any path is set.

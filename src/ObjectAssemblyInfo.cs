@@ -1,10 +1,6 @@
 using System;
 using UnityEngine;
 
-public enum ObjectType
-{
-	Unit,Spawner,Base,Turret
-}
 [Serializable]
 public class AIAssemblyInfo {
 	[SerializeField]

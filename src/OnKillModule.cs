@@ -1,4 +1,3 @@
-using SG;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using Euphoria.GameSettings;
-using Euphoria.GameSettings.GameNotific.Buff;
 using UnityEngine;
 
 public class OnKillStackBuff : Buff

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Euphoria.GameSettings;
 using UnityEngine;
 
 public class OrbitalPlatformAI : MonoBehaviour,IUnitAI

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Euphoria.GameSettings;
 using UnityEngine;
 
 public  class OrbitalPlatformBase : TowerBase

@@ -127,7 +127,7 @@ public class PlayGamesScript : MonoBehaviour
 
     private void ElementUpdated(Prototype prototype, Element element)
     {
-        if (element.EType != TypeAttak.NONE)
+        if (element.EType != ElementType.None)
         {
             UnlockAchievement(putFirstElement, "putFirstElement");
             CheckPrototype(prototype);
@@ -184,7 +184,7 @@ public class PlayGamesScript : MonoBehaviour
             }
             if (countMod == 5)
             {
-                if (prototype.MyUpgrades.Count > 9 && prototype.MyElement.EType != TypeAttak.NONE)
+                if (prototype.MyUpgrades.Count > 9 && prototype.MyElement.EType != ElementType.None)
                 {
                     UnlockAchievement(FullUpgrade, "FullUpgrade");
                 }

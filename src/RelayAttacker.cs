@@ -1,4 +1,3 @@
-using Euphoria.GameSettings;
 using UnityEngine;
 
 public class RelayAttacker : ModuleAttacker
@@ -7,7 +6,7 @@ public class RelayAttacker : ModuleAttacker
 	/// With a null target the attack is anchored at the given point instead of at the target's
 	/// position.
 	/// </summary>
-	public void SimpleAttack(ITarget target, float duration, float percentage, Vector3 point)
+	public void SimpleAttack(ITarget target, float duration, float percentage, Vector3 point = default)
 	{
 
 		if (target != null)

@@ -113,7 +113,7 @@ public class SawbladeTowerVisual : TowerVisual {
             shell.transform.DOMove(mTarget.AttackPoint.position, 20f).SetSpeedBased(true).SetEase(Ease.InExpo).
                 OnComplete(() => { 
                     Messenger<string, float>.Broadcast("Play_sound","BloodExplosion", visibleStealth);
-                    OnAttackAction?.Invoke(MyBase, mTarget);
+                    OnAttackAction?.Invoke((TowerBase)MyBase, mTarget);
                     OnAttackConnected?.Invoke(0, 1f, Vector3.zero, null);
                     // Deactivating the shell returns it to the pool used by GetFreeShell.
                     shell.SetActive(false);

@@ -196,7 +196,7 @@ public class SawbladeV2TowerVisual : TowerVisual
         Messenger<string, float>.Broadcast("Play_sound", "BloodExplosion", visibleStealth, MessengerMode.DONT_REQUIRE_LISTENER);
         if (target != null)
         {
-            OnAttackAction?.Invoke(MyBase,target);
+            OnAttackAction?.Invoke((TowerBase)MyBase,target);
             OnAttackConnected?.Invoke(0, 1, Vector3.zero, target);
             AddStun(target);
         }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using DG.Tweening;
-using DrameRix;
 
 /// <summary>
 /// Shop window with tabs for modules, crystals, chests, metamaterials, dust, power-ups and
@@ -333,7 +332,7 @@ public class ShopPanel : MonoBehaviour, IPanelControl
 		gridsPanel.clipOffset=Vector2.zero;
 
         modSelecter.Init((int)modSelectorContainer.transform.localPosition.x, (int)modSelectorContainer.transform.localPosition.y,
-            modSelectorContainer.width, modSelectorContainer.height, OnClickOnModOnSelecter, GlobalUnlocker.Link.GetUnlockModules);
+            modSelectorContainer.width, modSelectorContainer.height, OnClickOnModOnSelecter, GlobalUnlocker.Link.GetUnlockModules, false);
 
 		// The selector is shown only when fully visible; the check above already returns below
 		// alpha 1.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using DrameRix;
 
 /// <summary>
 /// One shop entry: price, quantity, button background and an optional no-connection overlay.

@@ -151,7 +151,7 @@ public class SingleRocketTowerVisual : TowerVisual
         {
             EffectsVisualManager.Link.SetImpact(target.AttackPoint.position,Quaternion.identity,
                 TowerType.Rocket,myElement, 0);
-            OnAttackAction?.Invoke(MyBase,target);
+            OnAttackAction?.Invoke((TowerBase)MyBase,target);
         }
         // Invoked without a null check, so OnAttackConnected must be set by ShowShoot before any
         // rocket lands.

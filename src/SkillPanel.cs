@@ -1,5 +1,4 @@
 using UnityEngine;
-using DrameRix;
 
 /// <summary>
 /// Skill window: view, upgrade and select one of three skills.

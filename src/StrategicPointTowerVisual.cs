@@ -1,5 +1,4 @@
 using System.Collections;
-using Pathfinding.Examples;
 using UnityEngine;
 
 /// <summary>

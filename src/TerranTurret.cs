@@ -128,7 +128,7 @@ public class TerranTurret : MonoBehaviour
     {
         if (CanAttack)
         {
-            attacker.Attack(attackPoint_1.position, attackPoint_2);
+            attacker.Attack(attackPoint_1.position, attackPoint_1, attackPoint_2);
         }
     }
 }

@@ -19,6 +19,7 @@ public class TowerVisual : UnitVisual
     /// up to this.
     /// </summary>
     protected const float invisibleStealth = 0.86f;
+    protected const float ROTATION_SPEED = 200f;
 
     //оставляем только один материал для невидимости
     public Material StealthMaterial;
