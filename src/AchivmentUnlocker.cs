@@ -6,7 +6,6 @@ using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.Rendering;
 
 
 

@@ -1,4 +1,3 @@
-using DG.Tweening.Plugins;
 using System;
 using System.Collections.Generic;
 using System.Linq;

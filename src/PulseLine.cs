@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Profiling;
 
 [ExecuteInEditMode]
 public class PulseLine : MonoBehaviour
