@@ -73,19 +73,19 @@ public class AOEBurn : OnHitModule
                 // Bonus arrays are indexed by module level, so a level 1 module reads index 0 and
                 // each array needs one entry per level.
                 actualPoolAOE += AOEUpBonus[mod.module.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(AOEUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(AOEUp), true));
             }
 
             if (mod.module is DamageHeatUp)
             {
                 actualDPSPercentage += DamageHeatUpBonus[mod.module.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(DamageHeatUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(DamageHeatUp), true));
             }
 
             if (mod.module is DamageUp)
             {
                 actualDPSPercentage += DamageUpBonus[mod.module.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(DamageUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(DamageUp), true));
             }
 
             // Only the first EnergyOnHit and PercentDamage found are built; later ones add nothing
@@ -95,7 +95,7 @@ public class AOEBurn : OnHitModule
                 List<string> desc2;
                 List<MTrine<Type, Type, bool>> modRelationships2;
                 EnergyOnHitAction = (mod.module as EnergyOnHit).CalculateEffects(modules, out desc2, out modRelationships2);
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(EnergyOnHit)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(EnergyOnHit), true));
             }
 
             if (mod.module is PercentDamage && PercentAction == null)
@@ -103,7 +103,7 @@ public class AOEBurn : OnHitModule
                 List<string> desc2;
                 List<MTrine<Type, Type, bool>> modRelationships2;
                 PercentAction = (mod.module as PercentDamage).CalculateEffects(modules, out desc2, out modRelationships2);
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(PercentDamage)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(PercentDamage), true));
             }
 
 

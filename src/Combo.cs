@@ -11,4 +11,12 @@ public class Combo : ScriptableObject
     public Basis TowerBasis;
     public List<ModulePrototype> Modules = new List<ModulePrototype>();
     public List<ModulePrototype> LockModules = new List<ModulePrototype>();
+
+    /// <summary>
+    /// The modules' sprite names, which are also the names the player's modules start with.
+    /// </summary>
+    public List<string> GetModulesAsString()
+    {
+        return Modules.ConvertAll(x => x.SpriteName);
+    }
 }

@@ -48,13 +48,13 @@ public class DesolatorOnHit : OnHitBuffModule
             if (mod.module is DamageHeatUp)
             {
                 actualDPSPercentage += DamageHeatUpBonus[mod.module.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageHeatUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageHeatUp), true));
             }
 
             if (mod.module is DamageUp)
             {
                 actualDPSPercentage += DamageUpBonus[mod.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageUp), true));
             }
             // Later copies add only SelfStackPercent of their DamagePercentage.
             if (mod.module is DesolatorOnHit)

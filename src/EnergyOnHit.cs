@@ -52,13 +52,13 @@ public class EnergyOnHit : OnHitModule
             {
                 // EnergyOnKill and Overkill both read EnergyOnKillBonus by their level.
                 actualEnergyIncrease += EnergyOnKillBonus[mod.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(EnergyOnKill)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(EnergyOnKill), true));
             }
 
             if (mod.module is Overkill)
             {
                 actualEnergyIncrease += EnergyOnKillBonus[mod.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(Overkill)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(GetType(), typeof(Overkill), true));
             }
             // Further EnergyOnHit copies add only SelfStackPercent of their EnergyIncrease.
             if (mod.module is EnergyOnHit)

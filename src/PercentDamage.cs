@@ -50,7 +50,7 @@ public class PercentDamage : OnHitModule
             if (mod.GetType() == typeof(DamageUp))
             {
                 actualPercent += DamageUpBonus[mod.level - 1];
-                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageUp)));
+                modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(DamageUp), true));
             }
 
             // A second PercentDamage switches the basis from current HP to max HP; further copies
@@ -60,7 +60,7 @@ public class PercentDamage : OnHitModule
                 if (countPercent < 1)
                 {
                     FromMaxHp = true;
-                    modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(PercentDamage)));
+                    modRelationships.Add(new MTrine<Type, Type, bool>(mod.GetType(), typeof(PercentDamage), true));
                 }
                 else
                 {
