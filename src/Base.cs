@@ -16,6 +16,10 @@ public class Base : MonoBehaviour, IBaseControl, IBaseInfo
     /// How far below or above the spawn point the NavMesh is looked for.
     /// </summary>
     private const float NAVMESH_SEARCH_RANGE = 5f;
+    /// <summary>
+    /// Area mask that takes every NavMesh area.
+    /// </summary>
+    private const int ALL_AREAS = -1;
 
     [SerializeField] private int _side;
     [SerializeField] private Race _myRace;
@@ -291,7 +295,7 @@ public class Base : MonoBehaviour, IBaseControl, IBaseInfo
     protected virtual void MoveToNavmeshHeight(Vector3 v3)
     {
         NavMeshHit hit;
-        if (NavMesh.SamplePosition(v3, out hit, NAVMESH_SEARCH_RANGE, NavMesh.AllAreas))
+        if (NavMesh.SamplePosition(v3, out hit, NAVMESH_SEARCH_RANGE, ALL_AREAS))
         {
             Vector3 position = transform.position;
             position.y = hit.position.y;

@@ -22,6 +22,8 @@ public interface IAttacker
 
 	float MaxRange { get; set; }
 
+	float BaseRange { get; set; }
+
 	float AOERange { get; set; }
 
 	/// <summary>
