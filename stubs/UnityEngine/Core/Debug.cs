@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Debug: writes log lines to the console.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,6 +10,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.WriteLine("Error: " + message);
-        public static void LogException(Exception exception) => Console.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n" + exception.StackTrace);
+        public static void LogException(Exception exception) => Console.WriteLine(exception.GetType().Name + ": " + exception.Message + "\n"
+            + string.Join("\n", (exception.StackTrace ?? "").Split('\n').Where(line => !line.Contains(" System.Reflection."))));
     }
 }
