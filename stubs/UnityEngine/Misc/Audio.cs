@@ -29,11 +29,11 @@ namespace UnityEngine
 
         public void Stop() => playing = false;
 
-        // A one-shot does not change the source's clip or isPlaying.
-        public void PlayOneShot(AudioClip oneShot) => PlayOneShot(oneShot, 1f);
-
-        public void PlayOneShot(AudioClip oneShot, float volumeScale)
+        // The playback position in seconds; setting it moves the start of the current play.
+        public float time
         {
+            get => clip == null || clip.length <= 0f ? 0f : (Time.unscaledTime - playStart) % clip.length;
+            set => playStart = Time.unscaledTime - value;
         }
     }
 }

@@ -41,5 +41,9 @@ namespace UnityEngine
         public static void DrawWireCube(Vector3 center, Vector3 size)
         {
         }
+
+        public static void DrawRay(Vector3 from, Vector3 direction)
+        {
+        }
     }
 }
