@@ -1,6 +1,7 @@
 // Stand-ins for Unity's Animator (keeps its parameters and current state, whose normalized time runs at
 // `speed` with a one-second length), AnimatorStateInfo, Avatar, and the legacy Animation, AnimationClip and
 // AnimationState (keeps clips and per-clip speed). No poses are computed.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -55,6 +56,7 @@ namespace UnityEngine
     {
     }
 
+    [Serializable]
     public class AnimationState
     {
         public AnimationClip clip;

@@ -1,5 +1,6 @@
 // Stand-in for Unity UI's Dropdown and Selectable: keeps its options and value; setting a different value
 // calls onValueChanged. Nothing is drawn.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -11,6 +12,7 @@ namespace UnityEngine.UI
 
     public class Dropdown : Selectable
     {
+        [Serializable]
         public class OptionData
         {
             public string text;

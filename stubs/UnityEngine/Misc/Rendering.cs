@@ -74,7 +74,7 @@ namespace UnityEngine
         public int lightmapIndex = -1;
         public Vector4 lightmapScaleOffset = new Vector4(1f, 1f, 0f, 0f);
         Material[] materials = new Material[0];
-        bool ownMaterial;
+        [NonSerialized] bool ownMaterial;
 
         public Material sharedMaterial
         {

@@ -13,6 +13,9 @@ namespace UnityEngine
 
         static HashSet<Pair> touching = new HashSet<Pair>();
 
+        // Forgets the touching pairs, for Engine.Reset.
+        internal static void Reset() => touching.Clear();
+
         static IEnumerable<Collider> Query(int layerMask, QueryTriggerInteraction q) =>
             Object.FindObjectsOfType<Collider>().Where(c => c.Live && (layerMask & (1 << c.gameObject.layer)) != 0
                 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore));
@@ -79,8 +82,11 @@ namespace UnityEngine
             if (y.Segment(out a, out b, out r)) return MinDistance(x, a, b) < r;
             x.WorldBounds(out Vector3 min1, out Vector3 max1);
             y.WorldBounds(out Vector3 min2, out Vector3 max2);
-            return min1.x < max2.x && min2.x < max1.x && min1.y < max2.y && min2.y < max1.y && min1.z < max2.z && min2.z < max1.z;
+            return BoxesMeet(min1, max1, min2, max2);
         }
+
+        static bool BoxesMeet(Vector3 min1, Vector3 max1, Vector3 min2, Vector3 max2) =>
+            min1.x < max2.x && min2.x < max1.x && min1.y < max2.y && min2.y < max1.y && min1.z < max2.z && min2.z < max1.z;
 
         // Called by the player loop after each fixed step: moves non-kinematic rigidbodies by their velocity, then sends OnTriggerEnter and
         // OnTriggerExit to both objects of each pair (a trigger and any other collider) that began or ended
@@ -93,12 +99,15 @@ namespace UnityEngine
             }
 
             Collider[] all = Object.FindObjectsOfType<Collider>().Where(c => c.Live).ToArray();
+            var min = new Vector3[all.Length];
+            var max = new Vector3[all.Length];
+            for (int i = 0; i < all.Length; i++) all[i].WorldBounds(out min[i], out max[i]);
             var now = new HashSet<Pair>();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider x = all[i], y = all[j];
-                    if (!x.isTrigger && !y.isTrigger || x.gameObject == y.gameObject) continue;
+                    if (!x.isTrigger && !y.isTrigger || x.gameObject == y.gameObject || !BoxesMeet(min[i], max[i], min[j], max[j])) continue;
                     Rigidbody bx = x.Body;
                     if (bx != null && bx == y.Body) continue;
                     if (Overlaps(x, y)) now.Add(new Pair(x, y));
