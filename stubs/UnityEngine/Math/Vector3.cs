@@ -49,7 +49,7 @@ namespace UnityEngine
             return s < Mathf.Epsilon ? v : v - planeNormal * (Dot(v, planeNormal) / s);
         }
 
-        public static float Angle(Vector3 from, Vector3 to)
+        static float Angle(Vector3 from, Vector3 to)
         {
             float d = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
             if (d < 1e-15f) return 0f;
