@@ -11,11 +11,17 @@ namespace DG.Tweening
     {
         private static readonly List<Tween> tweens = new List<Tween>();
         private static Runner runner;
+        private static int runnerFrame;
 
-        // The hidden object whose Update moves the tweens; an engine reset destroys it, and with it the old tweens.
+        // The hidden object whose Update moves the tweens. An engine reset destroys or forgets it (then it stops
+        // running and the frame count restarts); a new one is made, and the old tweens are dropped.
         private sealed class Runner : MonoBehaviour
         {
-            private void Update() => Step(Time.deltaTime, Time.unscaledDeltaTime);
+            private void Update()
+            {
+                runnerFrame = Time.frameCount;
+                Step(Time.deltaTime, Time.unscaledDeltaTime);
+            }
         }
 
         public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) =>
@@ -23,8 +29,10 @@ namespace DG.Tweening
 
         private static void EnsureRunner()
         {
-            if (runner != null) return;
+            int frame = Time.frameCount;
+            if (runner != null && runnerFrame <= frame && runnerFrame >= frame - 1) return;
             tweens.Clear();
+            runnerFrame = frame;
             var go = new GameObject("[DOTween]");
             UnityEngine.Object.DontDestroyOnLoad(go);
             runner = go.AddComponent<Runner>();
