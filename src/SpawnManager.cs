@@ -198,7 +198,7 @@ public class SpawnManager : MonoBehaviour {
                 }
 
 
-                PoolSpawner.SpawnUnit(data.Units[i], waveNum, path[data.Path], path[data.Path].BasePath[0].position);
+                PoolSpawner.SpawnUnit(data.Units[i], waveNum, path[data.Path], path[data.Path].BasePath[0].position, 0);
                 
                 tmp = data.Units[i].model.ToString();
                 // Each unit model is announced to the encyclopedia only once.
