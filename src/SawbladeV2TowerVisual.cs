@@ -216,7 +216,7 @@ public class SawbladeV2TowerVisual : TowerVisual
     {
         // Targets that can no longer be attacked get no stun.
         if(!t.EnabledToAttack)return;
-        var mBuff = Buff.AddBuff(t, MyBase, typeof(StunOnHit), realStun,0,BuffTag.Control,false);
+        var mBuff = Buff.AddBuff(t, (TowerBase)MyBase, typeof(StunOnHit), realStun,0,BuffTag.Control,false);
         if (mBuff != null)
         {
             // Speed is scaled down rather than set to zero so that dividing by the same factor on
@@ -229,7 +229,7 @@ public class SawbladeV2TowerVisual : TowerVisual
                 mBuff.MyMovement.MoveSpeed /= 0.0001f;
                 // After the stun ends, a second Control-tagged buff of the same length is added
                 // with the last argument true.
-                var mmBuff = Buff.AddBuff(t, MyBase,null,realStun,0,BuffTag.Control,true);
+                var mmBuff = Buff.AddBuff(t, (TowerBase)MyBase,null,realStun,0,BuffTag.Control,true);
             };
         }
     }
