@@ -320,14 +320,20 @@ public class Base : MonoBehaviour, IBaseControl, IBaseInfo
     #region Death
 
     /// <summary>
-    /// Called when the target dies.
+    /// Called when the target dies. With no one listening there is no death animation, and the
+    /// death ends at once.
     /// </summary>
     protected virtual void DieStart(ITarget target)
     {
         Messenger<GameResultEnum, int>.RemoveListener("Game_Result", OnGameResult);
         Messenger<int>.RemoveListener("Game_End", OnGameEnd);
+        bool watched = DieStartEvent != null;
         DieStartEvent?.Invoke(this);
         DisableAll();
+        if (!watched)
+        {
+            DieEnd();
+        }
     }
 
     /// <summary>

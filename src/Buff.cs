@@ -36,7 +36,7 @@ public class Buff : MonoBehaviour
     private bool isTicking;
     private bool ended;
 
-    internal static Buff AddBuff(ITarget target, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
+    public static Buff AddBuff(ITarget target, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
     {
         Component component = target as Component;
         if (component == null)
@@ -46,7 +46,7 @@ public class Buff : MonoBehaviour
         return AddBuff(component.gameObject, tB, buffType, duration, Stacks, tag, cancelable, consumable);
     }
 
-    internal static Buff AddBuff(Base target, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
+    public static Buff AddBuff(Base target, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
     {
         if (target == null)
         {
@@ -63,7 +63,7 @@ public class Buff : MonoBehaviour
     /// each match uses up one stack of a higher count. Returns the new buff, or null if none was
     /// added.
     /// </summary>
-    internal static Buff AddBuff(GameObject go, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
+    public static Buff AddBuff(GameObject go, TowerBase tB, Type buffType, float duration, int Stacks = 1, BuffTag tag = BuffTag.None, bool cancelable = false, bool consumable = false)
     {
         if (go == null)
         {
