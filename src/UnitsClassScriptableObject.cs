@@ -6,8 +6,7 @@ using UnityEngine;
 /// Unit classes, each a list of unit stats from the weakest to the strongest variant; a unit is
 /// swapped only for its neighbour in its own class.
 /// </summary>
-[CreateAssetMenu(fileName = "UnitsClass", menuName = "UnitsClass")]
-public class UnitsClassScriptableObject : ScriptableObject
+public class UnitsClassScriptableObject : MonoBehaviour
 {
     public static UnitsClassScriptableObject Link = null;
 
@@ -21,11 +20,19 @@ public class UnitsClassScriptableObject : ScriptableObject
     }
 
     /// <summary>
-    /// Set when the asset is loaded or created.
+    /// The first instance becomes Link and survives scene loads; a later copy removes itself.
     /// </summary>
     void Awake()
     {
-        Link = this;
+        if (Link == null)
+        {
+            Link = this;
+            DontDestroyOnLoad(this);
+        }
+        else
+        {
+            Destroy(this);
+        }
     }
 
     /// <summary>
