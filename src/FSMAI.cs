@@ -1,3 +1,4 @@
+using DG.Tweening.Plugins;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.Profiling;
 
 [ExecuteInEditMode]
 public class PulseLine : MonoBehaviour

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using DG.Tweening.Core;
+using DG.Tweening.Plugins.Options;
 using UnityEngine.UI;
 
 

@@ -24,3 +24,14 @@ namespace DG.Tweening.Core
 
     public delegate void DOSetter<in T>(T value);
 }
+
+// DOTween's plugin namespaces, which src/ names only in using directives.
+namespace DG.Tweening.Plugins
+{
+    internal static class PluginsNamespace { }
+}
+
+namespace DG.Tweening.Plugins.Options
+{
+    internal static class OptionsNamespace { }
+}

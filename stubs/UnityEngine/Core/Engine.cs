@@ -30,6 +30,7 @@ namespace UnityEngine
         /// <summary>Forgets every object, coroutine, scene and time value (the scene registry is kept).</summary>
         public static void Reset()
         {
+            foreach (var o in objects) o.destroyed = true;
             objects = new List<Object>();
             coroutines = new List<Coroutine>();
             pendingDestroy = new List<(Object, double)>();
@@ -38,6 +39,8 @@ namespace UnityEngine
             Time.Reset();
             SceneManager.Reset();
             Resources.Reset();
+            Physics.Reset();
+            Input.Reset();
             PlayerPrefs.Load();
         }
 
