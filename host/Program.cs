@@ -12,10 +12,7 @@ public static class Program
     {
         int script = Array.IndexOf(args, "--script");
         TextReader input = script >= 0 ? new StreamReader(args[script + 1]) : Console.In;
-        Engine.Reset();
-        Scenes.Register();
-        Engine.LoadFirstScene();
-        Engine.Frame();
+        Scenes.Start();
         string line;
         while ((line = input.ReadLine()) != null)
         {

@@ -3,9 +3,18 @@ using UnityEngine;
 /// <summary>The scenes the player can load, built in code: name, build index and what each creates.</summary>
 public static class Scenes
 {
-    public static void Register()
+    /// <summary>What the player does at start: a fresh engine, the game's data, and the boot scene (build index 0).</summary>
+    public static void Start()
     {
-        Engine.AddScene("Boot", 0, () => new GameObject("Boot"));
-        Engine.AddScene("MainMenuScene", 1, () => new GameObject("MainMenu"));
+        Engine.Reset();
+        GameData.Create();
+        Engine.AddScene("Boot", 0, BootScene.Build);
+        Engine.AddScene(Mission.MainMenuScene, 1, MenuScene.Build);
+        Engine.AddScene(Mission.TestLoadingScene, 2, BootScene.BuildLoading);
+        Engine.AddScene(Mission.BattleSceneNameTerran, 3, () => BattleScene.Build(MapRaceType.Terran));
+        Engine.AddScene(Mission.BattleSceneNameZerg, 4, () => BattleScene.Build(MapRaceType.Zerg));
+        Engine.AddScene(Mission.BattleSceneNameProtos, 5, () => BattleScene.Build(MapRaceType.Protos));
+        Engine.LoadFirstScene();
+        Engine.Frame();
     }
 }

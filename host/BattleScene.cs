@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>The battle scenes, one a race.</summary>
+public static class BattleScene
+{
+    public static void Build(MapRaceType race)
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>MainMenuScene (build index 1).</summary>
+public static class MenuScene
+{
+    public static void Build()
+    {
+    }
+}
