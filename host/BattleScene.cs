@@ -5,5 +5,7 @@ public static class BattleScene
 {
     public static void Build(MapRaceType race)
     {
+        Transform root = new GameObject("BattleScene").transform;
+        BattleServicePanels.Configure(root);
     }
 }

@@ -5,5 +5,7 @@ public static class GameData
 {
     public static void Create()
     {
+        Prefabs.Create();
+        LevelsData.Create();
     }
 }

@@ -5,5 +5,7 @@ public static class MenuScene
 {
     public static void Build()
     {
+        MenuPanelManager manager = SceneKit.Add<MenuPanelManager>("MenuPanelManager");
+        MenuServicePanels.Configure(manager);
     }
 }

@@ -14,6 +14,7 @@ public static class Scenes
         Engine.AddScene(Mission.BattleSceneNameTerran, 3, () => BattleScene.Build(MapRaceType.Terran));
         Engine.AddScene(Mission.BattleSceneNameZerg, 4, () => BattleScene.Build(MapRaceType.Zerg));
         Engine.AddScene(Mission.BattleSceneNameProtos, 5, () => BattleScene.Build(MapRaceType.Protos));
+        ToolScenes.Register();
         Engine.LoadFirstScene();
         Engine.Frame();
     }
