@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>The event bus's rules that every panel and battle object rest on, and the route distances units are sorted by.</summary>
@@ -84,4 +87,20 @@ public class CoreRulesTests
         }
         return points;
     }
+}
+
+/// <summary>A scene of the objects one test needs, on a fresh engine, loaded as the player loads a scene.</summary>
+static class RulesScene
+{
+    public static void Load(Action build)
+    {
+        TestKit.Reset();
+        Engine.AddScene("RulesTest", 90, build);
+        SceneManager.LoadScene("RulesTest");
+        Engine.Frame();
+    }
+
+    /// <summary>A serialized private link of a component, as the editor set it.</summary>
+    public static T Field<T>(object owner, string name) =>
+        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 }

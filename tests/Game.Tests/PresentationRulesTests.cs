@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>What the player sees and hears: a panel's texts and tweens, and the sound setting.</summary>
@@ -13,12 +12,12 @@ public class PresentationRulesTests
     {
         PlanetDescription panel = null;
         RulesScene.Load(() => panel = SceneKit.Add<PlanetDescription>("PlanetDescription"));
-        Transform main = Field<UIWidget>(panel, "mainWidget").transform;
-        UIWidget shade = Field<UIWidget>(panel, "transparentWidget");
+        Transform main = RulesScene.Field<UIWidget>(panel, "mainWidget").transform;
+        UIWidget shade = RulesScene.Field<UIWidget>(panel, "transparentWidget");
 
         panel.Init(Race.TERRAN, 1);
-        Assert.Equal("Planet: First planet\nRace: Terrans", Field<UILabel>(panel, "titleLabel").text);
-        Assert.Equal("The terran army walks the roads of this planet.", Field<UILabel>(panel, "descriptionLabel").text);
+        Assert.Equal("Planet: First planet\nRace: Terrans", RulesScene.Field<UILabel>(panel, "titleLabel").text);
+        Assert.Equal("The terran army walks the roads of this planet.", RulesScene.Field<UILabel>(panel, "descriptionLabel").text);
 
         panel.Show(true, 0.5f);
         Engine.Run(0.25f);
@@ -59,20 +58,5 @@ public class PresentationRulesTests
         toggle.Click();
         Messenger<string, float>.Broadcast("Play_sound", "shot", 1f);
         Assert.True(source.isPlaying);
-    }
-
-    static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-}
-
-/// <summary>A scene of the objects one test needs, on a fresh engine, loaded as the player loads a scene.</summary>
-static class RulesScene
-{
-    public static void Load(Action build)
-    {
-        TestKit.Reset();
-        Engine.AddScene("RulesTest", 90, build);
-        SceneManager.LoadScene("RulesTest");
-        Engine.Frame();
     }
 }
