@@ -23,7 +23,8 @@ public class BattleRulesTests
         });
         var events = new List<string>();
         unit.TakeDamageEvent += (damage, type) => events.Add("damage " + damage);
-        target.DieStartEvent += t => events.Add("die start");
+        // Listening to DieStartEvent as a visual does, so the death waits for the visual's DieEnd.
+        unit.DieStartEvent += b => events.Add("die start");
 
         tower.SpawnItselfStart(0, tower.transform.position, null);
         unit.SpawnItselfStart(1, unit.transform.position, null);
@@ -33,8 +34,13 @@ public class BattleRulesTests
 
         Engine.Run(1f);
         Assert.Equal(new[] { "damage 40", "damage 40", "damage 40", "die start" }, events);
-        Assert.True(unit == null);
+        Assert.False(target.EnabledToAttack);
         Assert.Null(tower.MyAttackers[0].TargetsInRange());
+
+        Assert.True(unit != null);
+        unit.DieEnd();
+        Engine.Frame();
+        Assert.True(unit == null);
     }
 
     [Fact]
