@@ -89,12 +89,13 @@ public class CoreRulesTests
     }
 }
 
-/// <summary>A scene of the objects one test needs, on a fresh engine, loaded as the player loads a scene.</summary>
+/// <summary>A scene of the objects one test needs, on a fresh engine in English, loaded as the player loads a scene.</summary>
 static class RulesScene
 {
     public static void Load(Action build)
     {
         TestKit.Reset();
+        I2.Loc.LocalizationManager.CurrentLanguageCode = PlayerDataHolder.language_en;
         Engine.AddScene("RulesTest", 90, build);
         SceneManager.LoadScene("RulesTest");
         Engine.Frame();
