@@ -9,7 +9,7 @@ public static class Scenes
         Engine.Reset();
         GameData.Create();
         Engine.AddScene("Boot", 0, BootScene.Build);
-        Engine.AddScene(Mission.MainMenuScene, 1, MenuScene.Build);
+        Engine.AddScene(Mission.MainMenuScene, 1, () => { BootScene.AddPlayerData(); MenuScene.Build(); });
         Engine.AddScene(Mission.TestLoadingScene, 2, BootScene.BuildLoading);
         Engine.AddScene(Mission.BattleSceneNameTerran, 3, () => BattleScene.Build(MapRaceType.Terran));
         Engine.AddScene(Mission.BattleSceneNameZerg, 4, () => BattleScene.Build(MapRaceType.Zerg));
