@@ -12,4 +12,10 @@ public static class Prefabs
     {
         return null;
     }
+
+    /// <summary>The enemy unit prefab that UnitPoolSpawner copies for every spawn.</summary>
+    public static UnitBase Unit()
+    {
+        return null;
+    }
 }

@@ -77,6 +77,9 @@ public class SoulAI : MonoBehaviour
         if (unit != null && !unit.HaveMaxSoul && unit.myTarget != null && unit.myTarget.AttackPoint != null)
         {
             Messenger<UnitBase, SoulAI>.Broadcast("SoulTaken", unit, this, MessengerMode.DONT_REQUIRE_LISTENER);
+            // A soul never dropped yet still stands at the core.
+            if (ascendTweener == null)
+                Messenger.Broadcast("SoulTakenFromCore", MessengerMode.DONT_REQUIRE_LISTENER);
 
             Portal.SetActive(false);
             if (Explosion != null)

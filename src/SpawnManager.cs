@@ -149,6 +149,7 @@ public class SpawnManager : MonoBehaviour {
         }
         CanSendNextWave = false;
         waveIndex++;
+        Messenger<int, bool>.Broadcast("new_wave_start", waveIndex + 1, isLastWave, MessengerMode.DONT_REQUIRE_LISTENER);
         StopWaitCoroutine();
         StartCoroutine(SpawnWaveCoroutine = MainSpawn(CurrentLevelData[waveIndex], waveIndex));
     }

@@ -77,7 +77,7 @@ public class TowerCreator : MonoBehaviour, ITowerCreator
 
     private void Start()
     {
-        
+        ReadAllPoint();
     }
 
     private void DropAreaClick(DropArea drop)
