@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 /// <summary>The game's data (the editor's assets), created in its plainest working form.</summary>
 public static class GameData
@@ -49,6 +50,9 @@ public static class GameData
         CreateAssets();
         Prefabs.Create();
         LevelsData.Create();
+        // Assets and prefab holders belong to no scene: they outlive every scene load.
+        foreach (GameObject holder in Engine.GameObjects.Where(g => g.transform.parent == null).ToList())
+            Object.DontDestroyOnLoad(holder);
     }
 
     /// <summary>A module asset by its name, e.g. "Burn_2" (null if none).</summary>
