@@ -16,6 +16,7 @@ public static class TestKit
         PlayerPrefs.Path = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
         ClearMessenger();
         Engine.Reset();
+        I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
     }
 
     /// <summary>The host's start (boot scene) on empty PlayerPrefs.</summary>
