@@ -11,14 +11,11 @@ public static class Prefabs
 {
     /// <summary>The combo towers for ComboResolver: the plain tower (no modules), a two-module combo and an aura tower.</summary>
     public static List<Combo> Combos;
-    /// <summary>The enemy unit prefab (UnitPoolSpawner.Unit and UnitSimply); UnitStats pick its model and numbers.</summary>
-    public static UnitBase Unit;
-    /// <summary>Kinds of enemy: "Walker", "Runner", "Shielded" (one shield charge), "Tank".</summary>
-    public static Dictionary<string, UnitStats> Units;
     /// <summary>The HP bar the unit visuals load as "Models\hpBar".</summary>
     public static GameObject HpBar;
 
     static Transform holder;
+    static UnitBase unit;
     static Dictionary<string, GameObject> towers;
 
     public static void Create()
@@ -38,14 +35,7 @@ public static class Prefabs
         };
         HpBar = SceneKit.Add<HPBarController>("hpBar", holder).gameObject;
         Resources.Register("Models\\hpBar", HpBar);
-        Unit = NewUnit();
-        Units = new Dictionary<string, UnitStats>
-        {
-            ["Walker"] = NewUnitStats("Walker", 60, 2, 5, 0, ModelEnum.TerranMarine),
-            ["Runner"] = NewUnitStats("Runner", 30, 4, 5, 0, ModelEnum.ZergSimpleUnit),
-            ["Shielded"] = NewUnitStats("Shielded", 60, 2, 8, 1, ModelEnum.ProtosShielder),
-            ["Tank"] = NewUnitStats("Tank", 300, 1.5f, 20, 0, ModelEnum.TerranBigMarine),
-        };
+        unit = NewUnit();
     }
 
     /// <summary>The basis of the aura tower (the Disruptor).</summary>
@@ -55,6 +45,12 @@ public static class Prefabs
     public static GameObject Tower(string basisName)
     {
         return towers.TryGetValue(basisName, out GameObject tower) ? tower : null;
+    }
+
+    /// <summary>The enemy unit prefab that UnitPoolSpawner copies for every spawn (UnitStats pick its model and numbers).</summary>
+    public static UnitBase Unit()
+    {
+        return unit;
     }
 
     /// <summary>
@@ -127,15 +123,6 @@ public static class Prefabs
         IList list = (IList)Get(visual, "unitsList");
         list.Add(entry);
         return unit;
-    }
-
-    static UnitStats NewUnitStats(string name, float hp, float speed, int energy, int shield, ModelEnum model)
-    {
-        UnitStats stats = ScriptableObject.CreateInstance<UnitStats>();
-        stats.name = name;
-        Element none = Resources.FindObjectsOfTypeAll<Element>().FirstOrDefault(e => e.EType == ElementType.None);
-        stats.SetStats(speed, hp, energy, model, none, default, shield);
-        return stats;
     }
 
     const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
