@@ -39,6 +39,7 @@ public static class LevelsData
     {
         Transform holder = new GameObject("LevelPrefabs").transform;
         holder.gameObject.SetActive(false);
+        Object.DontDestroyOnLoad(holder.gameObject);
 
         foreach (string name in new[] { "PointOfPath_upSpawn", "PointOfPath", "PointOfPath_down" })
             PathPrefabs.Add(Child(name, holder).gameObject);
