@@ -114,7 +114,9 @@ namespace UnityEngine
                 foreach (object item in items) list.Add(item);
                 return list;
             }
-            object obj = current ?? Activator.CreateInstance(type, true);
+            // Like Unity, a class without a parameterless constructor is made without running one.
+            object obj = current ?? (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             ReadObject(node as JsonObject, obj);
             return obj;
         }
