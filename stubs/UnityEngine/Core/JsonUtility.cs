@@ -114,7 +114,8 @@ namespace UnityEngine
                 foreach (object item in items) list.Add(item);
                 return list;
             }
-            object obj = current ?? Activator.CreateInstance(type, true);
+            object obj = current ?? (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             ReadObject(node as JsonObject, obj);
             return obj;
         }
