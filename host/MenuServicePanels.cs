@@ -68,7 +68,7 @@ public static class MenuServicePanels
     }
 
     /// <summary>A button: an object with a collider whose click runs <paramref name="click"/>, then sends PreHide to <paramref name="panel"/>.</summary>
-    static GameObject Button(string name, Transform parent, EventDelegate.Callback click, GameObject panel = null)
+    internal static GameObject Button(string name, Transform parent, EventDelegate.Callback click, GameObject panel = null)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent, false);
@@ -79,20 +79,20 @@ public static class MenuServicePanels
     }
 
     /// <summary>Makes a panel's exit collider a button named <paramref name="name"/>.</summary>
-    static void Exit(Component panel, string name, EventDelegate.Callback click)
+    internal static void Exit(Component panel, string name, EventDelegate.Callback click)
     {
         Set(panel, "exitCollider", Button(name, panel.transform, click).GetComponent<Collider>());
     }
 
-    static void Rename(Component c, string name, EventDelegate.Callback click)
+    internal static void Rename(Component c, string name, EventDelegate.Callback click)
     {
         c.gameObject.name = name;
         c.gameObject.AddComponent<SimpleButton>().onClick.Add(new EventDelegate(click));
     }
 
-    static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+    internal static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
 
-    static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+    internal static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
     static FieldInfo Field(object target, string field) =>
         target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
