@@ -43,7 +43,9 @@ public class BootTests
         Assert.True(PlayerDataHolder.Link.IsLoaded);
         Assert.Equal(GameData.StartGold + 250, PlayerDataHolder.Link.Gold);
         Assert.Equal(3, PlayerDataHolder.Link.GetMissionStarsByLevel(1));
-        Assert.NotNull(Object.FindObjectOfType<MenuPanelManager>());
+        Assert.Equal("3/30", GameObject.Find("Planet0").GetComponentsInChildren<UILabel>().Single(l => l.name == "progress").text);
+        Assert.Equal((GameData.StartGold + 250).ToString(), Label("goldLabel").text);
+        Assert.Equal(GameData.StartCrystals.ToString(), Label("crystalLabel").text);
     }
 
     /// <summary>CLEAR_START picks the branch: missing, old keys are wiped and start data written; 0, missing keys fall back to start data.</summary>
