@@ -158,7 +158,8 @@ public static class GameData
         c.CrystalCost = cost;
         c.Size = size;
         c.Dust = cost * 2;
-        c.modules.Add(new EstablishedModulesData { ModuleName = "Burn", startLevel = 1, endLevel = maxLevel });
+        // A chest with fixed modules is a tower's chest: its sprite names the tower (ChestsInShop reads it as a TowerType).
+        if (size == SizeOfTarget.BIG) { c.Chest_sprite_name = nameof(TowerType.Mortar); c.modules.Add(new EstablishedModulesData { ModuleName = "Burn", startLevel = 1, endLevel = maxLevel }); }
         c.randomModules.Add(new RandomModulesData { randomChestType = RandomChestType.RandomStable, Count = maxLevel, startLevel = 1, endLevel = maxLevel });
         return c;
     }

@@ -71,6 +71,7 @@ public static class MenuScene
             Set(tab, "shopPanel", shop);
         Set(chests, "chestInfoPanel", chestInfo);
         Set(chests, "timer", freeChest);
+        Set(chests, "grid", chests.gameObject.AddComponent<UIGrid>());
         foreach (Component tab in new Component[] { chestInfo, chests, dust, metamaterials, blueprints })
             SceneKit.Fill(tab);
         Set(shop, "modLevelSelecters", Many<ModLevelSelecter>(shop, "ShopModLevel", 5, 1));
@@ -80,6 +81,7 @@ public static class MenuScene
             Get<UILabel>(level, "label").text = level.name.Substring("ShopModLevel".Length);
             Tap(level.gameObject, level.name, () => shop.ModLevelSelecterClick(level));
         }
+        Get<UIPanel>(shop, "gridsPanel").gameObject.AddComponent<UIScrollView>();
         Tap(Get<LongButton>(shop, "buyModButton").gameObject, "BuyModuleButton", shop.OnBuyModuleClick);
         Selector(Get<SelectModHelper>(shop, "modSelecter"), "ShopMod", 60);
         foreach (var (field, name, click) in new (string, string, EventDelegate.Callback)[] {
