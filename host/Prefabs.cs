@@ -24,7 +24,7 @@ public static class Prefabs
         holder.gameObject.SetActive(false);
         UnityEngine.Object.DontDestroyOnLoad(holder.gameObject);
         towers = new Dictionary<string, GameObject>();
-        foreach (Basis basis in Resources.FindObjectsOfTypeAll<Basis>())
+        foreach (Basis basis in GameData.Bases)
             towers[basis.name] = NewTower(basis.name, false);
         towers[AuraBasis] = NewTower(AuraBasis, true);
         Combos = new List<Combo>
@@ -92,7 +92,7 @@ public static class Prefabs
         combo.name = type.ToString();
         combo.MyTowerType = type;
         combo.Prefab = Tower(basisName);
-        combo.TowerBasis = Resources.FindObjectsOfTypeAll<Basis>().FirstOrDefault(b => b.name == basisName);
+        combo.TowerBasis = GameData.Basis(basisName);
         combo.Modules = modules.Select(m => (ModulePrototype)ScriptableObject.CreateInstance(m)).ToList();
         combo.LockModules = new List<ModulePrototype>(combo.Modules);
         return combo;
