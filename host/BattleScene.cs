@@ -1,10 +1,13 @@
 using System.Reflection;
 using UnityEngine;
 
-/// <summary>The battle scenes, one a race: the map loader and the battle's managers, views and buttons.</summary>
+/// <summary>
+/// The battle scenes, one a race: the map loader (MapCreator) and the battle's managers, views and buttons.
+/// Managers are linked by hand; views get their empty links filled.
+/// </summary>
 public static class BattleScene
 {
-    const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+    const BindingFlags Fields = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
 
     public static void Build(MapRaceType race)
     {
@@ -12,13 +15,17 @@ public static class BattleScene
         GameObject unitsMap = new GameObject("UnitsMap");
         TouchCamera camera = SceneKit.Add<TouchCamera>("Camera");
 
-        UnitPoolSpawner pool = SceneKit.Add<UnitPoolSpawner>("UnitPoolSpawner", root);
+        UnitPoolSpawner pool = Add<UnitPoolSpawner>("UnitPoolSpawner", root);
         pool.UnitsMap = unitsMap;
         pool.Unit = pool.UnitSimply = Prefabs.Unit();
-        SpawnManager spawner = SceneKit.Add<SpawnManager>("SpawnManager", root);
+        SpawnManager spawner = Add<SpawnManager>("SpawnManager", root);
         spawner.PoolSpawner = pool;
         spawner.LevelsData.AddRange(LevelsData.Waves);
-        DropZonesController dropZones = SceneKit.Add<DropZonesController>("DropZones", root);
+        DropZonesController dropZones = Add<DropZonesController>("DropZones", root);
+        Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
+        EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
+        SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
+        Hold(SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root));
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();
         Set(map, "levels", LevelsData.Levels);
@@ -29,38 +36,39 @@ public static class BattleScene
         Set(map, "spawnManager", spawner);
         Set(map, "dropZones", dropZones);
         Set(map, "tCamera", camera);
-        Set(map, "whenceMap", Child("Map", map.transform));
-        Set(map, "whencePath", Child("Paths", map.transform));
-        Set(map, "dopPathTarget", Child("MainPathPoint", map.transform));
+        Set(map, "whenceMap", Add<Transform>("Map", map.transform));
+        Set(map, "whencePath", Add<Transform>("Paths", map.transform));
+        Set(map, "dopPathTarget", Add<Transform>("MainPathPoint", map.transform));
 
-        SceneKit.Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
-        SceneKit.Add<EnergyGenerator>("EnergyGenerator", root);
-        SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
-        SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
-        RacialMapCustomizer customizer = SceneKit.Add<RacialMapCustomizer>("RacialMapCustomizer", root);
+        RacialMapCustomizer customizer = Add<RacialMapCustomizer>("RacialMapCustomizer", root);
         Set(customizer, "spawner", spawner);
+        Set(customizer, "generator", generator);
+        SceneKit.Fill(customizer);
 
-        TowerCreatorView creatorView = SceneKit.Add<TowerCreatorView>("TowerCreatorView", root);
-        TowerCreator creator = new GameObject("TowerCreator").AddComponent<TowerCreator>();
-        creator.transform.SetParent(root, false);
-        Set(creator, "view", creatorView);
+        TowerCreator creator = Add<TowerCreator>("TowerCreator", root);
+        Set(creator, "view", SceneKit.Add<TowerCreatorView>("TowerCreatorView", root));
         Set(creator, "UnitsMap", unitsMap);
         Set(creator, "StartTowerPrefab", Prefabs.Tower("BaseBasis"));
-        SceneKit.Fill(creator);
-        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
-        TowerManager manager = new GameObject("TowerManager").AddComponent<TowerManager>();
-        manager.transform.SetParent(root, false);
-        Set(manager, "view", managerView);
+        DropArea nowhere = Object.Instantiate(LevelsData.DropArea, root);
+        nowhere.name = "DefaultDropArea";
+        nowhere.IsDefaultDropZone = true;
+        Set(creator, "defaultDropArea", nowhere);
+        TowerManager manager = Add<TowerManager>("TowerManager", root);
+        Set(manager, "view", SceneKit.Add<TowerManagerView>("TowerManagerView", root));
         SceneKit.Fill(manager);
 
         EndGamePresenter endGame = SceneKit.Add<EndGamePresenter>("EndGamePresenter", root);
         SceneKit.Add<LoadingPanelView>("LoadingPanelView", root);
-        GameSceneButtons buttons = new GameObject("GameSceneButtons").AddComponent<GameSceneButtons>();
-        buttons.transform.SetParent(root, false);
+
+        GameSceneButtons buttons = Add<GameSceneButtons>("GameSceneButtons", root);
+        BattleTutorial tutorial = Add<BattleTutorial>("BattleTutorial", root);
+        Set(tutorial, "gsb", buttons);
+        SceneKit.Fill(tutorial);
+        Set(buttons, "battleTutorial", tutorial);
         Set(buttons, "endGamePresenter", endGame);
+        Set(buttons, "soulSprites", new[] { SceneKit.Add<UISprite>("Soul", buttons.transform) });
         buttons.UnitsMap = unitsMap;
         SceneKit.Fill(buttons);
-        Set(buttons, "soulSprites", new[] { SceneKit.Add<UISprite>("Soul", buttons.transform) });
         Button("NextWaveButton", buttons.ForceButtonClick, root);
         Button("PauseButton", buttons.PauseButtonClick, root);
         Button("SpeedButton", buttons.FastButtonClick, root);
@@ -71,20 +79,29 @@ public static class BattleScene
         BattleServicePanels.Configure(root);
     }
 
+    static T Add<T>(string name, Transform parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
     static void Button(string name, EventDelegate.Callback call, Transform parent)
     {
         SceneKit.Add<SimpleButton>(name, parent).onClick.Add(new EventDelegate(call));
     }
 
-    static Transform Child(string name, Transform parent)
+    /// <summary>A component whose links are all prefabs: its filled children are kept under an inactive holder.</summary>
+    static void Hold(Component c)
     {
-        Transform t = new GameObject(name).transform;
-        t.SetParent(parent, false);
-        return t;
+        Transform holder = Add<Transform>("Prefabs", c.transform);
+        holder.gameObject.SetActive(false);
+        foreach (Transform child in c.transform)
+            if (child != holder) child.SetParent(holder, false);
     }
 
     static void Set(object target, string field, object value)
     {
-        target.GetType().GetField(field, Private).SetValue(target, value);
+        target.GetType().GetField(field, Fields).SetValue(target, value);
     }
 }

@@ -5,9 +5,6 @@ using UnityEngine.AI;
 /// <summary>The levels' layouts (LevelData) and waves (WaveItemObject), one a mission.</summary>
 public static class LevelsData
 {
-    /// <summary>The missions' level names (Mission.LevelName).</summary>
-    public const int LevelCount = 6;
-
     public static List<LevelData> Levels = new List<LevelData>();
     public static List<WaveItemObject> Waves = new List<WaveItemObject>();
     public static List<UnitStats> Units = new List<UnitStats>();
@@ -28,10 +25,10 @@ public static class LevelsData
         CreatePrefabs();
         Units.Add(Unit("Unit_Marine", ModelEnum.TerranMarine, 4f, 40f, 5, 0));
         Units.Add(Unit("Unit_Shielded", ModelEnum.TerranBigMarine, 3f, 60f, 8, 2));
-        for (int i = 1; i <= LevelCount; i++)
+        foreach (Mission mission in GameData.Missions)
         {
-            Levels.Add(Layout("Level_" + i));
-            Waves.Add(WavesOf("Level_" + i));
+            Levels.Add(Layout(mission.LevelName));
+            Waves.Add(WavesOf(mission.LevelName));
         }
     }
 
@@ -93,7 +90,7 @@ public static class LevelsData
     {
         UnitStats stats = ScriptableObject.CreateInstance<UnitStats>();
         stats.name = name;
-        stats.SetStats(speed, hp, energy, model, null, default(ArmorType), shield);
+        stats.SetStats(speed, hp, energy, model, GameData.Elements[0], default(ArmorType), shield);
         return stats;
     }
 
