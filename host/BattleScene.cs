@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -25,7 +26,9 @@ public static class BattleScene
         Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
         EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
-        Hold(SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root));
+        EffectsVisualManager effects = SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
+        Set(effects, "SpecialDictionary", Prefabs.Effects);
+        Hold(effects);
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();
         Set(map, "levels", LevelsData.Levels);
@@ -54,7 +57,9 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
-        Set(manager, "view", SceneKit.Add<TowerManagerView>("TowerManagerView", root));
+        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
+        Set(managerView, "upgradesWithMod", new System.Collections.Generic.List<UpgradeTowerWithModuleView>(new int[5].Select((_, i) => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform))));
+        Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
         EndGamePresenter endGame = SceneKit.Add<EndGamePresenter>("EndGamePresenter", root);

@@ -11,6 +11,8 @@ public static class Prefabs
 {
     /// <summary>The combo towers for ComboResolver: the plain tower (no modules), a two-module combo and an aura tower.</summary>
     public static List<Combo> Combos;
+    /// <summary>EffectsVisualManager's special effects: the level-up flash (VolcanoV2's effect, as TowerManagerView asks).</summary>
+    public static EffectsDictionary Effects;
     /// <summary>The HP bar the unit visuals load as "Models\hpBar".</summary>
     public static GameObject HpBar;
 
@@ -36,6 +38,9 @@ public static class Prefabs
         HpBar = SceneKit.Add<HPBarController>("hpBar", holder).gameObject;
         Resources.Register("Models\\hpBar", HpBar);
         unit = NewUnit();
+        Effects = ScriptableObject.CreateInstance<EffectsDictionary>();
+        Effects.Effects = new List<Effect> { new Effect { MyKey = new Key(TowerType.VolcanoV2, ElementType.None, 0),
+            Prefab = SceneKit.Add<ParticleSystem>("LevelUpEffect", holder).gameObject } };
     }
 
     /// <summary>The basis of the aura tower (the Disruptor).</summary>
