@@ -20,7 +20,8 @@ public static class SceneKit
 
     /// <summary>
     /// Fills each empty serialized field of a Component or GameObject type with a child object carrying it
-    /// (the game's own component types get their links filled too, two levels deep).
+    /// (the game's own component types get their links filled too, two levels deep); empty lists and arrays
+    /// are made, as Unity's serializer does.
     /// </summary>
     public static void Fill(Component c, int depth = 2)
     {
@@ -28,8 +29,13 @@ public static class SceneKit
             foreach (FieldInfo f in t.GetFields(Fields | BindingFlags.DeclaredOnly))
             {
                 if (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsDefined(typeof(NonSerializedAttribute))) continue;
-                if (f.GetValue(c) is UnityEngine.Object o && o != null) continue;
-                if (f.FieldType == typeof(GameObject))
+                object value = f.GetValue(c);
+                if (value is UnityEngine.Object o && o != null) continue;
+                if (value == null && f.FieldType.IsArray)
+                    f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                else if (value == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+                    f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                else if (f.FieldType == typeof(GameObject))
                     f.SetValue(c, Child(c, f.Name).gameObject);
                 else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                 {
