@@ -66,7 +66,7 @@ namespace UnityEngine
             for (int i = 0; i < frames; i++) Frame();
         }
 
-        /// <summary>One frame: Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate, end of frame.</summary>
+        /// <summary>One frame: Start, fixed steps (FixedUpdate, physics), Update, coroutines, LateUpdate, OnGUI, end of frame.</summary>
         public static void Frame()
         {
             Time.BeginFrame(FrameStep);
@@ -99,6 +99,7 @@ namespace UnityEngine
                 _ => true
             });
             Broadcast("LateUpdate");
+            Broadcast("OnGUI");
             Resume(co => co.wait is WaitForEndOfFrame);
             foreach (var d in pendingDestroy.Where(d => d.time <= Time.timeValue).ToList())
             {

@@ -90,7 +90,8 @@ namespace UnityEngine
 
         // Called by the player loop after each fixed step: moves non-kinematic rigidbodies by their velocity, then sends OnTriggerEnter and
         // OnTriggerExit to both objects of each pair (a trigger and any other collider) that began or ended
-        // touching. A pair ends when a collider is disabled, deactivated or destroyed; only live objects are told.
+        // touching, or OnCollisionEnter/Exit for two solid colliders one of which has a moving body.
+        // A pair ends when a collider is disabled, deactivated or destroyed; only live objects are told.
         internal static void Step()
         {
             foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
@@ -107,7 +108,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider x = all[i], y = all[j];
-                    if (!x.isTrigger && !y.isTrigger || x.gameObject == y.gameObject || !BoxesMeet(min[i], max[i], min[j], max[j])) continue;
+                    if (!x.isTrigger && !y.isTrigger && !Moving(x) && !Moving(y) || x.gameObject == y.gameObject || !BoxesMeet(min[i], max[i], min[j], max[j])) continue;
                     Rigidbody bx = x.Body;
                     if (bx != null && bx == y.Body) continue;
                     if (Overlaps(x, y)) now.Add(new Pair(x, y));
@@ -116,9 +117,11 @@ namespace UnityEngine
             Pair[] ended = touching.Where(p => !now.Contains(p)).ToArray();
             Pair[] began = now.Where(p => !touching.Contains(p)).ToArray();
             touching = now;
-            foreach (Pair p in ended) p.Send("OnTriggerExit");
-            foreach (Pair p in began) p.Send("OnTriggerEnter");
+            foreach (Pair p in ended) p.Send("Exit");
+            foreach (Pair p in began) p.Send("Enter");
         }
+
+        static bool Moving(Collider c) => c.Body != null && !c.Body.isKinematic;
 
         readonly struct Pair : IEquatable<Pair>
         {
@@ -126,10 +129,12 @@ namespace UnityEngine
 
             public Pair(Collider x, Collider y) { this.x = x; this.y = y; }
 
-            public void Send(string message)
+            public void Send(string phase)
             {
-                if (x != null && x.gameObject.activeInHierarchy) x.gameObject.SendMessageHere(message, y);
-                if (y != null && y.gameObject.activeInHierarchy) y.gameObject.SendMessageHere(message, x);
+                bool solid = !x.isTrigger && !y.isTrigger;
+                string message = (solid ? "OnCollision" : "OnTrigger") + phase;
+                if (x != null && x.gameObject.activeInHierarchy) x.gameObject.SendMessageHere(message, solid ? new Collision { collider = y } : (object)y);
+                if (y != null && y.gameObject.activeInHierarchy) y.gameObject.SendMessageHere(message, solid ? new Collision { collider = x } : (object)x);
             }
 
             public bool Equals(Pair o) => ReferenceEquals(x, o.x) && ReferenceEquals(y, o.y) || ReferenceEquals(x, o.y) && ReferenceEquals(y, o.x);

@@ -22,7 +22,7 @@ namespace UnityEngine
         }
     }
 
-    // Collision events are not simulated; the type exists for OnCollisionEnter handlers.
+    // What OnCollisionEnter/Exit receive: the other collider.
     public class Collision
     {
         public Collider collider;
