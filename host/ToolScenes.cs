@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
@@ -6,10 +8,12 @@ using UnityEngine.AI;
 public static class ToolScenes
 {
     public const string ScriptsScene = "ToolScripts";
+    public const string EditorScene = "LevelEditor";
 
     public static void Register()
     {
         Engine.AddScene(ScriptsScene, 10, BuildScripts);
+        Engine.AddScene(EditorScene, 11, BuildEditor);
     }
 
     /// <summary>The trailer, test and debug scripts, each on the objects it works with.</summary>
@@ -91,6 +95,79 @@ public static class ToolScenes
         fade.enabled = false;
     }
 
+    /// <summary>
+    /// The level editor: a map laid out by hand from the loader's prefabs (core, exit, a path, an extra path forking
+    /// round two plots, four plots, the camera) and the MapHolder that re-saves the first level's LevelData from it.
+    /// </summary>
+    static void BuildEditor()
+    {
+        Transform root = new GameObject(EditorScene).transform;
+        var finder = Add<FindPrefabRoot>("FindPrefabRoot", root);
+        finder.HighQualityPrefabs = LevelsData.MapPrefabs;
+        // Longest names first: a saved object takes the first prefab whose name its own contains.
+        finder.PathPrefabs = LevelsData.PathPrefabs.OrderByDescending(x => x.name.Length).ToList();
+        finder.DopPathPointPrefab = LevelsData.DopPathPoint;
+        finder.DropAreaPrefab = LevelsData.DropArea;
+        finder.allObject = new List<Transform>();
+        finder.allPaths = new List<MyPath>();
+        finder.WhenceMap = Empty("Map", root);
+        finder.WhencePath = Empty("Paths", root);
+        finder.DopPathTarget = Empty("DopPaths", root);
+        finder.WhenseDropZones = Empty("DropZones", root);
+
+        Place("Core", LevelsData.MapPrefabs, finder.WhenceMap, 2, 4);
+        Place("Exit", LevelsData.MapPrefabs, finder.WhenceMap, 2, 50).transform.localScale = new Vector3(2, 1, 2);
+        var path = Add<MyPath>("Path", finder.WhencePath.transform);
+        foreach (var (name, z) in new[] { ("PointOfPath_upSpawn", 50f), ("PointOfPath", 26f), ("PointOfPath_down", 4f) })
+            path.BasePath.Add(Place(name, LevelsData.PathPrefabs, path.gameObject, 2, z).transform);
+        foreach (var (name, z) in new[] { ("PointOfPath_down", 4f), ("PointOfPath", 26f), ("PointOfPath_upSpawn", 50f) })
+            path.ExitPath.Add(Place(name, LevelsData.PathPrefabs, path.gameObject, 2, z).transform);
+
+        PathPoint Node(float x, float z, PathPointType type)
+        {
+            PathPoint point = Place(LevelsData.DopPathPoint.name, new List<GameObject> { LevelsData.DopPathPoint.gameObject }, finder.DopPathTarget, x, z).GetComponent<PathPoint>();
+            point.Type = type;
+            point.listMovePoints = new List<PathPoint>();
+            return point;
+        }
+        PathPoint start = Node(2, 50, PathPointType.START_POINT), left = Node(-3, 26, PathPointType.NONE),
+            right = Node(7, 26, PathPointType.NONE), core = Node(2, 4, PathPointType.BASE_POINT), finish = Node(2, 53, PathPointType.FINISH_POINT);
+        start.listMovePoints.AddRange(new[] { left, right, finish });
+        left.AddPathPoint(core);
+        right.AddPathPoint(core);
+
+        foreach (var (id, point, x, z) in new[] { (1, left, -3f, 26f), (2, right, 7f, 26f), (3, null, -7f, 14f), (4, null, 11f, 36f), (5, null, 11f, 8f) })
+        {
+            DropArea area = Place(LevelsData.DropArea.name, new List<GameObject> { LevelsData.DropArea.gameObject }, finder.WhenseDropZones, x, z).GetComponent<DropArea>();
+            area.name = "Plot" + id;
+            area.id = (short)id;
+            area.lockPathPoint = point;
+        }
+
+        finder.tCamera = Add<TouchCamera>("TouchCamera", root);
+        finder.tCamera.camera1 = finder.tCamera.gameObject.AddComponent<Camera>();
+        finder.tCamera.LeftPoint = -25;
+        finder.tCamera.RightPoint = 25;
+        finder.tCamera.TopPoint = 55;
+        finder.tCamera.BotPoint = -5;
+        finder.tCamera.CameraRange = new Vector2(22, 40);
+        finder.tCamera.transform.position = new Vector3(2, 35, 12);
+        finder.tCamera.transform.rotation = Quaternion.Euler(55, 0, 0);
+
+        var holder = Add<MapHolder>("MapHolder", root);
+        Set(holder, "finder", finder);
+        holder.LevelObject = LevelsData.Levels[0];
+        holder.StringId = holder.LevelObject.data.StringId;
+    }
+
+    /// <summary>A copy of the named prefab placed under parent, named as the editor names copies.</summary>
+    static GameObject Place(string prefab, List<GameObject> prefabs, GameObject parent, float x, float z)
+    {
+        GameObject copy = Object.Instantiate(prefabs.Find(p => p.name == prefab), new Vector3(x, 0, z), Quaternion.identity, parent.transform);
+        copy.name = prefab + " (" + parent.transform.childCount + ")";
+        return copy;
+    }
+
     static T Add<T>(string name, Transform parent) where T : Component
     {
         var go = new GameObject(name);
@@ -98,10 +175,16 @@ public static class ToolScenes
         return go.AddComponent<T>();
     }
 
-    static GameObject Inactive(string name, Transform parent)
+    static GameObject Empty(string name, Transform parent)
     {
         var go = new GameObject(name);
         go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    static GameObject Inactive(string name, Transform parent)
+    {
+        var go = Empty(name, parent);
         go.SetActive(false);
         return go;
     }
