@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -9,11 +11,15 @@ public static class ToolScenes
 {
     public const string ScriptsScene = "ToolScripts";
     public const string EditorScene = "LevelEditor";
+    public const string AIPlayerScene = "AIPlayerBattle";
+    public const string BalancerScene = "BalancerBattle";
 
     public static void Register()
     {
         Engine.AddScene(ScriptsScene, 10, BuildScripts);
         Engine.AddScene(EditorScene, 11, BuildEditor);
+        Engine.AddScene(AIPlayerScene, 12, BuildAIPlayer);
+        Engine.AddScene(BalancerScene, 13, BuildBalancer);
     }
 
     /// <summary>The trailer, test and debug scripts, each on the objects it works with.</summary>
@@ -95,6 +101,62 @@ public static class ToolScenes
         fade.enabled = false;
     }
 
+    /// <summary>The chosen mission's battle, played by the AI player from the recorded damage table.</summary>
+    static void BuildAIPlayer()
+    {
+        BattleScene.Build(DataHolder.Link.LevelRace);
+        var ai = new GameObject("AIPlayer").AddComponent<AIPlayer>();
+        // Every level has the same layout here, so each gets the same table.
+        ai.TowerDamageTextAssets = LevelsData.Levels.Select(x => DamageTable()).ToArray();
+        ai.CurrentStrategy = Strategy();
+        ai.TimeBetweenActions = 1;
+        ai.IsActivated = true;
+    }
+
+    /// <summary>
+    /// The chosen mission's battle with the balancer: its starting balance makes each wave of packs of that wave's
+    /// units, it plays the level as the AI player does and, at the end, makes the waves harder or easier.
+    /// </summary>
+    static void BuildBalancer()
+    {
+        BattleScene.Build(DataHolder.Link.LevelRace);
+        var balancer = new GameObject("AIBalancer").AddComponent<AIBalancer>();
+        balancer.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData();
+        balancer.TowersData = DamageTable();
+        balancer.CurrentStrategy = Strategy();
+        balancer.startingBalance = ScriptableObject.CreateInstance<StartingBalance>();
+        balancer.startingBalance.Waves = LevelsData.Waves.Find(x => x.StringId == DataHolder.Link.StringId).WaveList.Select(wave =>
+            new StartingBalance.Helper3 { Spawns = wave.SpawnDatas.Select(spawn => new StartingBalance.Helper2 { SpawnId = spawn.Path,
+                Packs = new List<StartingBalance.Helper1> { new StartingBalance.Helper1 { Percentage = 1,
+                    Pack = new UnitPack { Units = spawn.Units.Where(x => x != null).ToList() } } } }).ToList() }).ToList();
+        balancer.MaxWaveLength = 12;
+        balancer.MaxError = 0.2f;
+        balancer.SpawnDiversity = 2;
+        balancer.MaxCreepDownDecrease = 0.5f;
+        balancer.MinChange = 0.5f;
+        balancer.MaxChange = 2;
+        balancer.TimeBeforeFirstWave = 5;
+        balancer.TimeBeforeWave = 10;
+        balancer.MaxFullCycle = 2;
+        balancer.TimeBetweenActions = 1;
+        balancer.IsActivated = true;
+    }
+
+    /// <summary>The recorded damage rows (plot, wave, tower type, spawn, damage) shipped beside the game's data.</summary>
+    static TextAsset DamageTable() => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "TowerDamage.csv")));
+
+    /// <summary>Build plain and Gauss towers on every plot, two before any upgrade, levels at most one apart.</summary>
+    static Strategy Strategy()
+    {
+        var strategy = ScriptableObject.CreateInstance<Strategy>();
+        strategy.TowersToUse = new[] { TowerType.Default, TowerType.Gauss };
+        strategy.MinTowersCount = 2;
+        strategy.MaxLevelDifference = 1;
+        strategy.type = global::Strategy.StrategyType.CurrentWave;
+        strategy.Upgrades = new List<Strategy.MyUpgrade>();
+        return strategy;
+    }
+
     /// <summary>
     /// The level editor: a map laid out by hand from the loader's prefabs (core, exit, a path, an extra path forking
     /// round two plots, four plots, the camera) and the MapHolder that re-saves the first level's LevelData from it.
@@ -163,7 +225,7 @@ public static class ToolScenes
     /// <summary>A copy of the named prefab placed under parent, named as the editor names copies.</summary>
     static GameObject Place(string prefab, List<GameObject> prefabs, GameObject parent, float x, float z)
     {
-        GameObject copy = Object.Instantiate(prefabs.Find(p => p.name == prefab), new Vector3(x, 0, z), Quaternion.identity, parent.transform);
+        GameObject copy = UnityEngine.Object.Instantiate(prefabs.Find(p => p.name == prefab), new Vector3(x, 0, z), Quaternion.identity, parent.transform);
         copy.name = prefab + " (" + parent.transform.childCount + ")";
         return copy;
     }
