@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -43,6 +44,8 @@ public static class BattleScene
         RacialMapCustomizer customizer = Add<RacialMapCustomizer>("RacialMapCustomizer", root);
         Set(customizer, "spawner", spawner);
         Set(customizer, "generator", generator);
+        Set(customizer, "terranLevelDatas", LevelsData.Terran);
+        Set(customizer, "zergLevelDatas", LevelsData.Zerg);
         SceneKit.Fill(customizer);
 
         TowerCreator creator = Add<TowerCreator>("TowerCreator", root);
@@ -54,7 +57,9 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
-        Set(manager, "view", SceneKit.Add<TowerManagerView>("TowerManagerView", root));
+        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
+        Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
+        Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
         EndGamePresenter endGame = SceneKit.Add<EndGamePresenter>("EndGamePresenter", root);
@@ -65,6 +70,19 @@ public static class BattleScene
         Set(tutorial, "gsb", buttons);
         SceneKit.Fill(tutorial);
         Set(buttons, "battleTutorial", tutorial);
+        KnowledgePanel encyclopedia = Add<KnowledgePanel>("Encyclopedia", root);
+        foreach (string field in new[] { "modulesMenu", "towersMenu", "enemiesMenu" })
+        {
+            EncyclopediaRightMenu menu = Add<EncyclopediaRightMenu>(field, encyclopedia.transform);
+            EncyclopediaGroup group = Add<EncyclopediaGroup>(field + "Group", menu.transform);
+            Set(group, "childrens", new EncyclopediaMenuItem[0]);
+            SceneKit.Fill(group);
+            Set(menu, "groups", new[] { group });
+            SceneKit.Fill(menu);
+            Set(encyclopedia, field, menu);
+        }
+        SceneKit.Fill(encyclopedia);
+        Set(buttons, "encyclopedia", encyclopedia);
         Set(buttons, "endGamePresenter", endGame);
         Set(buttons, "soulSprites", new[] { SceneKit.Add<UISprite>("Soul", buttons.transform) });
         buttons.UnitsMap = unitsMap;

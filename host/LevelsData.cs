@@ -8,6 +8,9 @@ public static class LevelsData
     public static List<LevelData> Levels = new List<LevelData>();
     public static List<WaveItemObject> Waves = new List<WaveItemObject>();
     public static List<UnitStats> Units = new List<UnitStats>();
+    /// <summary>RacialMapCustomizer's race rules a level: zerg levels in Zerg, the others in Terran.</summary>
+    public static List<TerranLevelData> Terran = new List<TerranLevelData>();
+    public static List<ZergLevelData> Zerg = new List<ZergLevelData>();
 
     /// <summary>The map-only prefabs the layouts name, kept under an inactive holder.</summary>
     public static List<GameObject> MapPrefabs = new List<GameObject>();
@@ -20,6 +23,8 @@ public static class LevelsData
         Levels.Clear();
         Waves.Clear();
         Units.Clear();
+        Terran.Clear();
+        Zerg.Clear();
         MapPrefabs.Clear();
         PathPrefabs.Clear();
         CreatePrefabs();
@@ -29,6 +34,10 @@ public static class LevelsData
         {
             Levels.Add(Layout(mission.LevelName));
             Waves.Add(WavesOf(mission.LevelName));
+            if (mission.levelRace == MapRaceType.Zerg)
+                Zerg.Add(new ZergLevelData { LevelId = mission.LevelName });
+            else
+                Terran.Add(new TerranLevelData { LevelId = mission.LevelName });
         }
     }
 

@@ -89,6 +89,8 @@ namespace UnityEngine.AI
             corners = (Vector3[])navPath.points.Clone();
             status = navPath.status;
             next = 1;
+            // A path that is assigned resumes the agent's movement toward its new end, as Unity documents.
+            if (hasPath) isStopped = false;
             return hasPath;
         }
 
