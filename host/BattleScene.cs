@@ -25,6 +25,7 @@ public static class BattleScene
         DropZonesController dropZones = Add<DropZonesController>("DropZones", root);
         Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
         EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
+        generator.EnergyPerWave.AddRange(new[] { 0, 20, 20, 20, 20, 20 });
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
         Hold(SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root));
 
@@ -49,7 +50,9 @@ public static class BattleScene
         SceneKit.Fill(customizer);
 
         TowerCreator creator = Add<TowerCreator>("TowerCreator", root);
-        Set(creator, "view", SceneKit.Add<TowerCreatorView>("TowerCreatorView", root));
+        TowerCreatorView creatorView = SceneKit.Add<TowerCreatorView>("TowerCreatorView", root);
+        Set(creatorView, "towersViews", new[] { 1, 2, 3, 4, 5 }.Select(i => SceneKit.Add<TowerProtatypeView>("TowerCard" + i, creatorView.transform)).ToList());
+        Set(creator, "view", creatorView);
         Set(creator, "UnitsMap", unitsMap);
         Set(creator, "StartTowerPrefab", Prefabs.Tower("BaseBasis"));
         DropArea nowhere = Object.Instantiate(LevelsData.DropArea, root);
