@@ -60,6 +60,7 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
+        manager.gameObject.AddComponent<UIWidget>();
         TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
         Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
         Set(manager, "view", managerView);

@@ -4,28 +4,111 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
+/// <summary>The battle-map loader (MapCreator) builds the mission's level and starts the battle (J4); waves walk it (J7).</summary>
 public class LoaderTests
 {
+    static UnitBase[] Units() => GameObject.Find("UnitsMap").GetComponentsInChildren<UnitBase>();
+
+    static int SoulsAtCore() => GameObject.Find("Core").GetComponentsInChildren<SoulAI>(true).Length;
+
     [Fact]
-    public void Scratch()
+    public void J4_TheMissionsLevelIsBuiltAndWaveOneSpawns()
     {
-        var log = new List<string>();
         TestKit.Start();
-        foreach (var e in new[] { "game_start", "hide_loading_view", "SoulTakenFromCore", "soul_die" }) { var n = e; Messenger.AddListener(n, () => log.Add(Time.time + " " + n)); }
-        Messenger<LOADING_ITEMS>.AddListener("item_is_loaded", x => log.Add("item " + x));
-        Messenger<int, bool>.AddListener("new_wave_start", (x, y) => log.Add(Time.time + " new_wave_start " + x + " " + y));
-        Messenger<UnitBase, SoulAI>.AddListener("SoulLost", (x, y) => log.Add(Time.time + " SoulLost"));
-        Messenger<UnitBase>.AddListener("UnspawnStart", x => log.Add(Time.time + " UnspawnStart"));
-        Messenger<IBaseInfo>.AddListener("Object_Spawn_Start", x => log.Add(Time.time + " spawn " + ((Component)x).transform.position));
-        Messenger<int, int>.AddListener("end_game_event", (x, y) => log.Add(Time.time + " end_game " + x + " " + y));
+        Engine.Run(10);
+
+        Assert.Equal(Mission.BattleSceneNameTerran, SceneManager.GetActiveScene().name);
+        MyPath path = Object.FindObjectOfType<SpawnManager>().path.Single();
+        Assert.Equal(new[] { "PointOfPath_upSpawn", "PointOfPath", "PointOfPath_down" }, path.BasePath.Select(t => t.name));
+        Assert.Equal(new[] { "sP00", "sP01", null, null }, DropZonesController.Link.dropAreaList.Select(d => d.lockPathPoint?.name));
+        Assert.Equal(10, SoulsAtCore());
+        Assert.Equal(95, EnergyGenerator.Link.Energy);
+        Assert.Contains(Resources.FindObjectsOfTypeAll<TowerProtatypeView>(), card => card.Cost > 0);
+        Assert.Null(GameObject.Find("LoadingPanelView"));
+        Assert.Equal(3, Units().Length);
+        Assert.All(Units(), u => Assert.Same(path, u.GetComponent<Movement>().Path));
+    }
+
+    [Fact]
+    public void J7_UnitsCarrySoulsFromTheCoreToTheExit_AndTheNextWaveComesEarlyOnClick()
+    {
+        TestKit.Start();
+        int taken = 0, lost = 0;
+        var waves = new List<int>();
+        Messenger.AddListener("SoulTakenFromCore", () => taken++);
+        Messenger<UnitBase, SoulAI>.AddListener("SoulLost", (u, s) => lost++);
+        Messenger<int, bool>.AddListener("new_wave_start", (wave, last) => waves.Add(wave));
+
+        Engine.Run(20);
+        Assert.Equal(3, taken);
+        Assert.All(Units(), u => Assert.True(u.IsExitMove && u.HaveSoul));
+
+        Engine.Run(10);
+        Assert.Equal(3, lost);
+        Assert.Empty(Units());
+        Assert.Equal(7, SoulsAtCore());
+
+        GameObject.Find("NextWaveButton").SendMessage("OnClick");
+        Engine.Frame();
+        Assert.Equal(new[] { 1, 2 }, waves);
+    }
+
+    [Fact]
+    public void TheLoaderTellsThePartsThenTheDataThenStartsAndOpensTheCurtain()
+    {
+        TestKit.Start();
+        var log = new List<string>();
+        Messenger<LOADING_ITEMS>.AddListener("item_is_loaded", item => log.Add(item.ToString()));
+        Messenger<List<Prototype>>.AddListener("prototype_ready", list => log.Add("prototypes " + list.Count));
+        Messenger<int>.AddListener("set_start_energy", energy => log.Add("energy " + energy));
+        Messenger<int>.AddListener("set_max_soul", souls => log.Add("souls " + souls));
+        Messenger.AddListener("game_start", () => log.Add("game_start"));
+        Messenger.AddListener("hide_loading_view", () => log.Add("hide_loading_view"));
+
         Engine.Run(5);
-        var units = GameObject.Find("UnitsMap");
-        for (int i = 0; i < 30; i++)
-        {
-            Engine.Run(2);
-            foreach (var u in units.GetComponentsInChildren<UnitBase>().Take(1)) { var a = u.GetComponent<UnityEngine.AI.NavMeshAgent>(); var ai = u.GetComponent<FSMAI>(); System.Console.WriteLine("agent en=" + a.enabled + " stop=" + a.isStopped + " has=" + a.hasPath + " sp=" + a.speed + " ai=" + ai?.CurrentState + " path=" + u.GetComponent<Movement>().Path); }
-            System.Console.WriteLine("t=" + Time.time + " " + string.Join(" ", units.GetComponentsInChildren<UnitBase>().Select(u => u.transform.position.z.ToString("0.0") + (u.IsExitMove ? "x" : ""))));
-        }
-        foreach (var l in log) System.Console.WriteLine(l);
+
+        Assert.Equal(new[] { "Map", "Core", "Path", "DopPath", "DropZones", "prototypes 5", "energy 95", "souls 10",
+            "GAME_DATA_PARSED", "game_start", "hide_loading_view" }, log);
+    }
+
+    [Fact]
+    public void DistancesRunAlongTheBuiltPath_BaseThenExit()
+    {
+        TestKit.Start();
+        Engine.Run(5);
+        MyPath path = Object.FindObjectOfType<MyPath>();
+
+        Assert.Equal(40f, path.GetCoreDistance(), 3);
+        Assert.Equal(30f, path.GetRemainingDistance(new Vector3(1, 0, 30), false), 3);
+        Assert.Equal(10f, path.GetRemainingDistance(new Vector3(1, 0, 30), true), 3);
+        Assert.Equal(60f, path.GetDistance(new Vector3(0, 0, 30), new Vector3(0, 0, 30), false, true), 3);
+    }
+
+    [Fact]
+    public void HardModeTriplesStartEnergyAndUnitHealthOnRestart()
+    {
+        TestKit.Start();
+        Engine.Run(5);
+        DataHolder.Link.HardModIsActiv = true;
+        GameObject.Find("RestartButton").SendMessage("OnClick");
+        Engine.Run(12);
+
+        Assert.Equal(285, EnergyGenerator.Link.Energy);
+        Assert.All(Units(), u => Assert.Equal(120f, u.MaxHP));
+    }
+
+    [Fact]
+    public void AMissionWithoutLevelDataStartsNoBattle()
+    {
+        TestKit.Start();
+        bool started = false;
+        Messenger.AddListener("game_start", () => started = true);
+        GameData.Missions[0].LevelName = "Level_none";
+
+        Engine.Run(12);
+
+        Assert.False(started);
+        Assert.Null(Object.FindObjectOfType<MyPath>());
+        Assert.Empty(Units());
     }
 }
