@@ -11,6 +11,8 @@ public static class Prefabs
 {
     /// <summary>The combo towers for ComboResolver: the plain tower (no modules), a two-module combo and an aura tower.</summary>
     public static List<Combo> Combos;
+    /// <summary>EffectsVisualManager's special effects: the level-up flash (VolcanoV2's effect, as TowerManagerView asks).</summary>
+    public static EffectsDictionary Effects;
     /// <summary>The HP bar the unit visuals load as "Models\hpBar".</summary>
     public static GameObject HpBar;
 
@@ -24,7 +26,7 @@ public static class Prefabs
         holder.gameObject.SetActive(false);
         UnityEngine.Object.DontDestroyOnLoad(holder.gameObject);
         towers = new Dictionary<string, GameObject>();
-        foreach (Basis basis in Resources.FindObjectsOfTypeAll<Basis>())
+        foreach (Basis basis in GameData.Bases)
             towers[basis.name] = NewTower(basis.name, false);
         towers[AuraBasis] = NewTower(AuraBasis, true);
         Combos = new List<Combo>
@@ -36,6 +38,9 @@ public static class Prefabs
         HpBar = SceneKit.Add<HPBarController>("hpBar", holder).gameObject;
         Resources.Register("Models\\hpBar", HpBar);
         unit = NewUnit();
+        Effects = ScriptableObject.CreateInstance<EffectsDictionary>();
+        Effects.Effects = new List<Effect> { new Effect { MyKey = new Key(TowerType.VolcanoV2, ElementType.None, 0),
+            Prefab = SceneKit.Add<ParticleSystem>("LevelUpEffect", holder).gameObject } };
     }
 
     /// <summary>The basis of the aura tower (the Disruptor).</summary>
@@ -92,7 +97,7 @@ public static class Prefabs
         combo.name = type.ToString();
         combo.MyTowerType = type;
         combo.Prefab = Tower(basisName);
-        combo.TowerBasis = Resources.FindObjectsOfTypeAll<Basis>().FirstOrDefault(b => b.name == basisName);
+        combo.TowerBasis = GameData.Basis(basisName);
         combo.Modules = modules.Select(m => (ModulePrototype)ScriptableObject.CreateInstance(m)).ToList();
         combo.LockModules = new List<ModulePrototype>(combo.Modules);
         return combo;
