@@ -101,10 +101,9 @@ public static class ToolScenes
         fade.enabled = false;
     }
 
-    /// <summary>The chosen mission's battle, played by the AI player from the recorded damage table.</summary>
+    /// <summary>The AI player, loaded beside the chosen mission's battle: it plays it from the recorded damage table.</summary>
     static void BuildAIPlayer()
     {
-        BattleScene.Build(DataHolder.Link.LevelRace);
         var ai = new GameObject("AIPlayer").AddComponent<AIPlayer>();
         // Every level has the same layout here, so each gets the same table.
         ai.TowerDamageTextAssets = LevelsData.Levels.Select(x => DamageTable()).ToArray();
@@ -114,12 +113,11 @@ public static class ToolScenes
     }
 
     /// <summary>
-    /// The chosen mission's battle with the balancer: its starting balance makes each wave of packs of that wave's
-    /// units, it plays the level as the AI player does and, at the end, makes the waves harder or easier.
+    /// The balancer, loaded beside the chosen mission's battle: its starting balance makes each wave of packs of that
+    /// wave's units, it plays the level as the AI player does and, at the end, makes the waves harder or easier.
     /// </summary>
     static void BuildBalancer()
     {
-        BattleScene.Build(DataHolder.Link.LevelRace);
         var balancer = new GameObject("AIBalancer").AddComponent<AIBalancer>();
         balancer.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData();
         balancer.TowersData = DamageTable();
