@@ -25,6 +25,7 @@ public static class BattleScene
         DropZonesController dropZones = Add<DropZonesController>("DropZones", root);
         Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
         EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
+        generator.EnergyPerWave.AddRange(new[] { 0, 20, 20, 20, 20, 20 });
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
         EffectsVisualManager effects = SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
         Set(effects, "SpecialDictionary", Prefabs.Effects);
@@ -46,10 +47,14 @@ public static class BattleScene
         RacialMapCustomizer customizer = Add<RacialMapCustomizer>("RacialMapCustomizer", root);
         Set(customizer, "spawner", spawner);
         Set(customizer, "generator", generator);
+        Set(customizer, "terranLevelDatas", LevelsData.Terran);
+        Set(customizer, "zergLevelDatas", LevelsData.Zerg);
         SceneKit.Fill(customizer);
 
         TowerCreator creator = Add<TowerCreator>("TowerCreator", root);
-        Set(creator, "view", SceneKit.Add<TowerCreatorView>("TowerCreatorView", root));
+        TowerCreatorView creatorView = SceneKit.Add<TowerCreatorView>("TowerCreatorView", root);
+        Set(creatorView, "towersViews", new[] { 1, 2, 3, 4, 5 }.Select(i => SceneKit.Add<TowerProtatypeView>("TowerCard" + i, creatorView.transform)).ToList());
+        Set(creator, "view", creatorView);
         Set(creator, "UnitsMap", unitsMap);
         Set(creator, "StartTowerPrefab", Prefabs.Tower("BaseBasis"));
         DropArea nowhere = Object.Instantiate(LevelsData.DropArea, root);
@@ -57,8 +62,10 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
+        manager.gameObject.AddComponent<UIWidget>();
         TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
-        Set(managerView, "upgradesWithMod", new System.Collections.Generic.List<UpgradeTowerWithModuleView>(new int[5].Select((_, i) => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform))));
+        Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
+        Set(managerView, "upgradesWithMod", Enumerable.Range(0, 5).Select(i => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform)).ToList());
         Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
@@ -70,6 +77,19 @@ public static class BattleScene
         Set(tutorial, "gsb", buttons);
         SceneKit.Fill(tutorial);
         Set(buttons, "battleTutorial", tutorial);
+        KnowledgePanel encyclopedia = Add<KnowledgePanel>("Encyclopedia", root);
+        foreach (string field in new[] { "modulesMenu", "towersMenu", "enemiesMenu" })
+        {
+            EncyclopediaRightMenu menu = Add<EncyclopediaRightMenu>(field, encyclopedia.transform);
+            EncyclopediaGroup group = Add<EncyclopediaGroup>(field + "Group", menu.transform);
+            Set(group, "childrens", new EncyclopediaMenuItem[0]);
+            SceneKit.Fill(group);
+            Set(menu, "groups", new[] { group });
+            SceneKit.Fill(menu);
+            Set(encyclopedia, field, menu);
+        }
+        SceneKit.Fill(encyclopedia);
+        Set(buttons, "encyclopedia", encyclopedia);
         Set(buttons, "endGamePresenter", endGame);
         Set(buttons, "soulSprites", new[] { SceneKit.Add<UISprite>("Soul", buttons.transform) });
         buttons.UnitsMap = unitsMap;
