@@ -53,18 +53,29 @@ public static class Program
         }
     }
 
+    /// <summary>A public method of the active component of that type, or a public static method of that type (SceneManager.LoadScene).</summary>
     static void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-        Component c = Engine.Objects.OfType<Component>().FirstOrDefault(x => x.GetType().Name == typeName && x.gameObject.activeInHierarchy)
-            ?? throw new ArgumentException("no active " + typeName);
-        MethodInfo m = c.GetType().GetMethods().FirstOrDefault(x => x.Name == methodName && x.GetParameters().Length == args.Length)
-            ?? throw new ArgumentException("no method " + target + " with " + args.Length + " arguments");
-        object[] values = m.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
-            : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-        object result = m.Invoke(m.IsStatic ? null : c, values);
-        if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+        Component c = Engine.Objects.OfType<Component>().FirstOrDefault(x => x.GetType().Name == typeName && x.gameObject.activeInHierarchy);
+        Type type = c?.GetType() ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+            .FirstOrDefault(t => t.Name == typeName) ?? throw new ArgumentException("no active " + typeName);
+        foreach (MethodInfo m in type.GetMethods().Where(x => x.Name == methodName && (c != null || x.IsStatic)
+            && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length))
+        {
+            object[] values;
+            try
+            {
+                values = m.GetParameters().Select((p, i) => i >= args.Length ? p.DefaultValue : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
+                    : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is ArgumentException) { continue; }
+            object result = m.Invoke(m.IsStatic ? null : c, values);
+            if (m.ReturnType != typeof(void)) Console.WriteLine(result);
+            return;
+        }
+        throw new ArgumentException("no method " + target + " taking " + string.Join(" ", args));
     }
 
     static void Show(Transform t, int depth)
