@@ -18,6 +18,7 @@ public static class BattleServicePanels
         MenuServicePanels.Rename(MenuServicePanels.Get<SimpleButton>(endGame, "AdmobButton"), "DoubleGoldButton", endGame.ShowRewardVideo);
 
         SettingsGameScenePanel settings = SceneKit.Add<SettingsGameScenePanel>("SettingsGameScenePanel", sceneRoot);
+        Object.DestroyImmediate(MenuServicePanels.Get<GameSceneButtons>(settings, "gsb").gameObject);
         MenuServicePanels.Set(settings, "gsb", buttons);
         MenuServicePanels.Button("GameSettingsButton", sceneRoot, () => settings.Show());
         MenuServicePanels.Exit(settings, "GameSettingsClose", () => settings.Hide());
