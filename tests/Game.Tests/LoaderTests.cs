@@ -11,10 +11,21 @@ public class LoaderTests
 
     static int SoulsAtCore() => GameObject.Find("Core").GetComponentsInChildren<SoulAI>(true).Length;
 
+    /// <summary>
+    /// The first run enters mission 1, whose tutorial and hint hold the battle; mission 2 is then loaded as the
+    /// map's mission button does: its battle starts about 3 s later and its first wave 5 s after that.
+    /// </summary>
+    static void StartMission2()
+    {
+        TestKit.Start();
+        Engine.Run(4);
+        DataHolder.Link.LoadMission(GameData.Missions[1]);
+    }
+
     [Fact]
     public void J4_TheMissionsLevelIsBuiltAndWaveOneSpawns()
     {
-        TestKit.Start();
+        StartMission2();
         Engine.Run(10);
 
         Assert.Equal(Mission.BattleSceneNameTerran, SceneManager.GetActiveScene().name);
@@ -22,7 +33,7 @@ public class LoaderTests
         Assert.Equal(new[] { "PointOfPath_upSpawn", "PointOfPath", "PointOfPath_down" }, path.BasePath.Select(t => t.name));
         Assert.Equal(new[] { "sP00", "sP01", null, null }, DropZonesController.Link.dropAreaList.Select(d => d.lockPathPoint?.name));
         Assert.Equal(10, SoulsAtCore());
-        Assert.Equal(95, EnergyGenerator.Link.Energy);
+        Assert.Equal(100, EnergyGenerator.Link.Energy);
         Assert.Contains(Resources.FindObjectsOfTypeAll<TowerProtatypeView>(), card => card.Cost > 0);
         Assert.Null(GameObject.Find("LoadingPanelView"));
         Assert.Equal(3, Units().Length);
@@ -32,7 +43,7 @@ public class LoaderTests
     [Fact]
     public void J7_UnitsCarrySoulsFromTheCoreToTheExit_AndTheNextWaveComesEarlyOnClick()
     {
-        TestKit.Start();
+        StartMission2();
         int taken = 0, lost = 0;
         var waves = new List<int>();
         Messenger.AddListener("SoulTakenFromCore", () => taken++);
@@ -56,7 +67,7 @@ public class LoaderTests
     [Fact]
     public void TheLoaderTellsThePartsThenTheDataThenStartsAndOpensTheCurtain()
     {
-        TestKit.Start();
+        StartMission2();
         var log = new List<string>();
         Messenger<LOADING_ITEMS>.AddListener("item_is_loaded", item => log.Add(item.ToString()));
         Messenger<List<Prototype>>.AddListener("prototype_ready", list => log.Add("prototypes " + list.Count));
@@ -67,14 +78,14 @@ public class LoaderTests
 
         Engine.Run(5);
 
-        Assert.Equal(new[] { "Map", "Core", "Path", "DopPath", "DropZones", "prototypes 5", "energy 95", "souls 10",
+        Assert.Equal(new[] { "Map", "Core", "Path", "DopPath", "DropZones", "prototypes 5", "energy 100", "souls 10",
             "GAME_DATA_PARSED", "game_start", "hide_loading_view" }, log);
     }
 
     [Fact]
     public void DistancesRunAlongTheBuiltPath_BaseThenExit()
     {
-        TestKit.Start();
+        StartMission2();
         Engine.Run(5);
         MyPath path = Object.FindObjectOfType<MyPath>();
 
@@ -85,15 +96,16 @@ public class LoaderTests
     }
 
     [Fact]
-    public void HardModeTriplesStartEnergyAndUnitHealthOnRestart()
+    public void HardModeTriplesStartEnergyAndUnitHealth()
     {
         TestKit.Start();
-        Engine.Run(5);
-        DataHolder.Link.HardModIsActiv = true;
-        GameObject.Find("RestartButton").SendMessage("OnClick");
-        Engine.Run(12);
+        Engine.Run(4);
+        PlayerDataHolder.Link.HardModIsActiv = true;
+        DataHolder.Link.LoadMission(GameData.Missions[1]);
+        Engine.Run(10);
 
-        Assert.Equal(285, EnergyGenerator.Link.Energy);
+        Assert.Equal(300, EnergyGenerator.Link.Energy);
+        Assert.NotEmpty(Units());
         Assert.All(Units(), u => Assert.Equal(120f, u.MaxHP));
     }
 
