@@ -35,7 +35,7 @@ public static class LevelsData
             Levels.Add(Layout(mission.LevelName));
             Waves.Add(WavesOf(mission.LevelName));
             if (mission.levelRace == MapRaceType.Zerg)
-                Zerg.Add(new ZergLevelData { LevelId = mission.LevelName });
+                Zerg.Add(new ZergLevelData { LevelId = mission.LevelName, data = ZergDebuffs() });
             else
                 Terran.Add(new TerranLevelData { LevelId = mission.LevelName });
         }
@@ -145,6 +145,15 @@ public static class LevelsData
         };
         level.data.SetCamera(new Vector4(-30, 30, 50, -10), new Vector3(0, 40, 10), Quaternion.Euler(60, 0, 0), new Vector2(20, 42));
         return level;
+    }
+
+    /// <summary>A zerg map's debuffs, one a wave: slower towers, shorter range, then no energy for a while.</summary>
+    static List<ZergDebuffDate> ZergDebuffs()
+    {
+        return new List<ZergDebuffDate> {
+            new ZergDebuffDate { level = 1, debuffType = ZergGlobalDebuffType.Speed, duration = 8 },
+            new ZergDebuffDate { level = 2, debuffType = ZergGlobalDebuffType.Range, duration = 8 },
+            new ZergDebuffDate { level = 3, debuffType = ZergGlobalDebuffType.Energy, duration = 8 } };
     }
 
     /// <summary>Three waves on path 0: marines, then a shielded unit among them, then more of both.</summary>

@@ -52,7 +52,7 @@ public class LoaderTests
 
         Engine.Run(20);
         Assert.Equal(3, taken);
-        Assert.All(Units(), u => Assert.True(u.IsExitMove && u.HaveSoul));
+        Assert.Equal(3, Units().Count(u => u.IsExitMove && u.HaveSoul));
 
         Engine.Run(10);
         Assert.Equal(3, lost);
