@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using I2.Loc;
 using UnityEngine;
 
 /// <summary>The main menu's settings, rate, update, first-part reward, video and tutorial panels.</summary>
@@ -23,6 +24,7 @@ public static class MenuServicePanels
         Rename(Get<UIWidget>(settings, "de"), "DeButton", settings.SetDeutschLanguage);
         Rename(Get<UIWidget>(settings, "zh"), "ZhButton", settings.SetChineseLanguage);
         Rename(Get<UIWidget>(settings, "fr"), "FrButton", settings.SetFrenchLanguage);
+        SceneKit.Add<UILabel>("Title", settings.transform).gameObject.AddComponent<Localize>().mTerm = "Settings/Title";
 
         OptionsWindow options = SceneKit.Add<OptionsWindow>("OptionsWindow", manager.transform);
         Button("OptionsButton", bar, options.Show);
@@ -37,6 +39,7 @@ public static class MenuServicePanels
         Button("VoteRate", vote.transform, vote.RateButtonClick, vote.gameObject);
         Button("VoteLater", vote.transform, vote.LaterButtonClick, vote.gameObject);
         Button("VoteNever", vote.transform, vote.NeverButtonClick, vote.gameObject);
+        Button("VoteTestButton", bar, vote.TestShow);
 
         AppUpdatePanel update = Get<AppUpdatePanel>(manager, "appUpdatePanel");
         update.Gold = 500;
