@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ public static class BattleScene
         DropZonesController dropZones = Add<DropZonesController>("DropZones", root);
         Add<GlobalEnemyWatcher>("GlobalEnemyWatcher", root);
         EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
+        generator.EnergyPerWave.AddRange(new[] { 0, 20, 20, 20, 20, 20 });
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
         Hold(SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root));
 
@@ -43,10 +45,14 @@ public static class BattleScene
         RacialMapCustomizer customizer = Add<RacialMapCustomizer>("RacialMapCustomizer", root);
         Set(customizer, "spawner", spawner);
         Set(customizer, "generator", generator);
+        Set(customizer, "terranLevelDatas", LevelsData.Terran);
+        Set(customizer, "zergLevelDatas", LevelsData.Zerg);
         SceneKit.Fill(customizer);
 
         TowerCreator creator = Add<TowerCreator>("TowerCreator", root);
-        Set(creator, "view", SceneKit.Add<TowerCreatorView>("TowerCreatorView", root));
+        TowerCreatorView creatorView = SceneKit.Add<TowerCreatorView>("TowerCreatorView", root);
+        Set(creatorView, "towersViews", new[] { 1, 2, 3, 4, 5 }.Select(i => SceneKit.Add<TowerProtatypeView>("TowerCard" + i, creatorView.transform)).ToList());
+        Set(creator, "view", creatorView);
         Set(creator, "UnitsMap", unitsMap);
         Set(creator, "StartTowerPrefab", Prefabs.Tower("BaseBasis"));
         DropArea nowhere = Object.Instantiate(LevelsData.DropArea, root);
@@ -54,7 +60,9 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
-        Set(manager, "view", SceneKit.Add<TowerManagerView>("TowerManagerView", root));
+        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
+        Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
+        Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
         EndGamePresenter endGame = SceneKit.Add<EndGamePresenter>("EndGamePresenter", root);
@@ -65,6 +73,19 @@ public static class BattleScene
         Set(tutorial, "gsb", buttons);
         SceneKit.Fill(tutorial);
         Set(buttons, "battleTutorial", tutorial);
+        KnowledgePanel encyclopedia = Add<KnowledgePanel>("Encyclopedia", root);
+        foreach (string field in new[] { "modulesMenu", "towersMenu", "enemiesMenu" })
+        {
+            EncyclopediaRightMenu menu = Add<EncyclopediaRightMenu>(field, encyclopedia.transform);
+            EncyclopediaGroup group = Add<EncyclopediaGroup>(field + "Group", menu.transform);
+            Set(group, "childrens", new EncyclopediaMenuItem[0]);
+            SceneKit.Fill(group);
+            Set(menu, "groups", new[] { group });
+            SceneKit.Fill(menu);
+            Set(encyclopedia, field, menu);
+        }
+        SceneKit.Fill(encyclopedia);
+        Set(buttons, "encyclopedia", encyclopedia);
         Set(buttons, "endGamePresenter", endGame);
         Set(buttons, "soulSprites", new[] { SceneKit.Add<UISprite>("Soul", buttons.transform) });
         buttons.UnitsMap = unitsMap;
