@@ -27,7 +27,9 @@ public static class BattleScene
         EnergyGenerator generator = Add<EnergyGenerator>("EnergyGenerator", root);
         generator.EnergyPerWave.AddRange(new[] { 0, 20, 20, 20, 20, 20 });
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
-        Hold(SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root));
+        EffectsVisualManager effects = SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
+        Set(effects, "SpecialDictionary", Prefabs.Effects);
+        Hold(effects);
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();
         Set(map, "levels", LevelsData.Levels);
@@ -62,6 +64,7 @@ public static class BattleScene
         TowerManager manager = Add<TowerManager>("TowerManager", root);
         TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
         Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
+        Set(managerView, "upgradesWithMod", new System.Collections.Generic.List<UpgradeTowerWithModuleView>(new int[5].Select((_, i) => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform))));
         Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
