@@ -62,9 +62,10 @@ public static class BattleScene
         nowhere.IsDefaultDropZone = true;
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
+        manager.gameObject.AddComponent<UIWidget>();
         TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
         Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
-        Set(managerView, "upgradesWithMod", new System.Collections.Generic.List<UpgradeTowerWithModuleView>(new int[5].Select((_, i) => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform))));
+        Set(managerView, "upgradesWithMod", Enumerable.Range(0, 5).Select(i => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform)).ToList());
         Set(manager, "view", managerView);
         SceneKit.Fill(manager);
 
