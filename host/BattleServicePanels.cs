@@ -17,8 +17,10 @@ public static class BattleServicePanels
         EndGamePresenter endGame = sceneRoot.GetComponentsInChildren<EndGamePresenter>(true)[0];
         MenuServicePanels.Rename(MenuServicePanels.Get<SimpleButton>(endGame, "AdmobButton"), "DoubleGoldButton", endGame.ShowRewardVideo);
 
-        SettingsGameScenePanel settings = SceneKit.Add<SettingsGameScenePanel>("SettingsGameScenePanel", sceneRoot);
+        SettingsGameScenePanel settings = new GameObject("SettingsGameScenePanel").AddComponent<SettingsGameScenePanel>();
+        settings.transform.SetParent(sceneRoot, false);
         MenuServicePanels.Set(settings, "gsb", buttons);
+        SceneKit.Fill(settings);
         MenuServicePanels.Button("GameSettingsButton", sceneRoot, () => settings.Show());
         MenuServicePanels.Exit(settings, "GameSettingsClose", () => settings.Hide());
         MenuServicePanels.Rename(MenuServicePanels.Get<UISprite>(settings, "soundSprite"), "GameSoundButton", settings.OnSoundsClick);
