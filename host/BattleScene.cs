@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -19,6 +20,8 @@ public static class BattleScene
         UnitPoolSpawner pool = Add<UnitPoolSpawner>("UnitPoolSpawner", root);
         pool.UnitsMap = unitsMap;
         pool.Unit = pool.UnitSimply = Prefabs.Unit();
+        // Enemies stand on side 1, towers on side 0.
+        pool.Side = 1;
         SpawnManager spawner = Add<SpawnManager>("SpawnManager", root);
         spawner.PoolSpawner = pool;
         spawner.LevelsData.AddRange(LevelsData.Waves);
@@ -29,6 +32,7 @@ public static class BattleScene
         SceneKit.Add<EnergyGeneratorView>("EnergyGeneratorView", root);
         EffectsVisualManager effects = SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
         Set(effects, "SpecialDictionary", Prefabs.Effects);
+        Set(effects, "unitsRevenuePrefab", SceneKit.Add<EnergyText>("EnergyText", effects.transform).gameObject);
         Hold(effects);
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();
@@ -65,9 +69,18 @@ public static class BattleScene
         manager.gameObject.AddComponent<UIWidget>();
         TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
         Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
+        Set(managerView, "modsInTower", Enumerable.Range(0, 5).Select(i => SceneKit.Add<ApplyedTowerModuleView>("TowerMod_" + i, managerView.transform)).ToArray());
         Set(managerView, "upgradesWithMod", Enumerable.Range(0, 5).Select(i => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform)).ToList());
         Set(manager, "view", managerView);
         SceneKit.Fill(manager);
+        // The sell block (a widget holding the refund label) moves up when buff icons show.
+        Transform sellBlock = SceneKit.Add<UIWidget>("SellBlock", managerView.transform).transform;
+        Get<UILabel>(managerView, "sellCostLabel").transform.SetParent(sellBlock, false);
+        Button("SellButton", manager.SellClick, sellBlock);
+        foreach (UpgradeTowerWithModuleView upgrade in Get<List<UpgradeTowerWithModuleView>>(managerView, "upgradesWithMod")
+            .Append(Get<UpgradeTowerWithModuleView>(managerView, "upgradeWithoutMods")))
+            upgrade.gameObject.AddComponent<SimpleButton>().onClick.Add(new EventDelegate(() => managerView.UpgradeClick(upgrade)));
+        Get<ConsumableBuffButton>(managerView, "consumableButton").gameObject.AddComponent<SimpleButton>().onClick.Add(new EventDelegate(manager.UseConsumableBuff));
 
         EndGamePresenter endGame = SceneKit.Add<EndGamePresenter>("EndGamePresenter", root);
         SceneKit.Add<LoadingPanelView>("LoadingPanelView", root);
@@ -128,5 +141,10 @@ public static class BattleScene
     static void Set(object target, string field, object value)
     {
         target.GetType().GetField(field, Fields).SetValue(target, value);
+    }
+
+    static T Get<T>(object target, string field)
+    {
+        return (T)target.GetType().GetField(field, Fields).GetValue(target);
     }
 }

@@ -42,6 +42,7 @@ public static class BootScene
             data.prototypes.Add(SceneKit.Add<Prototype>("Prototype_" + i, data.transform));
         PlayerDataHolder player = data.gameObject.AddComponent<PlayerDataHolder>();
         player.SimpleStartModules = GameData.StartModules.ToList();
+        player.StartPrototype[0].MyModes = GameData.FirstTowerModules.ToArray();
         Set(player, "_gold", GameData.StartGold);
         Set(player, "_crystals", GameData.StartCrystals);
         Set(player, "_dust", GameData.StartDust);

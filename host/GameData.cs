@@ -43,6 +43,8 @@ public static class GameData
     public static List<AudioClip> Clips;
     /// <summary>The player's start modules (PlayerDataHolder.SimpleStartModules): the start towers' modules.</summary>
     public static List<string> StartModules;
+    /// <summary>The first tower's start slots (PlayerDataHolder.StartPrototype[0]): DamageUp and AttackSpeedUp make the Gauss combo.</summary>
+    public static readonly string[] FirstTowerModules = { "DamageUp_1", "AttackSpeedUp_1", "locked_mod", "locked_mod", "locked_mod" };
     public const int StartGold = 500, StartCrystals = 50, StartDust = 200, StartConsumables = 2;
 
     public static void Create()
@@ -122,7 +124,7 @@ public static class GameData
         Basis b = Named<Basis>(name);
         b.Name = name;
         b.BaseDamage = 10;
-        b.BaseAttackSpeed = 1;
+        b.BaseAttackSpeed = 100;
         b.BaseRange = 8;
         b.BaseAOE = name == "Mortar" || name == "Rocket" ? 2 : 0;
         b.BaseTotalCost = new[] { 30, 60, 100, 150, 210, 280 };

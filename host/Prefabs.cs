@@ -59,7 +59,7 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// A tower: TowerBase, TowerAI, TowerClick and a box collider to click on, one gun (its range trigger is made by the
+    /// A tower: TowerBase, TowerAI, TowerClick, a box collider to click on, its visual two levels down, one gun (its range trigger is made by the
     /// Attacker when the tower's stats are set); an aura tower has an aura gun and an Aura whose watcher sees the towers around.
     /// </summary>
     static GameObject NewTower(string basisName, bool aura)
@@ -70,6 +70,10 @@ public static class Prefabs
         go.AddComponent<TowerAI>();
         go.AddComponent<TowerClick>();
         tower.col = go.AddComponent<BoxCollider>();
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(go.transform, false);
+        TowerVisual visual = SceneKit.Add<TowerVisual>("Visual", body.transform);
+        visual.StealthMaterial = new Material(Shader.Find("Stealth"));
         GameObject gun = new GameObject("Gun");
         gun.transform.SetParent(go.transform, false);
         if (!aura)
