@@ -268,6 +268,7 @@ public class GameSceneButtons : MonoBehaviour
         Messenger.AddListener("SoulTakenFromCore", SoulTaken);
         Messenger<UnitBase, SoulAI>.AddListener("SoulLost", RemoveSoul);
         Messenger.AddListener("hide_loading_view", OnLoadingHide);
+        Messenger<float>.AddListener("time_scale_update", OnTimeScaleUpdate);
     }
     
     void OnDestroy()
@@ -282,6 +283,15 @@ public class GameSceneButtons : MonoBehaviour
         Messenger.RemoveListener("SoulTakenFromCore", SoulTaken);
         Messenger<UnitBase, SoulAI>.RemoveListener("SoulLost", RemoveSoul);
         Messenger.RemoveListener("hide_loading_view", OnLoadingHide);
+        Messenger<float>.RemoveListener("time_scale_update", OnTimeScaleUpdate);
+    }
+
+    /// <summary>
+    /// Applies the broadcast speed; negative infinity (resume) restores 2x if it was on.
+    /// </summary>
+    private void OnTimeScaleUpdate(float scale)
+    {
+        Time.timeScale = float.IsNegativeInfinity(scale) ? (isSpeedUp ? 2 : 1) : scale;
     }
 
     /// <summary>
