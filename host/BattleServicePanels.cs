@@ -15,6 +15,12 @@ public static class BattleServicePanels
         MenuServicePanels.Button("TutorialNext", tutorial.transform, tutorial.NextButtonClick);
 
         EndGamePresenter endGame = sceneRoot.GetComponentsInChildren<EndGamePresenter>(true)[0];
+        endGame.gameObject.AddComponent<UIRoot>();
+        // The end window hides the tower manager's stability bar, not a copy of its own.
+        EndGameView view = MenuServicePanels.Get<EndGameView>(endGame, "view");
+        Object.DestroyImmediate(MenuServicePanels.Get<StabilityShower>(view, "stabilityShower").gameObject);
+        TowerManagerView towerView = sceneRoot.GetComponentsInChildren<TowerManagerView>(true)[0];
+        MenuServicePanels.Set(view, "stabilityShower", MenuServicePanels.Get<StabilityShower>(towerView, "stabilityShower"));
         MenuServicePanels.Rename(MenuServicePanels.Get<SimpleButton>(endGame, "AdmobButton"), "DoubleGoldButton", endGame.ShowRewardVideo);
 
         SettingsGameScenePanel settings = new GameObject("SettingsGameScenePanel").AddComponent<SettingsGameScenePanel>();
