@@ -1,4 +1,5 @@
 using System.Linq;
+using Object = UnityEngine.Object;
 using System.Reflection;
 using GoogleMobileAds.Api;
 using I2.Loc;
@@ -13,15 +14,24 @@ public class ServiceTests
     /// <summary>A saved game (first run, then a second start) in the main menu; <paramref name="before"/> edits the save first.</summary>
     static void Menu(System.Action before = null)
     {
-        // The ad singleton lives on through Engine.Reset with the handlers of earlier tests' panels (no OnDestroy).
-        foreach (string e in new[] { "OnAdLoaded", "OnAdRewarded" })
-            typeof(RewardBasedVideoAd).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RewardBasedVideoAd.Instance, null);
+        Fresh();
         TestKit.Start();
         Engine.Run(1);
         before?.Invoke();
         PlayerPrefs.Save();
         TestKit.Restart();
         Engine.Run(3);
+    }
+
+    /// <summary>
+    /// The ad and sign-in singletons live on through Engine.Reset (no OnDestroy): earlier tests' panels stay
+    /// subscribed to the ad and their achievements stay reported. A new run of the game starts without both.
+    /// </summary>
+    static void Fresh()
+    {
+        foreach (string e in new[] { "OnAdLoaded", "OnAdRewarded" })
+            typeof(RewardBasedVideoAd).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RewardBasedVideoAd.Instance, null);
+        ((System.Collections.IDictionary)typeof(Social).GetField("progress", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 
     static void Click(params string[] names)
@@ -51,20 +61,36 @@ public class ServiceTests
         Assert.True(Achieved("YOUR_ACHIEVEMENT_ID_INFINITY_LEVEL_50"));
         Assert.False(Achieved("YOUR_ACHIEVEMENT_ID_INFINITY_LEVEL_100"));
 
-        bool before = Achieved("ACHIEVEMENT_ID_OBSERVER");
+        Assert.False(Achieved("ACHIEVEMENT_ID_OBSERVER"));
         Click("AdsButton");
-        Assert.True(!before && Achieved("ACHIEVEMENT_ID_OBSERVER"));
+        Assert.True(Achieved("ACHIEVEMENT_ID_OBSERVER"));
+    }
+
+    /// <summary>The first run's battle (mission 1) with one tower built, its loading over.</summary>
+    static void Battle()
+    {
+        Fresh();
+        TestKit.Start();
+        Engine.Run(8);
+        GameObject.Find("DropArea_3").SendMessage("OnClick");
+        Object.FindObjectOfType<TowerCreator>().OnTowerViewClick("Prototype_0");
     }
 
     [Fact]
-    public void J18_Statistics_CountStartsAndWaves_InPlayerPrefs()
+    public void J18_BattleCountsTowersEnergyWavesAndWin_EndHeardByAchievements()
     {
-        Menu();
-        int started = PlayerPrefs.GetInt("APP_STARTED");
-        TestKit.Restart();
+        Battle();
+        Engine.Run(20);
+        Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
         Engine.Run(1);
-        Assert.Equal(started + 1, StatisticsManager.Link.APP_STARTED);
-        Assert.False(string.IsNullOrEmpty(StatisticsManager.Link.ID));
+
+        StatisticsManager stats = StatisticsManager.Link;
+        Assert.Equal(1, stats.TOWERS_BUILD);
+        Assert.True(stats.ENERGY_SPENT > 0);
+        Assert.True(stats.WAVES_ELEMINATED >= 1);
+        Assert.Equal(1, stats.GAMES_WON);
+        Assert.Equal(3, stats.LAST_GAME_STARS);
+        Assert.True(Achieved("ACHIEVEMENT_ID_STRATEGIST"));
     }
 
     [Fact]
@@ -152,5 +178,22 @@ public class ServiceTests
         Assert.Null(GameObject.Find("RewardGet"));
         Assert.Equal(GameData.StartGold + 500, Player.Gold);
         Assert.Equal(0, PlayerPrefs.GetInt(MenuPanelManager.RewardIsGet));
+    }
+
+    [Fact]
+    public void J21_DoubleGoldVideo_AfterAWinFromMissionThree()
+    {
+        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS, JsonHelper.ToJson(new[] { 1, 2, 3 }, new[] { 3, 3, 0 })));
+        Click("Planet0", "Mission3", "StartMissionButton");
+        Engine.Run(8);
+        Click("NextWaveButton", "NextWaveButton", "NextWaveButton");
+        Engine.Run(60);
+        Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
+        Engine.Run(2);
+        int gold = Player.Gold;
+        Click("DoubleGoldButton");
+
+        Assert.Equal(gold + 120, Player.Gold);
+        Assert.Null(GameObject.Find("DoubleGoldButton"));
     }
 }
