@@ -196,4 +196,74 @@ public class ServiceTests
         Assert.Equal(gold + 120, Player.Gold);
         Assert.Null(GameObject.Find("DoubleGoldButton"));
     }
+
+    [Fact]
+    public void LoopSound_PlaysWhileAnySenderHoldsIt_SoundOffStopsIt_OnResumesIt()
+    {
+        TestKit.Start();
+        foreach (bool hold in new[] { true, true, false })
+            Messenger<string, float, bool>.Broadcast("PlayLoopSound", "fireloop", 1f, hold);
+        Assert.True(Playing("fireloop"));
+
+        PlayerPrefs.SetInt(AudioManager.SOUNDPREFS_ENABLE, 0);
+        Messenger.Broadcast("config_update");
+        Assert.False(Playing("fireloop"));
+        PlayerPrefs.SetInt(AudioManager.SOUNDPREFS_ENABLE, 1);
+        Messenger.Broadcast("config_update");
+        Assert.True(Playing("fireloop"));
+
+        Messenger<string, float, bool>.Broadcast("PlayLoopSound", "fireloop", 1f, false);
+        Assert.False(Playing("fireloop"));
+    }
+
+    [Fact]
+    public void InGameSettings_PauseOnlyWhileOpen_KeepThePlayersPause_SoundToggleSwitchesBoth()
+    {
+        Battle();
+        GameSceneButtons buttons = Object.FindObjectOfType<GameSceneButtons>();
+        Click("TutorialNext", "TutorialNext", "TutorialNext", "GameSettingsButton");
+        Assert.True(buttons.IsGamePaused);
+        Click("GameSettingsClose");
+        Assert.False(buttons.IsGamePaused);
+        Click("PauseButton", "GameSettingsButton", "GameSettingsClose");
+        Assert.True(buttons.IsGamePaused);
+
+        Click("SoundToggle");
+        Assert.Equal(0, PlayerPrefs.GetInt(AudioManager.MUSICPREFS_ENABLE));
+        Assert.Equal(0, PlayerPrefs.GetInt(AudioManager.SOUNDPREFS_ENABLE));
+        Assert.Equal("sound_off", GameObject.Find("SoundToggle").GetComponent<UISprite>().spriteName);
+    }
+
+    [Fact]
+    public void BattleHints_EarlyTapIgnored_TutorialPagesThenCloseAndResume()
+    {
+        TestKit.Start();
+        Engine.Run(4.5f);
+        Click("TowerHint");
+        Assert.NotNull(GameObject.Find("TowerHint"));
+        Click("TowerHint");
+        Assert.Null(GameObject.Find("TowerHint"));
+
+        Engine.Run(2);
+        Assert.True(Object.FindObjectOfType<GameSceneButtons>().IsGamePaused);
+        Click("TutorialNext");
+        Assert.NotNull(GameObject.Find("towerTutorial"));
+        Click("TutorialNext", "TutorialNext");
+        Assert.Null(GameObject.Find("BattleTutorial"));
+        Assert.False(Object.FindObjectOfType<GameSceneButtons>().IsGamePaused);
+    }
+
+    [Fact]
+    public void OptionsWindow_LanguageFromTheButtonsName_NewPlayerGetsNoUpdateBonus()
+    {
+        Menu();
+        Assert.Null(GameObject.Find("UpdateClose"));
+        Assert.Equal(GameData.StartGold, Player.Gold);
+
+        Click("OptionsButton", "RussinButton");
+        Assert.Equal("ru", PlayerPrefs.GetString("current_language"));
+        Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
+        Click("EnglishButton");
+        Assert.Equal("en", LocalizationManager.CurrentLanguageCode);
+    }
 }
