@@ -12,7 +12,7 @@ public class OptionsWindow : MonoBehaviour
     {
         Hide();
 
-        string language_to_set = PlayerPrefs.GetString("current_language", string.Empty);
+        string language_to_set = PlayerPrefs.GetString("LANGUAGE", string.Empty);
 
         if (language_to_set == string.Empty)
         {
@@ -63,42 +63,42 @@ public class OptionsWindow : MonoBehaviour
             case "EnglishButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "en";
-                    PlayerPrefs.SetString("current_language", "en");
+                    PlayerPrefs.SetString("LANGUAGE", "en");
                     return;
                 }
             case "ru":
             case "RussinButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "ru";
-                    PlayerPrefs.SetString("current_language", "ru");
+                    PlayerPrefs.SetString("LANGUAGE", "ru");
                     return;
                 }
             case "es":
             case "SpanishButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "es";
-                    PlayerPrefs.SetString("current_language", "es");
+                    PlayerPrefs.SetString("LANGUAGE", "es");
                     return;
                 }
             case "de":
             case "GermanButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "de";
-                    PlayerPrefs.SetString("current_language", "de");
+                    PlayerPrefs.SetString("LANGUAGE", "de");
                     return;
                 }
             case "zh":
             case "ChainiseButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "zh";
-                    PlayerPrefs.SetString("current_language", "zh");
+                    PlayerPrefs.SetString("LANGUAGE", "zh");
                     return;
                 }
             case "ko":
             case "KoreanButton":
                 {
                     LocalizationManager.CurrentLanguageCode = "ko";
-                    PlayerPrefs.SetString("current_language", "ko");
+                    PlayerPrefs.SetString("LANGUAGE", "ko");
                     return;
                 }
 

@@ -254,16 +254,18 @@ public class ServiceTests
     }
 
     [Fact]
-    public void OptionsWindow_LanguageFromTheButtonsName_NewPlayerGetsNoUpdateBonus()
+    public void OptionsWindow_LanguageFromTheButtonsName_KeptForTheNextStart_NewPlayerGetsNoUpdateBonus()
     {
         Menu();
         Assert.Null(GameObject.Find("UpdateClose"));
         Assert.Equal(GameData.StartGold, Player.Gold);
 
         Click("OptionsButton", "RussinButton");
-        Assert.Equal("ru", PlayerPrefs.GetString("current_language"));
         Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
-        Click("EnglishButton");
-        Assert.Equal("en", LocalizationManager.CurrentLanguageCode);
+        TestKit.Restart();
+        Engine.Run(3);
+        Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
+        Click("OptionsButton", "EnglishButton");
+        Assert.Equal("en", PlayerPrefs.GetString("LANGUAGE"));
     }
 }
