@@ -110,7 +110,10 @@ public static class BattleScene
         Button("NextWaveButton", buttons.ForceButtonClick, root);
         Button("PauseButton", buttons.PauseButtonClick, root);
         Button("SpeedButton", buttons.FastButtonClick, root);
-        Button("SkillButton", buttons.ActivateSkill, root);
+        // The skill's animator carries the button's collider; NGUI sends clicks only to an enabled collider.
+        Get<Animator>(buttons, "skillAnimator").gameObject.AddComponent<BoxCollider>();
+        Collider skillCollider = Get<Collider>(buttons, "skillCollider");
+        Button("SkillButton", () => { if (skillCollider.enabled) buttons.ActivateSkill(); }, root);
         Button("MainMenuButton", buttons.MainMenuButtonClick, root);
         Button("RestartButton", buttons.RestartButtonClick, root);
 

@@ -72,6 +72,8 @@ public class ServiceTests
         Fresh();
         TestKit.Start();
         Engine.Run(8);
+        Click("TowerHint");
+        Engine.Run(2);
         GameObject.Find("DropArea_3").SendMessage("OnClick");
         Object.FindObjectOfType<TowerCreator>().OnTowerViewClick("Prototype_0");
     }
@@ -80,6 +82,7 @@ public class ServiceTests
     public void J18_BattleCountsTowersEnergyWavesAndWin_EndHeardByAchievements()
     {
         Battle();
+        Click("TutorialNext", "TutorialNext", "TutorialNext");
         Engine.Run(20);
         Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
         Engine.Run(1);
