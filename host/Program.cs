@@ -53,14 +53,14 @@ public static class Program
         }
     }
 
-    /// <summary>A public method of the active component of that type, or a public static method of that type (SceneManager.LoadScene).</summary>
+    /// <summary>A public method of the active component of that type, or a public static method of an engine type (SceneManager.LoadScene).</summary>
     static void Call(string target, string[] args)
     {
         int dot = target.LastIndexOf('.');
         string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
         Component c = Engine.Objects.OfType<Component>().FirstOrDefault(x => x.GetType().Name == typeName && x.gameObject.activeInHierarchy);
-        Type type = c?.GetType() ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
-            .FirstOrDefault(t => t.Name == typeName) ?? throw new ArgumentException("no active " + typeName);
+        Type type = c?.GetType() ?? typeof(Engine).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && t.IsPublic)
+            ?? throw new ArgumentException("no active " + typeName);
         foreach (MethodInfo m in type.GetMethods().Where(x => x.Name == methodName && (c != null || x.IsStatic)
             && x.GetParameters().Count(p => !p.IsOptional) <= args.Length && x.GetParameters().Length >= args.Length))
         {
