@@ -2,7 +2,7 @@
 // language is English; OpenURL prints the address.
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor, WindowsEditor, Android, IPhonePlayer }
+    public enum RuntimePlatform { OSXEditor, Android }
 
     public enum SystemLanguage { Chinese, ChineseSimplified, ChineseTraditional, Dutch, English, French, German, Russian, Spanish }
 

@@ -49,16 +49,8 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var m = Engine.FindMethod(GetType(), methodName);
-            return m == null ? null : StartCoroutine((IEnumerator)m.Invoke(this, null));
-        }
-
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.root == routine);
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
-
-        public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
     }
 }

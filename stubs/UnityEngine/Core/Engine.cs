@@ -15,7 +15,6 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static List<Coroutine> coroutines = new List<Coroutine>();
         static List<(Object obj, double time)> pendingDestroy = new List<(Object, double)>();
-        static List<(MonoBehaviour owner, string method, double time)> invokes = new List<(MonoBehaviour, string, double)>();
         static readonly Dictionary<string, (int index, Action build)> scenes = new Dictionary<string, (int, Action)>();
         internal static int holding, buildingScene;
         internal static int fixedSteps;
@@ -34,7 +33,6 @@ namespace UnityEngine
             objects = new List<Object>();
             coroutines = new List<Coroutine>();
             pendingDestroy = new List<(Object, double)>();
-            invokes = new List<(MonoBehaviour, string, double)>();
             holding = buildingScene = fixedSteps = 0;
             Time.Reset();
             SceneManager.Reset();
@@ -85,11 +83,6 @@ namespace UnityEngine
                 Time.EndFixedStep();
             }
             Broadcast("Update");
-            foreach (var inv in invokes.Where(i => i.time <= Time.timeValue).ToList())
-            {
-                invokes.Remove(inv);
-                if (inv.owner) Send(inv.owner, inv.method, null);
-            }
             Resume(co => co.waitFrame < Time.frameCount && co.wait switch
             {
                 WaitForSeconds _ => Time.timeValue >= co.waitUntil,
@@ -270,7 +263,5 @@ namespace UnityEngine
                 return;
             }
         }
-
-        internal static void Invoke(MonoBehaviour owner, string method, float delay) => invokes.Add((owner, method, Time.timeValue + delay));
     }
 }

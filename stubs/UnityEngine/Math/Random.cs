@@ -1,4 +1,4 @@
-// Stand-in for Unity's Random: a global seedable generator (InitState) with Unity's ranges.
+// Stand-in for Unity's Random: a global generator with Unity's ranges.
 using System;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed) { rng = new System.Random(seed); }
 
         public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
 

@@ -15,7 +15,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
-        public bool mute;
         bool playing;
         float playStart;
 

@@ -7,10 +7,7 @@ namespace UnityEngine
     [Flags]
     public enum DepthTextureMode
     {
-        None = 0,
-        Depth = 1,
-        DepthNormals = 2,
-        MotionVectors = 4
+        DepthNormals = 2
     }
 
     public class Camera : Behaviour

@@ -11,7 +11,5 @@ namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
-        Off,
-        On
     }
 }

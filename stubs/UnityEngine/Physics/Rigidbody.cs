@@ -4,7 +4,6 @@ namespace UnityEngine
 {
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezeRotation = 112
     }
 
@@ -38,7 +37,6 @@ namespace UnityEngine
     public enum QueryTriggerInteraction
     {
         UseGlobal,
-        Ignore,
-        Collide
+        Ignore
     }
 }
