@@ -13,7 +13,7 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
+        public string tag => go.tag;
         public bool CompareTag(string t) => go.tag == t;
         internal override string GetName() => go?.name;
         internal override void SetName(string value) => go.name = value;

@@ -20,8 +20,6 @@ namespace UnityEngine
         public float speed = 1f;
         public Vector3 deltaPosition => Vector3.zero;
         Dictionary<string, float> parameters = new Dictionary<string, float>();
-        HashSet<string> triggers = new HashSet<string>();
-        string state = "";
         float stateTime;
 
         public void SetBool(string name, bool value) => parameters[name] = value ? 1f : 0f;
@@ -35,14 +33,11 @@ namespace UnityEngine
             parameters[name] = dampTime <= 0f ? value : current + (value - current) * Mathf.Clamp01(deltaTime / dampTime);
         }
 
-        // A trigger stays set until a state is played, as there are no transitions to consume it.
-        public void SetTrigger(string name) => triggers.Add(name);
+        public void SetTrigger(string name) { }
 
         public void Play(string stateName)
         {
-            state = stateName;
             stateTime = 0f;
-            triggers.Clear();
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { normalizedTime = stateTime };
@@ -68,7 +63,6 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         List<AnimationState> states = new List<AnimationState>();
-        string playing;
 
         public AnimationState this[string name] => states.Find(s => s.name == name);
 
@@ -82,13 +76,8 @@ namespace UnityEngine
 
         public bool Play() => clip != null && Play(clip.name);
 
-        public bool Play(string animation)
-        {
-            if (this[animation] == null) return false;
-            playing = animation;
-            return true;
-        }
+        public bool Play(string animation) => this[animation] != null;
 
-        public void Stop() => playing = null;
+        public void Stop() { }
     }
 }

@@ -76,8 +76,8 @@ namespace UnityEngine
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
 
-            public float duration { get => ps.duration; set => ps.duration = value; }
-            public int maxParticles { get => ps.maxParticles; set => ps.maxParticles = value; }
+            public float duration => ps.duration;
+            public int maxParticles => ps.maxParticles;
             public MinMaxGradient startColor { get => ps.mainStartColor; set => ps.mainStartColor = value; }
             public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
             public MinMaxCurve startSize { get => ps.startSize; set => ps.startSize = value; }

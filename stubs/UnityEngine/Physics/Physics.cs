@@ -46,7 +46,7 @@ namespace UnityEngine
                 {
                     if (d < 1e-4f)
                     {
-                        hitInfo = new RaycastHit { point = origin + direction * t, distance = t, collider = c };
+                        hitInfo = new RaycastHit { point = origin + direction * t, distance = t };
                         found = true;
                         break;
                     }

@@ -31,7 +31,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
     }
 
     public enum QueryTriggerInteraction
