@@ -49,7 +49,7 @@ namespace DG.Tweening
             Float(target, () => target.localScale.y, v => { var s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration);
 
         // Fast mode: the shortest turn to the end rotation.
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration) =>
             DORotateQuaternion(target, Quaternion.Euler(endValue), duration);
 
         public static Tweener DOLocalRotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>

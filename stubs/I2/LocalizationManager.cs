@@ -102,12 +102,12 @@ namespace I2.Loc
 				CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo(CurrentLanguageCode);
 		}
 
-		public static bool HasLanguage(string Language, bool AllowDiscartingRegion = true, bool Initialize = true, bool SkipDisabled = true)
+		public static bool HasLanguage(string Language)
 		{
-			return GetAllLanguages(SkipDisabled).Exists(l => string.Equals(l, Language, StringComparison.OrdinalIgnoreCase));
+			return GetAllLanguages().Exists(l => string.Equals(l, Language, StringComparison.OrdinalIgnoreCase));
 		}
 
-		public static List<string> GetAllLanguages(bool SkipDisabled = true)
+		public static List<string> GetAllLanguages()
 		{
 			InitializeIfNeeded();
 			List<string> languages = new List<string>();
@@ -135,12 +135,12 @@ namespace I2.Loc
 		}
 
 		// The file holds no right-to-left language, so the RTL arguments change nothing.
-		public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
+		public static string GetTermTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null)
 		{
 			InitializeIfNeeded();
 			string translation = "";
 			foreach (LanguageSource source in Sources)
-				if (source.TryGetTranslation(Term, overrideLanguage ?? mCurrentLanguage, out translation))
+				if (source.TryGetTranslation(Term, mCurrentLanguage, out translation))
 					break;
 			if (applyParameters)
 				ApplyLocalizationParams(ref translation, localParametersRoot);
@@ -148,7 +148,7 @@ namespace I2.Loc
 		}
 
 		// Replaces each {[NAME]} with the value given by the root's parameter components, else by the global ones.
-		public static void ApplyLocalizationParams(ref string translation, GameObject root, bool allowLocalizedParameters = true)
+		public static void ApplyLocalizationParams(ref string translation, GameObject root)
 		{
 			if (translation == null)
 				return;
