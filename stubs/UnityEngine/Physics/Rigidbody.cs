@@ -4,7 +4,6 @@ namespace UnityEngine
 {
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezeRotation = 112
     }
 
@@ -32,13 +31,11 @@ namespace UnityEngine
     {
         public Vector3 point;
         public float distance;
-        public Collider collider;
     }
 
     public enum QueryTriggerInteraction
     {
         UseGlobal,
-        Ignore,
-        Collide
+        Ignore
     }
 }
