@@ -33,6 +33,7 @@ public static class BattleScene
         EffectsVisualManager effects = SceneKit.Add<EffectsVisualManager>("EffectsVisualManager", root);
         Set(effects, "SpecialDictionary", Prefabs.Effects);
         Set(effects, "unitsRevenuePrefab", SceneKit.Add<EnergyText>("EnergyText", effects.transform).gameObject);
+        Set(effects, "auraBallPrefab", SceneKit.Add<AuraBallVisual>("AuraBall", effects.transform).gameObject);
         Hold(effects);
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();

@@ -43,6 +43,7 @@ public static class BootScene
         PlayerDataHolder player = data.gameObject.AddComponent<PlayerDataHolder>();
         player.SimpleStartModules = GameData.StartModules.ToList();
         player.StartPrototype[0].MyModes = GameData.FirstTowerModules.ToArray();
+        player.StartPrototype[1].MyModes = GameData.SecondTowerModules.ToArray();
         Set(player, "_gold", GameData.StartGold);
         Set(player, "_crystals", GameData.StartCrystals);
         Set(player, "_dust", GameData.StartDust);

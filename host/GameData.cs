@@ -45,6 +45,8 @@ public static class GameData
     public static List<string> StartModules;
     /// <summary>The first tower's start slots (PlayerDataHolder.StartPrototype[0]): DamageUp and AttackSpeedUp make the Gauss combo.</summary>
     public static readonly string[] FirstTowerModules = { "DamageUp_1", "AttackSpeedUp_1", "locked_mod", "locked_mod", "locked_mod" };
+    /// <summary>The second tower's start slots (StartPrototype[1]): debuffs on hit, an on-kill module and the aura combo's module.</summary>
+    public static readonly string[] SecondTowerModules = { "Burn_1", "StunOnHit_1", "EnergyOnKill_1", "DamageAura_1", "locked_mod" };
     public const int StartGold = 500, StartCrystals = 50, StartDust = 200, StartConsumables = 2;
 
     public static void Create()
@@ -104,7 +106,7 @@ public static class GameData
         m.level = level;
         m.AddOnCost = 0.1f * level;
         m.SelfStackPercent = 0.5f;
-        if (m is DamageUp) m.TowerDamageBonus = 0.1f * level;
+        if (m is DamageUp || m is DamageAura) m.TowerDamageBonus = 0.1f * level;
         if (m is RangeUp) m.TowerRangeBonus = 0.1f * level;
         if (m is AttackSpeedUp) m.TowerAtkSpeedBonus = 0.1f * level;
         if (m is AOEUp) m.TowerAOEBonus = 0.1f * level;
@@ -113,6 +115,7 @@ public static class GameData
             {
                 if (f.FieldType == typeof(float[])) f.SetValue(m, Enumerable.Range(0, 9).Select(i => 1.1f + 0.1f * i).ToArray());
                 else if (f.Name == "Duration" && f.FieldType == typeof(float)) f.SetValue(m, 1f + level);
+                else if (f.Name.EndsWith("Percentage") && f.FieldType == typeof(float)) f.SetValue(m, 0.1f * level);
                 else if (f.Name == "Duration" && f.FieldType == typeof(int)) f.SetValue(m, 1 + level);
             }
         return m;

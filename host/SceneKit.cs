@@ -37,6 +37,8 @@ public static class SceneKit
                     f.SetValue(c, Activator.CreateInstance(f.FieldType));
                 else if (f.FieldType == typeof(GameObject))
                     f.SetValue(c, Child(c, f.Name).gameObject);
+                else if (f.FieldType == typeof(Transform))
+                    f.SetValue(c, Child(c, f.Name));
                 else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract)
                 {
                     Component added = Child(c, f.Name).gameObject.AddComponent(f.FieldType);

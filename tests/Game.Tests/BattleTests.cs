@@ -19,11 +19,12 @@ public class BattleTests
         Engine.Run(5);
     }
 
-    /// <summary>Mission 2 loaded as the map's mission button does (no tutorial), its curtain open.</summary>
-    static void StartMission2()
+    /// <summary>Mission 2 loaded as the map's mission button does (no tutorial), its curtain open; the second tower opened first if asked.</summary>
+    static void StartMission2(bool secondTower = false)
     {
         TestKit.Start();
         Engine.Run(4);
+        if (secondTower) PlayerDataHolder.Link.UnlockPrototype(1);
         DataHolder.Link.LoadMission(GameData.Missions[1]);
         ListBuilds();
         Engine.Run(4);
@@ -36,10 +37,10 @@ public class BattleTests
     }
 
     /// <summary>What the player does: tap a plot, then the card of the first tower; the tower starts the next frame.</summary>
-    static void Build(string plot)
+    static void Build(string plot, string prototype = "Prototype_0")
     {
         Click(plot);
-        Object.FindObjectOfType<TowerCreator>().OnTowerViewClick("Prototype_0");
+        Object.FindObjectOfType<TowerCreator>().OnTowerViewClick(prototype);
         Engine.Frame();
     }
 
@@ -134,6 +135,44 @@ public class BattleTests
         Assert.Equal(3, kills);
         Assert.Equal(new[] { 10, 10, 10, 10, -1 }, hits.Take(5));
         Assert.Equal(energy + 3 * LevelsData.Units[0].Energy + EnergyGenerator.Link.EnergyPerWave[1], Energy);
+    }
+
+    /// <summary>
+    /// The second tower's slots: DamageAura makes the aura tower on plot 3; Burn, StunOnHit and EnergyOnKill go on one beside
+    /// the path. A hit unit burns and stands stunned until both run out (only the stun's cooldown stays); the aura raises the
+    /// neighbour's damage by 10%; each kill adds 1 to the tower's energy, passed on once over 1.
+    /// </summary>
+    [Fact]
+    public void J8_DebuffsRunOut_KillModulePaysEnergy_AuraRaisesTheNeighboursDamage()
+    {
+        StartMission2(secondTower: true);
+        Messenger<float>.Broadcast("add_energy", 300f);
+        Build("DropArea_3", "Prototype_1");
+        built[0].gameObject.SendMessage("OnClick");
+        Click("UpgradeWithMod_3");
+        Build("DropArea_1", "Prototype_1");
+        TowerBase tower = built.Last();
+        tower.gameObject.SendMessage("OnClick");
+        foreach (string slot in new[] { "UpgradeWithMod_0", "UpgradeWithMod_1", "UpgradeWithMod_2" }) Click(slot);
+        float damage = tower.MyAttackers[0].Damage;
+        var paid = new List<float>();
+        Messenger<float>.AddListener("add_energy", paid.Add);
+        int kills = 0;
+        Messenger<IBaseInfo>.AddListener("Object_Die_Start", b => kills++);
+
+        Engine.Run(5);
+        UnitBase unit = Units().First(u => u.GetComponent<Buff>() != null);
+        Assert.Equal(new[] { typeof(Burn), typeof(StunOnHit) }, unit.GetComponents<Buff>().Select(b => b.BuffType));
+        Assert.True(unit.GetComponent<Movement>().MoveSpeed < 0.01f);
+        Engine.Run(2);
+        Assert.True(unit.HP > 0);
+        Assert.All(unit.GetComponents<Buff>(), b => Assert.Null(b.BuffType));
+        Assert.Equal(LevelsData.Units[0].MoveSpeed, unit.GetComponent<Movement>().MoveSpeed, 3);
+        Assert.Equal(damage * 1.1f, tower.MyAttackers[0].Damage, 3);
+        Engine.Run(3);
+        Assert.Equal(3, kills);
+        Assert.Equal(new[] { 2f }, paid);
+        Assert.Equal(1, tower.Energy);
     }
 
     /// <summary>The chosen skill (double damage) boosts the towers once a battle; x2 and pause set the time scale, resume keeps x2.</summary>
