@@ -36,7 +36,7 @@ public class BattleTests
         Messenger<TowerBase, bool>.AddListener("TowerBuild", (t, b) => built.Add(t));
     }
 
-    /// <summary>What the player does: tap a plot, then the card of the first tower; the tower starts the next frame.</summary>
+    /// <summary>What the player does: tap a plot, then the card of a tower (the first by default); the tower starts the next frame.</summary>
     static void Build(string plot, string prototype = "Prototype_0")
     {
         Click(plot);
