@@ -10,26 +10,6 @@ public class MenuTests
 {
     static PlayerDataHolder Player => PlayerDataHolder.Link;
 
-    /// <summary>A saved game (first run, then a second start) in the main menu; <paramref name="before"/> edits the save first.</summary>
-    static void Menu(System.Action before = null)
-    {
-        TestKit.Start();
-        Engine.Run(1);
-        before?.Invoke();
-        PlayerPrefs.Save();
-        TestKit.Restart();
-        Engine.Run(3);
-    }
-
-    static void Click(params string[] names)
-    {
-        foreach (string name in names)
-        {
-            Program.Execute(new[] { "click", name });
-            Engine.Run(2);
-        }
-    }
-
     static string Text(string name) => GameObject.Find(name).GetComponent<UILabel>().text;
 
     static string Text(string parent, string name) => GameObject.Find(parent).GetComponentsInChildren<UILabel>(true).First(l => l.name == name).text;
@@ -39,11 +19,11 @@ public class MenuTests
     [Fact]
     public void J3_ChosenMission_LoadsThroughLoadingIntoItsRaceScene_LockedPlanetStaysShut()
     {
-        Menu();
-        Click("Planet1");
+        TestKit.Menu();
+        TestKit.Click("Planet1");
         Assert.Null(GameObject.Find("planetPanel"));
 
-        Click("Planet0", "Mission1", "StartMissionButton");
+        TestKit.Click("Planet0", "Mission1", "StartMissionButton");
         Assert.Equal(Mission.TestLoadingScene, SceneManager.GetActiveScene().name);
         Engine.Run(4);
         Assert.Equal(Mission.BattleSceneNameTerran, SceneManager.GetActiveScene().name);
@@ -53,9 +33,9 @@ public class MenuTests
     [Fact]
     public void J3_HardMode_OpensAfterFortyMissions_TogglesAndScalesTheMission()
     {
-        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
+        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
             JsonHelper.ToJson(Enumerable.Range(1, 40).ToArray(), Enumerable.Repeat(1, 40).ToArray())));
-        Click("ChangeWorldButton");
+        TestKit.Click("ChangeWorldButton");
 
         Assert.Equal(1, PlayerPrefs.GetInt("hard_level_key"));
         Assert.Equal("Normal mode", Text("modeLabel"));
@@ -68,16 +48,16 @@ public class MenuTests
     [Fact]
     public void J11_Shop_SpendsCrystalsForModulesAndDust_StoreRefusesUnpaid()
     {
-        Menu();
-        Click("ShopButton", "ShopModulesTab", "ShopMod3", "BuyModuleButton", "GiftOkButton");
+        TestKit.Menu();
+        TestKit.Click("ShopButton", "ShopModulesTab", "ShopMod3", "BuyModuleButton", "GiftOkButton");
         Assert.Equal(GameData.StartCrystals - 20, Player.Crystals);
         Assert.Equal(2, Player.Modules["Burn_1"]);
 
-        Click("ShopDustTab", "Dust1", "ConfirmYesButton");
+        TestKit.Click("ShopDustTab", "Dust1", "ConfirmYesButton");
         Assert.Equal(GameData.StartDust + 100, PlayerPrefs.GetInt(PlayerDataHolder.KEY_DUST));
 
         int crystals = Player.Crystals;
-        Click("ShopCrystalsTab", "Crystals1");
+        TestKit.Click("ShopCrystalsTab", "Crystals1");
         Assert.Equal(crystals, Player.Crystals);
     }
 
@@ -85,8 +65,8 @@ public class MenuTests
     [Fact]
     public void Shop_WithTooFewCrystals_BuysNothing()
     {
-        Menu(() => PlayerPrefs.SetInt(PlayerDataHolder.KEY_VIP_GOLD, 15));
-        Click("ShopButton", "ShopModulesTab", "ShopMod3", "BuyModuleButton", "ShopDustTab", "Dust2");
+        TestKit.Menu(() => PlayerPrefs.SetInt(PlayerDataHolder.KEY_VIP_GOLD, 15));
+        TestKit.Click("ShopButton", "ShopModulesTab", "ShopMod3", "BuyModuleButton", "ShopDustTab", "Dust2");
         Assert.Equal(15, Player.Crystals);
         Assert.Equal(1, Player.Modules["Burn_1"]);
         Assert.Equal("Not enough crystals. Go to the shop?", Text("ConfirmPanel", "titleLabel"));
@@ -95,12 +75,12 @@ public class MenuTests
     [Fact]
     public void Store_WhenPaidByTheTest_GrantsCrystalsOrBatteries()
     {
-        Menu();
+        TestKit.Menu();
         int batteries = Player.ConsumableItems;
         StandardPurchasingModule.SetPaidForTests(true);
         try
         {
-            Click("ShopButton", "ShopCrystalsTab", "Crystals2", "ShopPowerupsTab", "Powerup2");
+            TestKit.Click("ShopButton", "ShopCrystalsTab", "Crystals2", "ShopPowerupsTab", "Powerup2");
         }
         finally { StandardPurchasingModule.SetPaidForTests(false); }
         Assert.Equal(GameData.StartCrystals + 320, Player.Crystals);
@@ -110,9 +90,9 @@ public class MenuTests
     [Fact]
     public void J12_PaidChest_SpendsCrystals_GrantsDustAndModules_ShowsTheGift()
     {
-        Menu();
+        TestKit.Menu();
         int modules = Player.Modules.Values.Sum();
-        Click("ShopButton", "ShopChestsTab", "Chest1", "ChestBuyButton");
+        TestKit.Click("ShopButton", "ShopChestsTab", "Chest1", "ChestBuyButton");
 
         Chest chest = GameData.Chests[0];
         Assert.Equal(GameData.StartCrystals - chest.CrystalCost, Player.Crystals);
@@ -125,7 +105,7 @@ public class MenuTests
     [Fact]
     public void Chest_Contents_FollowTheirType()
     {
-        Menu();
+        TestKit.Menu();
         Chest chest = ScriptableObject.CreateInstance<Chest>();
         chest.modules.Add(new EstablishedModulesData { ModuleName = "Burn", startLevel = 2, endLevel = 3 });
         chest.randomModules.Add(new RandomModulesData { randomChestType = RandomChestType.RandomUnstable, Count = 3 });
@@ -143,17 +123,17 @@ public class MenuTests
     [Fact]
     public void J13_Prototype_ModuleRefitted_UpgradedForGold_RerollCostsCrystals()
     {
-        Menu();
-        Click("PrototypesButton", "Prototype2");
+        TestKit.Menu();
+        TestKit.Click("PrototypesButton", "Prototype2");
         Assert.Null(GameObject.Find("prototypeInfoPanel"));
 
-        Click("Prototype1", "Slot1", "ProtoMod1");
+        TestKit.Click("Prototype1", "Slot1", "ProtoMod1");
         Assert.Equal("AttackSpeedUp_1", Player.Prototypes[0].MyModes[0]);
         Assert.Equal(2, Player.Modules["DamageUp_1"]);
 
-        Click("ProtoUpgradeButton", "RerollButton", "ConfirmYesButton", "RerollButton", "ConfirmYesButton");
+        TestKit.Click("ProtoUpgradeButton", "RerollButton", "ConfirmYesButton", "RerollButton", "ConfirmYesButton");
         Assert.Equal(GameData.StartCrystals - 15 - 30, Player.Crystals);
-        Click("Upgrade1", "UpgradeBuyButton");
+        TestKit.Click("Upgrade1", "UpgradeBuyButton");
         Assert.Single(Player.Prototypes[0].MyUpgrades);
         Assert.Equal(GameData.StartGold - Upgrade.GetUpgradeCost(1), Player.Gold);
         Assert.Equal(string.Empty, Player.Prototypes[0].MyModes[2]);
@@ -164,7 +144,7 @@ public class MenuTests
     [Fact]
     public void Prototype_RerollPrices_SlotUnlocks_AndLevelCap()
     {
-        Menu(() => PlayerPrefs.SetInt(PlayerDataHolder.KEY_GOLD, 1000000));
+        TestKit.Menu(() => PlayerPrefs.SetInt(PlayerDataHolder.KEY_GOLD, 1000000));
         Assert.Equal(new[] { 0, 15, 30, 60, 120, 240, 480, 480 }, Enumerable.Range(0, 8).Select(Player.GetReRollCost));
 
         var up = new UpgradeData { UpgradeName = "Damage", upgradeType = UpgradeType.Common };
@@ -182,21 +162,21 @@ public class MenuTests
     [Fact]
     public void J14_Laboratory_FusesAtomizesAndStabilizes()
     {
-        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES,
+        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES,
             JsonHelper.ToJson(new[] { "Burn_1", "FearUnstable_1" }, new[] { 2, 1 })));
-        Click("LabButton", "LabMod1", "LabMod1", "FusionButton");
+        TestKit.Click("LabButton", "LabMod1", "LabMod1", "FusionButton");
         Assert.Equal(1, Player.Modules["Burn_2"]);
         Assert.False(Player.Modules.ContainsKey("Burn_1"));
         Assert.Equal(GameData.StartDust - ScriptableObjectDatabase.GetModuleLevelUpCost(1), Player.Dust);
 
         int dust = Player.Dust;
-        Click("LabStabilizeTab", "LabMod2", "StabilizeButton");
+        TestKit.Click("LabStabilizeTab", "LabMod2", "StabilizeButton");
         Assert.Equal(1, Player.Modules["Fear_1"]);
         Assert.False(Player.Modules.ContainsKey("FearUnstable_1"));
         Assert.Equal(dust - ScriptableObjectDatabase.GetStabilizationCost(1), Player.Dust);
 
         dust = Player.Dust;
-        Click("LabAtomizeTab", "LabMod1", "AtomizeButton");
+        TestKit.Click("LabAtomizeTab", "LabMod1", "AtomizeButton");
         Assert.False(Player.Modules.ContainsKey("Burn_2"));
         Assert.Equal(dust + 75 + 2 * 25, Player.Dust);
     }
@@ -205,14 +185,14 @@ public class MenuTests
     [Fact]
     public void Fusion_WithTooLittleDust_KeepsBothModules()
     {
-        Menu(() =>
+        TestKit.Menu(() =>
         {
             PlayerPrefs.SetInt(PlayerDataHolder.KEY_DUST, 5);
             PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES, JsonHelper.ToJson(new[] { "Burn_1", "Burn_2" }, new[] { 1, 1 }));
         });
-        Click("LabButton", "LabMod1", "LabMod1");
+        TestKit.Click("LabButton", "LabMod1", "LabMod1");
         Assert.Equal("3", GameObject.Find("mod1result").GetComponent<ModulePresenterOnLaboratory>().ModLevel.ToString());
-        Click("FusionButton");
+        TestKit.Click("FusionButton");
         Assert.Equal(new[] { "Burn_1", "Burn_2" }, Player.Modules.Keys.OrderBy(k => k));
         Assert.Equal(5, Player.Dust);
         Assert.Equal("Not enough dust", Text("toastLabel"));
@@ -221,12 +201,12 @@ public class MenuTests
     [Fact]
     public void J15_Skill_UpgradedForGold_ChosenSkillStored_LockedSkillIgnored()
     {
-        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_SKILLS, JsonHelper.ToJson(new[] { SkillType.DoubleDamage, SkillType.Energy, SkillType.Stun }, new[] { 1, 0, 1 })));
-        Click("SkillsButton", "skill_energy", "SkillUpgradeButton", "GiftOkButton");
+        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_SKILLS, JsonHelper.ToJson(new[] { SkillType.DoubleDamage, SkillType.Energy, SkillType.Stun }, new[] { 1, 0, 1 })));
+        TestKit.Click("SkillsButton", "skill_energy", "SkillUpgradeButton", "GiftOkButton");
         Assert.Equal(2, Player.GetLevelSkill(SkillType.DoubleDamage));
         Assert.Equal(GameData.StartGold - GameData.Skills[0].DataItems[0].Cost, Player.Gold);
 
-        Click("skill_stun", "SkillUseButton");
+        TestKit.Click("skill_stun", "SkillUseButton");
         Assert.Equal((int)SkillType.Stun, PlayerPrefs.GetInt(PlayerDataHolder.KEY_SELECT_SKILL));
         Assert.Equal(0, Player.GetLevelSkill(SkillType.Energy));
     }
@@ -234,9 +214,9 @@ public class MenuTests
     [Fact]
     public void J16_Encyclopedia_EntryOpenedByAnEvent_ShownNew_MarkedRead()
     {
-        Menu();
+        TestKit.Menu();
         Player.AddModule("Fear_1");
-        Click("GiftOkButton", "KnowledgeButton");
+        TestKit.Click("GiftOkButton", "KnowledgeButton");
 
         Assert.NotNull(GameObject.Find("modDesc"));
         Assert.Equal("Modules/module_title_Fear", PlayerPrefs.GetString("ENCYCLOPEDIA_LAST_WATCH_ITEM"));
@@ -250,7 +230,7 @@ public class MenuTests
     [Fact]
     public void Planets_UnlockByMissionsDone()
     {
-        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
+        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
             JsonHelper.ToJson(Enumerable.Range(1, 11).ToArray(), Enumerable.Repeat(2, 10).Append(0).ToArray())));
         Assert.Equal("20/30", Text("progress"));
         Assert.True(Open("Planet1"));

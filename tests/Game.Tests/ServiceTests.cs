@@ -1,7 +1,5 @@
 using System.Linq;
 using Object = UnityEngine.Object;
-using System.Reflection;
-using GoogleMobileAds.Api;
 using I2.Loc;
 using UnityEngine;
 using Xunit;
@@ -10,38 +8,6 @@ using Xunit;
 public class ServiceTests
 {
     static PlayerDataHolder Player => PlayerDataHolder.Link;
-
-    /// <summary>A saved game (first run, then a second start) in the main menu; <paramref name="before"/> edits the save first.</summary>
-    static void Menu(System.Action before = null)
-    {
-        Fresh();
-        TestKit.Start();
-        Engine.Run(1);
-        before?.Invoke();
-        PlayerPrefs.Save();
-        TestKit.Restart();
-        Engine.Run(3);
-    }
-
-    /// <summary>
-    /// The ad and sign-in singletons live on through Engine.Reset (no OnDestroy): earlier tests' panels stay
-    /// subscribed to the ad and their achievements stay reported. A new run of the game starts without both.
-    /// </summary>
-    static void Fresh()
-    {
-        foreach (string e in new[] { "OnAdLoaded", "OnAdRewarded" })
-            typeof(RewardBasedVideoAd).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RewardBasedVideoAd.Instance, null);
-        ((System.Collections.IDictionary)typeof(Social).GetField("progress", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-    }
-
-    static void Click(params string[] names)
-    {
-        foreach (string name in names)
-        {
-            Program.Execute(new[] { "click", name });
-            Engine.Run(2);
-        }
-    }
 
     static bool Achieved(string id)
     {
@@ -56,23 +22,22 @@ public class ServiceTests
     [Fact]
     public void J17_SignedIn_VideoUnlocksObserver_EndlessRecordPostedOnce()
     {
-        Menu(() => PlayerPrefs.SetInt(PlayGamesScript.INFINITY_TAG, 60));
+        TestKit.Menu(() => PlayerPrefs.SetInt(PlayGamesScript.INFINITY_TAG, 60));
         Assert.Equal(60, PlayerPrefs.GetInt(PlayGamesScript.INFINITY_SAVE_TAG));
         Assert.True(Achieved("YOUR_ACHIEVEMENT_ID_INFINITY_LEVEL_50"));
         Assert.False(Achieved("YOUR_ACHIEVEMENT_ID_INFINITY_LEVEL_100"));
 
         Assert.False(Achieved("ACHIEVEMENT_ID_OBSERVER"));
-        Click("AdsButton");
+        TestKit.Click("AdsButton");
         Assert.True(Achieved("ACHIEVEMENT_ID_OBSERVER"));
     }
 
     /// <summary>The first run's battle (mission 1) with one tower built, its loading over.</summary>
     static void Battle()
     {
-        Fresh();
         TestKit.Start();
         Engine.Run(8);
-        Click("TowerHint");
+        TestKit.Click("TowerHint");
         Engine.Run(2);
         GameObject.Find("DropArea_3").SendMessage("OnClick");
         Object.FindObjectOfType<TowerCreator>().OnTowerViewClick("Prototype_0");
@@ -82,7 +47,7 @@ public class ServiceTests
     public void J18_BattleCountsTowersEnergyWavesAndWin_EndHeardByAchievements()
     {
         Battle();
-        Click("TutorialNext", "TutorialNext", "TutorialNext");
+        TestKit.Click("TutorialNext", "TutorialNext", "TutorialNext");
         Engine.Run(20);
         Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
         Engine.Run(1);
@@ -99,9 +64,9 @@ public class ServiceTests
     [Fact]
     public void J19_Settings_LanguageAndSoundStoredAndObeyed()
     {
-        Menu();
+        TestKit.Menu();
         Assert.True(Playing("menu_music"));
-        Click("SettingsButton", "MusicButton", "SoundButton", "RuButton");
+        TestKit.Click("SettingsButton", "MusicButton", "SoundButton", "RuButton");
 
         Assert.Equal("ru", PlayerPrefs.GetString("LANGUAGE"));
         Assert.Equal("Настройки", GameObject.Find("Title").GetComponent<UILabel>().text);
@@ -114,7 +79,7 @@ public class ServiceTests
         Engine.Run(3);
         Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
         Assert.False(Playing("menu_music"));
-        Click("SettingsButton");
+        TestKit.Click("SettingsButton");
         Assert.Equal("checkbox_inactive", GameObject.Find("SoundButton").GetComponent<UISprite>().spriteName);
     }
 
@@ -128,18 +93,18 @@ public class ServiceTests
         PlayerPrefs.Save();
         TestKit.Restart();
         Engine.Run(3);
-        Click("ShopButton");
+        TestKit.Click("ShopButton");
         Assert.NotNull(GameObject.Find("shopTutorial"));
         Assert.Equal(1, PlayerPrefs.GetInt("TUTORIAL_SHOP"));
-        Click("TutorialClose", "ShopPanelClose", "ShopButton");
+        TestKit.Click("TutorialClose", "ShopPanelClose", "ShopButton");
         Assert.Null(GameObject.Find("shopTutorial"));
     }
 
     [Fact]
     public void J21_VideoPaysOncePerCooldown()
     {
-        Menu();
-        Click("AdsButton");
+        TestKit.Menu();
+        TestKit.Click("AdsButton");
         Assert.Equal(GameData.StartCrystals + Player.ADSRewarCrystals, Player.Crystals);
         Assert.Null(GameObject.Find("AdsButton"));
 
@@ -152,13 +117,13 @@ public class ServiceTests
     [Fact]
     public void J21_RatePrompt_ThreeAnswers()
     {
-        Menu();
-        Click("VoteTestButton", "VoteLater");
+        TestKit.Menu();
+        TestKit.Click("VoteTestButton", "VoteLater");
         Assert.True(long.Parse(PlayerPrefs.GetString(PlayerDataHolder.VOTE_TIME)) > System.DateTime.Now.Ticks);
         Assert.Null(GameObject.Find("votePanel"));
-        Click("VoteTestButton", "VoteRate");
+        TestKit.Click("VoteTestButton", "VoteRate");
         Assert.Equal("0", PlayerPrefs.GetString(PlayerDataHolder.VOTE_TIME));
-        Click("VoteTestButton", "VoteNever");
+        TestKit.Click("VoteTestButton", "VoteNever");
         Assert.Equal("-1", PlayerPrefs.GetString(PlayerDataHolder.VOTE_TIME));
         Assert.False(Player.CanVote());
     }
@@ -166,12 +131,12 @@ public class ServiceTests
     [Fact]
     public void J21_UpdateBonus_OncePerVersion_FirstPartRewardRefusedWithoutThatApp()
     {
-        Menu(() =>
+        TestKit.Menu(() =>
         {
             PlayerPrefs.DeleteKey(AppUpdatePanel.APPLICATION_VERSION);
             PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS, JsonHelper.ToJson(new[] { 1, 2, 3 }, new[] { 3, 2, 0 }));
         });
-        Click("UpdateClose");
+        TestKit.Click("UpdateClose");
         Assert.Equal(GameData.StartGold + 500, Player.Gold);
         Assert.Equal(GameData.StartCrystals + 30, Player.Crystals);
 
@@ -186,15 +151,15 @@ public class ServiceTests
     [Fact]
     public void J21_DoubleGoldVideo_AfterAWinFromMissionThree()
     {
-        Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS, JsonHelper.ToJson(new[] { 1, 2, 3 }, new[] { 3, 3, 0 })));
-        Click("Planet0", "Mission3", "StartMissionButton");
+        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS, JsonHelper.ToJson(new[] { 1, 2, 3 }, new[] { 3, 3, 0 })));
+        TestKit.Click("Planet0", "Mission3", "StartMissionButton");
         Engine.Run(8);
-        Click("NextWaveButton", "NextWaveButton", "NextWaveButton");
+        TestKit.Click("NextWaveButton", "NextWaveButton", "NextWaveButton");
         Engine.Run(60);
         Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
         Engine.Run(2);
         int gold = Player.Gold;
-        Click("DoubleGoldButton");
+        TestKit.Click("DoubleGoldButton");
 
         Assert.Equal(gold + 120, Player.Gold);
         Assert.Null(GameObject.Find("DoubleGoldButton"));
@@ -224,14 +189,14 @@ public class ServiceTests
     {
         Battle();
         GameSceneButtons buttons = Object.FindObjectOfType<GameSceneButtons>();
-        Click("TutorialNext", "TutorialNext", "TutorialNext", "GameSettingsButton");
+        TestKit.Click("TutorialNext", "TutorialNext", "TutorialNext", "GameSettingsButton");
         Assert.True(buttons.IsGamePaused);
-        Click("GameSettingsClose");
+        TestKit.Click("GameSettingsClose");
         Assert.False(buttons.IsGamePaused);
-        Click("PauseButton", "GameSettingsButton", "GameSettingsClose");
+        TestKit.Click("PauseButton", "GameSettingsButton", "GameSettingsClose");
         Assert.True(buttons.IsGamePaused);
 
-        Click("SoundToggle");
+        TestKit.Click("SoundToggle");
         Assert.Equal(0, PlayerPrefs.GetInt(AudioManager.MUSICPREFS_ENABLE));
         Assert.Equal(0, PlayerPrefs.GetInt(AudioManager.SOUNDPREFS_ENABLE));
         Assert.Equal("sound_off", GameObject.Find("SoundToggle").GetComponent<UISprite>().spriteName);
@@ -242,16 +207,16 @@ public class ServiceTests
     {
         TestKit.Start();
         Engine.Run(4.5f);
-        Click("TowerHint");
+        TestKit.Click("TowerHint");
         Assert.NotNull(GameObject.Find("TowerHint"));
-        Click("TowerHint");
+        TestKit.Click("TowerHint");
         Assert.Null(GameObject.Find("TowerHint"));
 
         Engine.Run(2);
         Assert.True(Object.FindObjectOfType<GameSceneButtons>().IsGamePaused);
-        Click("TutorialNext");
+        TestKit.Click("TutorialNext");
         Assert.NotNull(GameObject.Find("towerTutorial"));
-        Click("TutorialNext", "TutorialNext");
+        TestKit.Click("TutorialNext", "TutorialNext");
         Assert.Null(GameObject.Find("BattleTutorial"));
         Assert.False(Object.FindObjectOfType<GameSceneButtons>().IsGamePaused);
     }
@@ -259,16 +224,16 @@ public class ServiceTests
     [Fact]
     public void OptionsWindow_LanguageFromTheButtonsName_KeptForTheNextStart_NewPlayerGetsNoUpdateBonus()
     {
-        Menu();
+        TestKit.Menu();
         Assert.Null(GameObject.Find("UpdateClose"));
         Assert.Equal(GameData.StartGold, Player.Gold);
 
-        Click("OptionsButton", "RussinButton");
+        TestKit.Click("OptionsButton", "RussinButton");
         Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
         TestKit.Restart();
         Engine.Run(3);
         Assert.Equal("ru", LocalizationManager.CurrentLanguageCode);
-        Click("OptionsButton", "EnglishButton");
+        TestKit.Click("OptionsButton", "EnglishButton");
         Assert.Equal("en", PlayerPrefs.GetString("LANGUAGE"));
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +18,11 @@ public static class TestKit
         ClearMessenger();
         Engine.Reset();
         I2.Loc.LocalizationManager.CurrentLanguageCode = "en";
+        // The ad and sign-in services live on through Engine.Reset (no OnDestroy): earlier tests' panels would stay
+        // subscribed to the ad and their achievements reported. A new run of the game starts without both.
+        foreach (string e in new[] { "OnAdLoaded", "OnAdRewarded" })
+            typeof(RewardBasedVideoAd).GetField(e, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(RewardBasedVideoAd.Instance, null);
+        ((IDictionary)typeof(Social).GetField("progress", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
     }
 
     /// <summary>The host's start (boot scene) on empty PlayerPrefs.</summary>
@@ -31,6 +37,27 @@ public static class TestKit
     {
         ClearMessenger();
         Scenes.Start();
+    }
+
+    /// <summary>A saved game (first run, then a second start) in the main menu; <paramref name="before"/> edits the save first.</summary>
+    public static void Menu(Action before = null)
+    {
+        Start();
+        Engine.Run(1);
+        before?.Invoke();
+        PlayerPrefs.Save();
+        Restart();
+        Engine.Run(3);
+    }
+
+    /// <summary>Taps each named button in turn, as the host's click does, with two seconds after each.</summary>
+    public static void Click(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            Program.Execute(new[] { "click", name });
+            Engine.Run(2);
+        }
     }
 
     static void ClearMessenger()
