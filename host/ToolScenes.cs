@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.SceneManagement;
 
 /// <summary>Scenes for the tools: the AI player and balancer, the level editor, the test and trailer scripts.</summary>
 public static class ToolScenes
@@ -113,12 +114,14 @@ public static class ToolScenes
     }
 
     /// <summary>
-    /// The balancer, loaded beside the chosen mission's battle: its starting balance makes each wave of packs of that
-    /// wave's units, it plays the level as the AI player does and, at the end, makes the waves harder or easier.
+    /// The balancer, loaded before the chosen mission's battle and kept across its loads: once the battle is loaded its
+    /// starting balance makes each wave of packs of that wave's units, it plays the level as the AI player does and, at
+    /// the end, makes the waves harder or easier and plays the level again.
     /// </summary>
     static void BuildBalancer()
     {
         var balancer = new GameObject("AIBalancer").AddComponent<AIBalancer>();
+        SceneManager.sceneLoaded += (scene, mode) => balancer.IsActivated |= scene.name != BalancerScene;
         balancer.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData();
         balancer.TowersData = DamageTable();
         balancer.CurrentStrategy = Strategy();
@@ -137,7 +140,6 @@ public static class ToolScenes
         balancer.TimeBeforeWave = 10;
         balancer.MaxFullCycle = 2;
         balancer.TimeBetweenActions = 1;
-        balancer.IsActivated = true;
     }
 
     /// <summary>The recorded damage rows (plot, wave, tower type, spawn, damage) shipped beside the game's data.</summary>

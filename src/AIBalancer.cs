@@ -974,6 +974,11 @@ public partial class AIBalancer : MonoBehaviour {
     }
 
     private void Restart () {
+        isFinished = true;
+        newBalance.Copy (CurrentSpawner);
+        Name = SceneManager.GetActiveScene ().name;
+        SceneManager.sceneUnloaded += OnUnload;
+        SceneManager.UnloadSceneAsync (SceneManager.GetActiveScene ());
     }
 
     private void OnUnload (Scene arg0) {

@@ -199,7 +199,8 @@ public class SpawnManager : MonoBehaviour {
                 }
 
 
-                PoolSpawner.SpawnUnit(data.Units[i], waveNum, path[data.Path], path[data.Path].BasePath[0].position, 0);
+                UnitBase unit = PoolSpawner.SpawnUnit(data.Units[i], waveNum, path[data.Path], path[data.Path].BasePath[0].position, 0);
+                if (AIBalancer.Link != null) unit.gameObject.AddComponent<UnitDataGatherer>().Init(waveNum, (short)data.Path);
                 
                 tmp = data.Units[i].model.ToString();
                 // Each unit model is announced to the encyclopedia only once.

@@ -27,6 +27,30 @@ public class ToolTests
         Assert.Equal(edited, Layout(map.GetChild(0), map.GetChild(1), map.GetChild(2), Object.FindObjectOfType<DropZonesController>().transform));
     }
 
+    /// <summary>
+    /// J22: the balancer, loaded before mission 1's battle, builds and upgrades towers from the recorded damage table;
+    /// when the first wave takes more souls than it may, it makes that wave easier and replays the level with it.
+    /// </summary>
+    [Fact]
+    public void J22_TheBalancerPlaysTheLevelAndReplaysItWithAnEasierWave()
+    {
+        TestKit.Start();
+        Engine.Run(4);
+        SceneManager.LoadScene(ToolScenes.BalancerScene);
+        Engine.Frame();
+        SceneManager.LoadScene(Mission.BattleSceneNameTerran);
+        Engine.Run(3);
+        float Wave0Hp() => Object.FindObjectOfType<SpawnManager>().CurrentLevelData[0].SpawnDatas.SelectMany(s => s.Units).Sum(u => u?.MaxHp ?? 0);
+        float hp = Wave0Hp();
+        Assert.Equal(new[] { "1:Gauss:2", "2:Gauss:1" }, Object.FindObjectsOfType<TowerBase>().Select(t => t.MyDropArea.id + ":" + t.MyTowerType + ":" + t.Level).OrderBy(x => x));
+        int loads = 0;
+        SceneManager.sceneLoaded += (scene, mode) => loads++;
+
+        Engine.Run(30);
+        Assert.Equal(1, loads);
+        Assert.True(Wave0Hp() < hp);
+    }
+
     /// <summary>Map objects by prefab name, place and scale; path points; the extra path graph; plots with ids and lock points.</summary>
     static List<string> Layout(Transform map, Transform paths, Transform dopPaths, Transform plots)
     {
