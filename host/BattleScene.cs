@@ -13,7 +13,7 @@ public static class BattleScene
 
     public static void Build(MapRaceType race)
     {
-        Transform root = new GameObject("BattleScene").AddComponent<UIRoot>().transform;
+        Transform root = new GameObject("BattleScene").transform;
         GameObject unitsMap = new GameObject("UnitsMap");
         TouchCamera camera = SceneKit.Add<TouchCamera>("Camera");
 

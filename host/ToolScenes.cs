@@ -111,6 +111,15 @@ public static class ToolScenes
         ai.CurrentStrategy = Strategy();
         ai.TimeBetweenActions = 1;
         ai.IsActivated = true;
+        // The damage overlay: cubes over each plot for the recorded damage of all waves by both tower types.
+        ai.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData(DamageTable());
+        var overlay = ai.gameObject.AddComponent<MapDataVisualizer>();
+        overlay.Types = Strategy().TowersToUse;
+        overlay.WaveOption = -1;
+        overlay.ShowDamageOutput = true;
+        overlay.RefreshRate = 30;
+        overlay.scale = 5;
+        overlay.Colors = new[] { Color.green, Color.red };
     }
 
     /// <summary>
@@ -122,7 +131,9 @@ public static class ToolScenes
     {
         var balancer = new GameObject("AIBalancer").AddComponent<AIBalancer>();
         SceneManager.sceneLoaded += (scene, mode) => balancer.IsActivated |= scene.name != BalancerScene;
-        balancer.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData();
+        var evaluator = balancer.gameObject.AddComponent<TowerEvaluator>();
+        evaluator.data = new TowerLevelData();
+        evaluator.TowerTypesToBalance = new[] { TowerType.Default, TowerType.Gauss };
         balancer.TowersData = DamageTable();
         balancer.CurrentStrategy = Strategy();
         balancer.startingBalance = ScriptableObject.CreateInstance<StartingBalance>();

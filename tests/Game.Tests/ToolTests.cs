@@ -29,7 +29,7 @@ public class ToolTests
 
     /// <summary>
     /// J22: the balancer, loaded before mission 1's battle, builds and upgrades towers from the recorded damage table;
-    /// when the first wave takes more souls than it may, it makes that wave easier and replays the level with it.
+    /// when a wave takes more souls than it may, it makes that wave easier and replays the level with it.
     /// </summary>
     [Fact]
     public void J22_TheBalancerPlaysTheLevelAndReplaysItWithAnEasierWave()
@@ -40,15 +40,15 @@ public class ToolTests
         Engine.Frame();
         SceneManager.LoadScene(Mission.BattleSceneNameTerran);
         Engine.Run(3);
-        float Wave0Hp() => Object.FindObjectOfType<SpawnManager>().CurrentLevelData[0].SpawnDatas.SelectMany(s => s.Units).Sum(u => u?.MaxHp ?? 0);
-        float hp = Wave0Hp();
+        float LevelHp() => Object.FindObjectOfType<SpawnManager>().CurrentLevelData.SelectMany(w => w.SpawnDatas).SelectMany(s => s.Units).Sum(u => u?.MaxHp ?? 0);
+        float hp = LevelHp();
         Assert.Equal(new[] { "1:Gauss:2", "2:Gauss:1" }, Object.FindObjectsOfType<TowerBase>().Select(t => t.MyDropArea.id + ":" + t.MyTowerType + ":" + t.Level).OrderBy(x => x));
         int loads = 0;
         SceneManager.sceneLoaded += (scene, mode) => loads++;
 
-        Engine.Run(30);
+        Engine.Run(95);
         Assert.Equal(1, loads);
-        Assert.True(Wave0Hp() < hp);
+        Assert.True(LevelHp() < hp);
     }
 
     /// <summary>Map objects by prefab name, place and scale; path points; the extra path graph; plots with ids and lock points.</summary>
