@@ -123,7 +123,7 @@ public static class ToolScenes
     }
 
     /// <summary>
-    /// The balancer, loaded before the chosen mission's battle and kept across its loads: once the battle is loaded its
+    /// The balancer, loaded with the chosen mission (before its battle) and kept across its loads: once the battle is loaded its
     /// starting balance makes each wave of packs of that wave's units, it plays the level as the AI player does and, at
     /// the end, makes the waves harder or easier and plays the level again.
     /// </summary>
