@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.SceneManagement;
 
 /// <summary>Scenes for the tools: the AI player and balancer, the level editor, the test and trailer scripts.</summary>
 public static class ToolScenes
@@ -110,16 +111,29 @@ public static class ToolScenes
         ai.CurrentStrategy = Strategy();
         ai.TimeBetweenActions = 1;
         ai.IsActivated = true;
+        // The damage overlay: cubes over each plot for the recorded damage of all waves by both tower types.
+        ai.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData(DamageTable());
+        var overlay = ai.gameObject.AddComponent<MapDataVisualizer>();
+        overlay.Types = Strategy().TowersToUse;
+        overlay.WaveOption = -1;
+        overlay.ShowDamageOutput = true;
+        overlay.RefreshRate = 30;
+        overlay.scale = 5;
+        overlay.Colors = new[] { Color.green, Color.red };
     }
 
     /// <summary>
-    /// The balancer, loaded beside the chosen mission's battle: its starting balance makes each wave of packs of that
-    /// wave's units, it plays the level as the AI player does and, at the end, makes the waves harder or easier.
+    /// The balancer, loaded with the chosen mission (before its battle) and kept across its loads: once the battle is loaded its
+    /// starting balance makes each wave of packs of that wave's units, it plays the level as the AI player does and, at
+    /// the end, makes the waves harder or easier and plays the level again.
     /// </summary>
     static void BuildBalancer()
     {
         var balancer = new GameObject("AIBalancer").AddComponent<AIBalancer>();
-        balancer.gameObject.AddComponent<TowerEvaluator>().data = new TowerLevelData();
+        SceneManager.sceneLoaded += (scene, mode) => balancer.IsActivated |= scene.name != BalancerScene;
+        var evaluator = balancer.gameObject.AddComponent<TowerEvaluator>();
+        evaluator.data = new TowerLevelData();
+        evaluator.TowerTypesToBalance = new[] { TowerType.Default, TowerType.Gauss };
         balancer.TowersData = DamageTable();
         balancer.CurrentStrategy = Strategy();
         balancer.startingBalance = ScriptableObject.CreateInstance<StartingBalance>();
@@ -137,7 +151,6 @@ public static class ToolScenes
         balancer.TimeBeforeWave = 10;
         balancer.MaxFullCycle = 2;
         balancer.TimeBetweenActions = 1;
-        balancer.IsActivated = true;
     }
 
     /// <summary>The recorded damage rows (plot, wave, tower type, spawn, damage) shipped beside the game's data.</summary>

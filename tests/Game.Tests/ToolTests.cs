@@ -27,6 +27,29 @@ public class ToolTests
         Assert.Equal(edited, Layout(map.GetChild(0), map.GetChild(1), map.GetChild(2), Object.FindObjectOfType<DropZonesController>().transform));
     }
 
+    /// <summary>
+    /// J22: the balancer, loaded with mission 2, builds and upgrades towers in its battle from the recorded damage table;
+    /// when a wave takes more souls than it may, it makes that wave easier and replays the level with it.
+    /// </summary>
+    [Fact]
+    public void J22_TheBalancerPlaysTheLevelAndReplaysItWithAnEasierWave()
+    {
+        TestKit.Start();
+        Engine.Run(4);
+        DataHolder.Link.LoadMission(GameData.Missions[1]);
+        SceneManager.LoadScene(ToolScenes.BalancerScene, LoadSceneMode.Additive);
+        Engine.Run(6);
+        float LevelHp() => Object.FindObjectOfType<SpawnManager>().CurrentLevelData.SelectMany(w => w.SpawnDatas).SelectMany(s => s.Units).Sum(u => u?.MaxHp ?? 0);
+        float hp = LevelHp();
+        Assert.NotEmpty(Object.FindObjectsOfType<TowerBase>());
+        int loads = 0;
+        SceneManager.sceneLoaded += (scene, mode) => loads++;
+
+        Engine.Run(100);
+        Assert.Equal(1, loads);
+        Assert.True(LevelHp() < hp);
+    }
+
     /// <summary>Map objects by prefab name, place and scale; path points; the extra path graph; plots with ids and lock points.</summary>
     static List<string> Layout(Transform map, Transform paths, Transform dopPaths, Transform plots)
     {
