@@ -110,6 +110,7 @@ public static class GameData
         if (m is RangeUp) m.TowerRangeBonus = 0.1f * level;
         if (m is AttackSpeedUp) m.TowerAtkSpeedBonus = 0.1f * level;
         if (m is AOEUp) m.TowerAOEBonus = 0.1f * level;
+        if (m is AOEOnKillModule blast) blast.AOE = 2 + level;
         for (Type t = kind; t != typeof(ModulePrototype); t = t.BaseType)
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
             {

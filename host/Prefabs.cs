@@ -115,6 +115,8 @@ public static class Prefabs
     {
         GameObject go = new GameObject("Unit");
         go.transform.SetParent(holder, false);
+        // Units' layer 9: the on-kill blasts look for colliders with the layer mask 512.
+        go.layer = 9;
         go.AddComponent<NavMeshAgent>();
         go.AddComponent<UnitTarget>();
         go.AddComponent<Movement>();
