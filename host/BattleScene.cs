@@ -34,6 +34,7 @@ public static class BattleScene
         Set(effects, "SpecialDictionary", Prefabs.Effects);
         Set(effects, "unitsRevenuePrefab", SceneKit.Add<EnergyText>("EnergyText", effects.transform).gameObject);
         Set(effects, "auraBallPrefab", SceneKit.Add<AuraBallVisual>("AuraBall", effects.transform).gameObject);
+        effects.AOEDamageOnKill = SceneKit.Add<AOEOnKillVisualEffect>("AOEOnKillEffect", effects.transform);
         Hold(effects);
 
         MapCreator map = new GameObject("MapCreator").AddComponent<MapCreator>();

@@ -19,12 +19,13 @@ public class BattleTests
         Engine.Run(5);
     }
 
-    /// <summary>Mission 2 loaded as the map's mission button does (no tutorial), its curtain open; the second tower opened first if asked.</summary>
-    static void StartMission2(bool secondTower = false)
+    /// <summary>Mission 2 loaded as the map's mission button does (no tutorial), its curtain open; the second tower opened first if asked, its first slots fitted with the modules given.</summary>
+    static void StartMission2(bool secondTower = false, params string[] secondTowerModules)
     {
         TestKit.Start();
         Engine.Run(4);
         if (secondTower) PlayerDataHolder.Link.UnlockPrototype(1);
+        for (int i = 0; i < secondTowerModules.Length; i++) PlayerDataHolder.Link.SetModuleToPrototype(1, i, secondTowerModules[i]);
         DataHolder.Link.LoadMission(GameData.Missions[1]);
         ListBuilds();
         Engine.Run(4);
@@ -173,6 +174,25 @@ public class BattleTests
         Assert.Equal(3, kills);
         Assert.Equal(new[] { 2f }, paid);
         Assert.Equal(1, tower.Energy);
+    }
+
+    /// <summary>AOEDamageOnKill and AOESlowOnKill on the second tower: its first kill blasts the unit behind, which is hurt and slowed.</summary>
+    [Fact]
+    public void J8_KillBlastHurtsAndSlowsTheUnitBehind()
+    {
+        StartMission2(true, "AOEDamageOnKill_1", "AOESlowOnKill_1");
+        Messenger<float>.Broadcast("add_energy", 300f);
+        Build("DropArea_1", "Prototype_1");
+        built[0].gameObject.SendMessage("OnClick");
+        Click("UpgradeWithMod_0");
+        Click("UpgradeWithMod_1");
+        UnitBase killed = null;
+        Messenger<IBaseInfo>.AddListener("Object_Die_Start", b => killed = killed ?? (UnitBase)b);
+        for (int i = 0; i < 300 && killed == null; i++) Engine.Frame();
+
+        UnitBase behind = Units().Single(u => u != killed && u.HP < u.MaxHP);
+        Assert.Equal(typeof(AOESlowOnKill), behind.GetComponent<Buff>().BuffType);
+        Assert.True(behind.GetComponent<Movement>().MoveSpeed < LevelsData.Units[0].MoveSpeed);
     }
 
     /// <summary>The chosen skill (double damage) boosts the towers once a battle; x2 and pause set the time scale, resume keeps x2.</summary>
