@@ -14,6 +14,8 @@ public static class ToolScenes
     public const string EditorScene = "LevelEditor";
     public const string AIPlayerScene = "AIPlayerBattle";
     public const string BalancerScene = "BalancerBattle";
+    public const string RecorderScene = "TowerRecorder";
+    public const string WaveCreatorScene = "WaveCreator";
 
     public static void Register()
     {
@@ -21,6 +23,8 @@ public static class ToolScenes
         Engine.AddScene(EditorScene, 11, BuildEditor);
         Engine.AddScene(AIPlayerScene, 12, BuildAIPlayer);
         Engine.AddScene(BalancerScene, 13, BuildBalancer);
+        Engine.AddScene(RecorderScene, 14, BuildRecorder);
+        Engine.AddScene(WaveCreatorScene, 15, BuildWaveCreator);
     }
 
     /// <summary>The trailer, test and debug scripts, each on the objects it works with.</summary>
@@ -151,6 +155,30 @@ public static class ToolScenes
         balancer.TimeBeforeWave = 10;
         balancer.MaxFullCycle = 2;
         balancer.TimeBetweenActions = 1;
+    }
+
+    /// <summary>
+    /// The damage recorder, loaded beside a battle: on the balancer's object (left off, it only marks each spawned unit with its
+    /// wave and spawn), it builds both tower types on every plot and records their damage per plot, wave and spawn.
+    /// </summary>
+    static void BuildRecorder()
+    {
+        var evaluator = new GameObject("AIBalancer").AddComponent<AIBalancer>().gameObject.AddComponent<TowerEvaluator>();
+        evaluator.data = new TowerLevelData();
+        evaluator.TowerTypesToBalance = new[] { TowerType.Default, TowerType.Gauss };
+        evaluator.units = new List<UnitTarget>();
+    }
+
+    /// <summary>The wave creator: packs of 4 to 6 of the game's units, five waves growing by 1.3 to 1000 energy in all.</summary>
+    static void BuildWaveCreator()
+    {
+        var creator = new GameObject("WaveCreator").AddComponent<WaveCreator>();
+        creator.waveScriptableItem = ScriptableObject.CreateInstance<WaveItemObject>();
+        Set(creator, "sourceUnitsData", LevelsData.Units.ToList());
+        Set(creator, "minEnergyUnit", 5);
+        Set(creator, "maxEnergyUnit", 8);
+        Set(creator, "countNewPaks", 20);
+        Set(creator, "EnergyForLevel", 1000);
     }
 
     /// <summary>The recorded damage rows (plot, wave, tower type, spawn, damage) shipped beside the game's data.</summary>

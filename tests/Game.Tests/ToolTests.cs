@@ -50,6 +50,27 @@ public class ToolTests
         Assert.True(LevelHp() < hp);
     }
 
+    /// <summary>
+    /// J22: the wave creator makes packs of the game's units and five waves of them, each about its share of the level's
+    /// energy in a series growing by 1.3, and saves them into its wave list.
+    /// </summary>
+    [Fact]
+    public void J22_TheWaveCreatorMakesWavesOfPacksGrowingByItsRatio()
+    {
+        TestKit.Start();
+        SceneManager.LoadScene(ToolScenes.WaveCreatorScene);
+        Engine.Frame();
+        var creator = Object.FindObjectOfType<WaveCreator>();
+        creator.AddNewPack();
+        creator.GenerateLevelData();
+        creator.SaveDataToObject();
+
+        var energies = creator.waveScriptableItem.WaveList.Select(w => w.SpawnDatas.Single().Units.Sum(u => u?.Energy ?? 0)).ToList();
+        Assert.Equal(5, energies.Count);
+        foreach (var (energy, share) in energies.Zip(new[] { 110, 143, 185, 240, 312 }))
+            Assert.InRange(energy, share * 0.85, share * 1.1);
+    }
+
     /// <summary>Map objects by prefab name, place and scale; path points; the extra path graph; plots with ids and lock points.</summary>
     static List<string> Layout(Transform map, Transform paths, Transform dopPaths, Transform plots)
     {
