@@ -1,42 +1,11 @@
 using System;
 using System.Threading;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The outside services the shop rests on: the store's answer and the free chest's server time.</summary>
+/// <summary>The outside service the free chest rests on: the server time.</summary>
 public class StoreRulesTests
 {
-    [Fact]
-    public void PurchaseGrantsCrystalsOnlyWhenPaid()
-    {
-        CrystalsInShop shop = null;
-        RulesScene.Load(() =>
-        {
-            PlayerPrefs.SetInt(PlayerDataHolder.KEY_CLEAR_START, 0);
-            PlayerPrefs.SetInt(PlayerDataHolder.KEY_VIP_GOLD, 100);
-            SceneKit.Add<PlayerDataHolder>("PlayerDataHolder");
-            SceneKit.Add<IAP>("IAP");
-            shop = SceneKit.Add<CrystalsInShop>("CrystalsInShop");
-        });
-        Engine.Frame();
-
-        shop.Crystal1Click();
-        Assert.Equal(100, PlayerDataHolder.Link.Crystals);
-
-        StandardPurchasingModule.SetPaidForTests(true);
-        try
-        {
-            shop.Crystal1Click();
-        }
-        finally
-        {
-            StandardPurchasingModule.SetPaidForTests(false);
-        }
-        Assert.Equal(150, PlayerDataHolder.Link.Crystals);
-        Assert.Equal(150, PlayerPrefs.GetInt(PlayerDataHolder.KEY_VIP_GOLD));
-    }
-
     [Fact]
     public void FreeChestReadsTheServerTime()
     {

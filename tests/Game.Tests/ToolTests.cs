@@ -61,7 +61,15 @@ public class ToolTests
         SceneManager.LoadScene(ToolScenes.WaveCreatorScene);
         Engine.Frame();
         var creator = Object.FindObjectOfType<WaveCreator>();
-        creator.AddNewPack();
+        // As its user would: four packs a wave, and a pack of marines for each wave's share (5 energy each) added in turn.
+        Set(creator, "maxCountsPack", 4);
+        Set(creator, "maxEnergyUnit", 5);
+        foreach (int size in new[] { 5, 7, 9, 12, 15 })
+        {
+            Set(creator, "minNumberOfUnits", size);
+            Set(creator, "maxNumberOfUnit", size);
+            creator.AddNewPack();
+        }
         creator.GenerateLevelData();
         creator.SaveDataToObject();
 
@@ -69,6 +77,30 @@ public class ToolTests
         Assert.Equal(5, energies.Count);
         foreach (var (energy, share) in energies.Zip(new[] { 110, 143, 185, 240, 312 }))
             Assert.InRange(energy, share * 0.85, share * 1.1);
+    }
+
+    /// <summary>
+    /// J24: in the tools' scene the missile flies into the robot, which takes its damage and explodes; the trailer's
+    /// P key fades the stealth body in and then gives it back its normal material.
+    /// </summary>
+    [Fact]
+    public void J24_TheMissileBlowsUpTheRobot_AndTheTrailerKeySwitchesTheBody()
+    {
+        TestKit.Start();
+        SceneManager.LoadScene(ToolScenes.ScriptsScene);
+        Engine.Run(2);
+        Assert.Null(GameObject.Find("Missile"));
+        Assert.Equal(0, Object.FindObjectOfType<DestroyRobot>().CurrentPlayerhitpoints);
+        Assert.NotNull(GameObject.Find("Explosion"));
+
+        Renderer body = GameObject.Find("StealthBody").GetComponent<Renderer>();
+        Input.SetKey(KeyCode.P, true);
+        Engine.Frame();
+        Input.SetKey(KeyCode.P, false);
+        Engine.Run(0.5f);
+        Assert.StartsWith("Stealth", body.sharedMaterial.name);
+        Engine.Run(2);
+        Assert.Equal("Normal", body.sharedMaterial.name);
     }
 
     /// <summary>Map objects by prefab name, place and scale; path points; the extra path graph; plots with ids and lock points.</summary>
@@ -81,4 +113,7 @@ public class ToolTests
             .Concat(plots.GetComponentsInChildren<DropArea>().Select(d => d.name + d.id + d.transform.position + d.lockPathPoint?.name))
             .OrderBy(x => x).ToList();
     }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
 }
