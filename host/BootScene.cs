@@ -19,7 +19,9 @@ public static class BootScene
         Set(database, "skills", GameData.Skills);
         Set(database, "bonusData", GameData.BonusData);
         Set(database, "moduleCosts", new[] { 20, 40, 80, 160, 320 }.ToList());
-        Add<ComboResolver>().Combos = Prefabs.Combos.ToList();
+        ComboResolver combos = Add<ComboResolver>();
+        combos.Combos = Prefabs.Combos.ToList();
+        combos.PlainTower = Prefabs.PlainTower;
         Set(Add<AudioManager>(), "clips", GameData.Clips);
         Add<SpawnDelayHolder>();
         Add<UnitsClassScriptableObject>();

@@ -110,7 +110,7 @@ public static class MenuScene
         Tap(batteries[0].gameObject, "Powerup1", powerups.PowerupSmallClick);
         Tap(batteries[1].gameObject, "Powerup2", powerups.PowerupMediumClick);
         Tap(batteries[2].gameObject, "Powerup3", powerups.PowerupBigClick);
-        foreach (BlueprintView view in Many<BlueprintView>(blueprints, "Blueprint", Enum.GetValues(typeof(TowerType)).Length, 1, "views"))
+        foreach (BlueprintView view in Many<BlueprintView>(blueprints, "Blueprint", Prefabs.Combos.Count, 1, "views"))
         {
             Set(view, "modSprites", Many<UISprite>(view, "mod", 5, 0));
             Tap(view.gameObject, view.name, () => blueprints.OnBluePrintClick(view));
@@ -165,7 +165,7 @@ public static class MenuScene
         Tap(Get<LongButton>(upgrades, "rerollButton").gameObject, "RerollButton", upgrades.OnRerollClick);
         Close(manager, upgrades);
         Set(combos, "pip", info);
-        foreach (ComboSelectorView view in Many<ComboSelectorView>(combos, "Combo", Enum.GetValues(typeof(TowerType)).Length, 1, "comboViews"))
+        foreach (ComboSelectorView view in Many<ComboSelectorView>(combos, "Combo", Prefabs.Combos.Count, 1, "comboViews"))
         {
             Set(view, "modSprites", Many<UISprite>(view, "mod", 5, 0));
             Tap(Get<LongButton>(view, "insertButton").gameObject, "Insert" + view.name, () => combos.OnComboClick(view));

@@ -9,8 +9,10 @@ using UnityEngine.AI;
 /// <summary>The battle's prefabs (towers, units, their parts) and the combos, kept under an inactive holder.</summary>
 public static class Prefabs
 {
-    /// <summary>The combo towers for ComboResolver: the plain tower (no modules), a two-module combo and an aura tower.</summary>
+    /// <summary>The combo towers for ComboResolver: a two-module combo and an aura tower.</summary>
     public static List<Combo> Combos;
+    /// <summary>The plain tower (no modules), which ComboResolver keeps apart from the combos.</summary>
+    public static Combo PlainTower;
     /// <summary>EffectsVisualManager's special effects: the level-up flash (VolcanoV2's effect, as TowerManagerView asks).</summary>
     public static EffectsDictionary Effects;
     /// <summary>The HP bar the unit visuals load as "Models\hpBar".</summary>
@@ -29,9 +31,9 @@ public static class Prefabs
         foreach (Basis basis in GameData.Bases)
             towers[basis.name] = NewTower(basis.name, false);
         towers[AuraBasis] = NewTower(AuraBasis, true);
+        PlainTower = NewCombo(TowerType.Default, "BaseBasis");
         Combos = new List<Combo>
         {
-            NewCombo(TowerType.Default, "BaseBasis"),
             NewCombo(TowerType.Gauss, "Gauss", typeof(DamageUp), typeof(AttackSpeedUp)),
             NewCombo(TowerType.DamageAuraTower, AuraBasis, typeof(DamageAura)),
         };

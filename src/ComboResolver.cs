@@ -4,13 +4,15 @@ using UnityEngine;
 
 /// <summary>
 /// Holds every combo tower and finds the one a set of fitted modules makes. The plain tower is
-/// the combo without modules, so every module set makes at least that one.
+/// kept apart from Combos, which lists only the combos that modules make; every module set
+/// makes at least the plain tower.
 /// </summary>
 public class ComboResolver : MonoBehaviour
 {
     public static ComboResolver Link = null;
 
     public List<Combo> Combos = new List<Combo>();
+    public Combo PlainTower;
 
     /// <summary>
     /// The first instance becomes Link and survives scene loads; a later copy removes itself.
@@ -33,18 +35,17 @@ public class ComboResolver : MonoBehaviour
     /// </summary>
     public static Combo GetCombo(TowerType type)
     {
-        return Link.Combos.Find(x => x.MyTowerType == type);
+        return type == TowerType.Default ? Link.PlainTower : Link.Combos.Find(x => x.MyTowerType == type);
     }
 
     /// <summary>
     /// A combo is made when each of its modules matches a different fitted module by type, so
     /// two Burn in a combo need two Burn fitted. Of the combos made, the one with most modules
-    /// wins, the first listed on a tie. Returns null when not even a combo without modules is
-    /// listed.
+    /// wins, the first listed on a tie. When no combo is made, the plain tower.
     /// </summary>
     public Combo ResolveCombo(List<ModulePrototypeInterLayer> modules)
     {
-        Combo best = null;
+        Combo best = PlainTower;
         foreach (Combo combo in Combos)
         {
             if ((best == null || combo.Modules.Count > best.Modules.Count) && IsMadeBy(combo, modules))

@@ -77,7 +77,8 @@ public class BattleRulesTests
         Combo plain = MakeCombo(TowerType.Default);
         Combo gatling = MakeCombo(TowerType.Gatling, Module<DamageUp>(), Module<AttackSpeedUp>());
         Combo laser = MakeCombo(TowerType.Laser, Module<DamageUp>(), Module<DamageUp>());
-        resolver.Combos.AddRange(new[] { plain, gatling, laser });
+        resolver.PlainTower = plain;
+        resolver.Combos.AddRange(new[] { gatling, laser });
 
         Assert.Same(gatling, ComboResolver.Link.ResolveCombo(Fitted(Module<AttackSpeedUp>(), null, Module<RangeUp>(), Module<DamageUp>())));
         Assert.Same(laser, ComboResolver.Link.ResolveCombo(Fitted(Module<DamageUp>(), Module<DamageUp>())));

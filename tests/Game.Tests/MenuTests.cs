@@ -46,7 +46,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void J11_Shop_SpendsCrystalsForModulesAndDust_StoreRefusesUnpaid()
+    public void J11_Shop_SpendsCrystalsForModulesDustAndBlueprints_StoreRefusesUnpaid()
     {
         TestKit.Menu();
         TestKit.Click("ShopButton", "ShopModulesTab", "ShopMod3", "BuyModuleButton", "GiftOkButton");
@@ -59,6 +59,11 @@ public class MenuTests
         int crystals = Player.Crystals;
         TestKit.Click("ShopCrystalsTab", "Crystals1");
         Assert.Equal(crystals, Player.Crystals);
+
+        // The blueprint tab lists the combos, the one-module combo first; buying it opens that combo.
+        TestKit.Click("ShopBlueprintsTab", "Blueprint1", "ConfirmYesButton", "GiftOkButton");
+        Assert.Equal(crystals - 5, Player.Crystals);
+        Assert.True(EncyclopediaHolder.Link.IsTowerComboOpened(TowerType.DamageAuraTower));
     }
 
     /// <summary>Too few crystals: the module can't be bought and a dearer pack asks to go to the crystals tab.</summary>
