@@ -69,7 +69,7 @@ public static class BattleScene
         Set(creator, "defaultDropArea", nowhere);
         TowerManager manager = Add<TowerManager>("TowerManager", root);
         manager.gameObject.AddComponent<UIWidget>();
-        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", root);
+        TowerManagerView managerView = SceneKit.Add<TowerManagerView>("TowerManagerView", manager.transform);
         Set(managerView, "buffsOnTower", new[] { 1, 2, 3 }.Select(i => SceneKit.Add<BuffOnTowerView>("Buff" + i, managerView.transform)).ToArray());
         Set(managerView, "modsInTower", Enumerable.Range(0, 5).Select(i => SceneKit.Add<ApplyedTowerModuleView>("TowerMod_" + i, managerView.transform)).ToArray());
         Set(managerView, "upgradesWithMod", Enumerable.Range(0, 5).Select(i => SceneKit.Add<UpgradeTowerWithModuleView>("UpgradeWithMod_" + i, managerView.transform)).ToList());

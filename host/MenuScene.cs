@@ -173,7 +173,7 @@ public static class MenuScene
         SceneKit.Fill(combos);
         Close(manager, combos);
 
-        // Laboratory: fusion, atomize, stabilize; a long press that completes is a tap here.
+        // Laboratory: fusion, atomize, stabilize, each run by a button held for its time (the host's press and release).
         Set(lab, "shopPanel", shop);
         foreach (string field in new[] { "hideItemsWhenFuse", "hideItemsWhenAtomize", "hideItemsWhenStable" })
             Set(lab, field, Many(lab, field, 1));
@@ -194,8 +194,8 @@ public static class MenuScene
             ("stableLongButton", "StabilizeButton", lab.OnStableButtonClick) })
         {
             LongClickButton hold = Get<LongClickButton>(lab, field);
+            hold.name = name;
             hold.onClick.Add(new EventDelegate(click));
-            Tap(hold.gameObject, name, click);
         }
         Close(manager, lab);
 

@@ -37,6 +37,11 @@ public static class Program
                 GameObject target = GameObject.Find(arg) ?? throw new ArgumentException("no active object " + arg);
                 target.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
                 break;
+            case "press":
+            case "release":
+                GameObject held = GameObject.Find(arg) ?? throw new ArgumentException("no active object " + arg);
+                held.SendMessage("OnPress", words[0] == "press", SendMessageOptions.DontRequireReceiver);
+                break;
             case "call":
                 Call(arg, words.Skip(2).ToArray());
                 break;
@@ -48,7 +53,7 @@ public static class Program
                 foreach (var kv in PlayerPrefs.All()) Console.WriteLine(kv.Key + " = " + kv.Value);
                 break;
             default:
-                Console.WriteLine("commands: run SECONDS | click NAME | call Type.Method [args] | show | prefs | quit");
+                Console.WriteLine("commands: run SECONDS | click NAME | press NAME | release NAME | call Type.Method [args] | show | prefs | quit");
                 break;
         }
     }

@@ -46,11 +46,11 @@ namespace DG.Tweening
 
         internal static void Remove(Tween t) => tweens.Remove(t);
 
-        // Runs a callback; an exception in it is logged and does not stop the tween.
+        // Runs a callback; as DOTween's safe mode does, an exception in it is logged as a warning and does not stop the tween.
         internal static void Fire(TweenCallback callback)
         {
             try { callback?.Invoke(); }
-            catch (Exception e) { Debug.LogError("DOTween callback error: " + e); }
+            catch (Exception e) { Debug.LogWarning("DOTween: an error in a tween callback was taken care of: " + e.Message); }
         }
 
         private static void Step(float dt, float unscaledDt)

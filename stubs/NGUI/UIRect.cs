@@ -5,8 +5,14 @@ public abstract class UIRect : MonoBehaviour
 {
 	public abstract float alpha { get; set; }
 
+	// The nearest rect above, whether or not its object is active: a rect keeps its parent while hidden.
 	public UIRect parent
 	{
-		get { return transform.parent == null ? null : transform.parent.GetComponentInParent<UIRect>(); }
+		get
+		{
+			for (Transform t = transform.parent; t != null; t = t.parent)
+				if (t.GetComponent<UIRect>() is UIRect rect) return rect;
+			return null;
+		}
 	}
 }

@@ -74,6 +74,7 @@ public class BattleTests
     {
         StartBattle();
         Build("DropArea_3");
+        Assert.Null(GameObject.Find("TowerManagerView"));
         Click(built[0].name);
         Click("UpgradeWithMod_0");
         Assert.Equal(2, built[0].Level);
@@ -99,6 +100,8 @@ public class BattleTests
         Assert.Equal((int)(gauss.SpendEnergy * 0.7f), gauss.GetSellCost);
         Click("SellButton");
         Assert.Equal(energy + gauss.GetSellCost, Energy);
+        Engine.Run(1);
+        Assert.Null(GameObject.Find("TowerManagerView"));
     }
 
     [Fact]

@@ -164,24 +164,30 @@ public class MenuTests
         Assert.True(Player.PrototypeLevelIsMax(0));
     }
 
+    /// <summary>Each action runs when its button is held for its time; a shorter hold cancels.</summary>
     [Fact]
     public void J14_Laboratory_FusesAtomizesAndStabilizes()
     {
         TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES,
             JsonHelper.ToJson(new[] { "Burn_1", "FearUnstable_1" }, new[] { 2, 1 })));
-        TestKit.Click("LabButton", "LabMod1", "LabMod1", "FusionButton");
+        TestKit.Click("LabButton", "LabMod1", "LabMod1");
+        TestKit.Hold("FusionButton", 1);
+        Assert.Equal(2, Player.Modules["Burn_1"]);
+        TestKit.Hold("FusionButton", 2);
         Assert.Equal(1, Player.Modules["Burn_2"]);
         Assert.False(Player.Modules.ContainsKey("Burn_1"));
         Assert.Equal(GameData.StartDust - ScriptableObjectDatabase.GetModuleLevelUpCost(1), Player.Dust);
 
         int dust = Player.Dust;
-        TestKit.Click("LabStabilizeTab", "LabMod2", "StabilizeButton");
+        TestKit.Click("LabStabilizeTab", "LabMod2");
+        TestKit.Hold("StabilizeButton", 2);
         Assert.Equal(1, Player.Modules["Fear_1"]);
         Assert.False(Player.Modules.ContainsKey("FearUnstable_1"));
         Assert.Equal(dust - ScriptableObjectDatabase.GetStabilizationCost(1), Player.Dust);
 
         dust = Player.Dust;
-        TestKit.Click("LabAtomizeTab", "LabMod1", "AtomizeButton");
+        TestKit.Click("LabAtomizeTab", "LabMod1");
+        TestKit.Hold("AtomizeButton", 2);
         Assert.False(Player.Modules.ContainsKey("Burn_2"));
         Assert.Equal(dust + 75 + 2 * 25, Player.Dust);
     }
@@ -197,7 +203,7 @@ public class MenuTests
         });
         TestKit.Click("LabButton", "LabMod1", "LabMod1");
         Assert.Equal("3", GameObject.Find("mod1result").GetComponent<ModulePresenterOnLaboratory>().ModLevel.ToString());
-        TestKit.Click("FusionButton");
+        TestKit.Hold("FusionButton", 2);
         Assert.Equal(new[] { "Burn_1", "Burn_2" }, Player.Modules.Keys.OrderBy(k => k));
         Assert.Equal(5, Player.Dust);
         Assert.Equal("Not enough dust", Text("toastLabel"));

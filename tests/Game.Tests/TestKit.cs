@@ -60,6 +60,14 @@ public static class TestKit
         }
     }
 
+    /// <summary>Presses the named button, holds it for <paramref name="seconds"/> and lets go, as the host's press and release do.</summary>
+    public static void Hold(string name, float seconds)
+    {
+        Program.Execute(new[] { "press", name });
+        Engine.Run(seconds);
+        Program.Execute(new[] { "release", name });
+    }
+
     static void ClearMessenger()
     {
         Type table = typeof(Messenger).Assembly.GetType("MessengerInternal");

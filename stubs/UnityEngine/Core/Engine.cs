@@ -203,6 +203,8 @@ namespace UnityEngine
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) throw new NullReferenceException("routine is null");
+            // As Unity does, a destroyed behaviour can't be called on; a live one that is inactive only logs.
+            if (owner.destroyed) throw new NullReferenceException("the behaviour '" + owner.name + "' has been destroyed");
             if (!owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
