@@ -37,7 +37,7 @@ public static class GameData
     public static List<SkillData> Skills;
     public static DropAreaBonus BonusData;
     public static List<Chest> Chests;
-    /// <summary>Level 1 to 30: planet 0 Terran (1-10), 1 Zerg (11-20), 2 Protoss (21-30); LevelName "Level_N".</summary>
+    /// <summary>Level 1 to 40: planet 0 Terran (1-10), 1 Zerg (11-20), 2 Protoss (21-30), 3 Terran (31-40, 40 the final level); LevelName "Level_N".</summary>
     public static List<Mission> Missions;
     public static List<PlanetSciptableObject> Planets;
     public static List<AudioClip> Clips;
@@ -74,8 +74,8 @@ public static class GameData
         BonusData = Named<DropAreaBonus>("DropAreaBonus");
         BonusData.DamageBonus = BonusData.AtkSpeedBonus = BonusData.RangeBonus = 0.2f;
         Chests = new List<Chest> { NewChest("SmallChest", 40, SizeOfTarget.SMALL, 1), NewChest("BigChest", 120, SizeOfTarget.BIG, 3) };
-        Missions = Enumerable.Range(1, 3 * MissionsPerPlanet).Select(NewMission).ToList();
-        Planets = Enumerable.Range(0, 3).Select(NewPlanet).ToList();
+        Missions = Enumerable.Range(1, 4 * MissionsPerPlanet).Select(NewMission).ToList();
+        Planets = Enumerable.Range(0, 4).Select(NewPlanet).ToList();
         Clips = ClipNames.Select(n => AudioClip.Create(n, 44100, 1, 44100, false)).ToList();
         StartModules = new List<string> { "DamageUp_1", "RangeUp_1", "AttackSpeedUp_1", "Burn_1" };
     }
@@ -175,7 +175,7 @@ public static class GameData
         Mission m = Named<Mission>("Mission_" + level);
         m.Level = level;
         m.LevelName = "Level_" + level;
-        m.levelRace = level <= MissionsPerPlanet ? MapRaceType.Terran : level <= 2 * MissionsPerPlanet ? MapRaceType.Zerg : MapRaceType.Protos;
+        m.levelRace = new[] { MapRaceType.Terran, MapRaceType.Zerg, MapRaceType.Protos, MapRaceType.Terran }[(level - 1) / MissionsPerPlanet];
         m.StartEnergy = 90 + 5 * level;
         m.modules.Add(ModuleKinds[level % ModuleKinds.Length].Name + "_1");
         return m;
@@ -185,7 +185,7 @@ public static class GameData
     {
         PlanetSciptableObject p = Named<PlanetSciptableObject>("Planet_" + index);
         p.PlanetIndex = index;
-        p.PlanetRace = new[] { Race.TERRAN, Race.ZERG, Race.PROTOS }[index];
+        p.PlanetRace = new[] { Race.TERRAN, Race.ZERG, Race.PROTOS, Race.TERRAN }[index];
         p.MissionsStats = Missions.Skip(index * MissionsPerPlanet).Take(MissionsPerPlanet).ToArray();
         p.Positions = p.MissionsStats.Select((m, i) => new Vector3(100 * i, 50 * (i % 2), 0)).ToArray();
         p.LinePosition = new MissionLinePosition[MissionsPerPlanet];

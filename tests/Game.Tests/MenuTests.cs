@@ -23,18 +23,32 @@ public class MenuTests
         TestKit.Click("Planet1");
         Assert.Null(GameObject.Find("planetPanel"));
 
-        TestKit.Click("Planet0", "Mission1", "StartMissionButton");
+        TestKit.Click("Planet0");
+        Assert.StartsWith("Planet: First planet", Text("desc", "titleLabel"));
+        TestKit.Click("Mission1", "StartMissionButton");
         Assert.Equal(Mission.TestLoadingScene, SceneManager.GetActiveScene().name);
         Engine.Run(4);
         Assert.Equal(Mission.BattleSceneNameTerran, SceneManager.GetActiveScene().name);
         Assert.Equal(1, DataHolder.Link.mission.Level);
     }
 
+    /// <summary>Missions 1-39 won: mission 40 on the fourth planet runs the final level (slot 0 alone, 50 upgrades); its win opens hard mode.</summary>
     [Fact]
     public void J3_HardMode_OpensAfterFortyMissions_TogglesAndScalesTheMission()
     {
         TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
-            JsonHelper.ToJson(Enumerable.Range(1, 40).ToArray(), Enumerable.Repeat(1, 40).ToArray())));
+            JsonHelper.ToJson(Enumerable.Range(1, 40).ToArray(), Enumerable.Repeat(1, 39).Append(0).ToArray())));
+        Assert.Null(GameObject.Find("ChangeWorldButton"));
+        TestKit.Click("Planet3");
+        Assert.StartsWith("Planet: Fourth planet", Text("desc", "titleLabel"));
+        Engine.Run(3);
+        TestKit.Click("Mission10", "StartMissionButton");
+        Engine.Run(8);
+        Assert.Equal(50, DataHolder.Link.prototypes[0].MyUpgrades.Count);
+        Assert.Null(DataHolder.Link.prototypes[1].MyBasis);
+        Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
+        TestKit.Click("MainMenuButton");
+        Engine.Run(6);
         TestKit.Click("ChangeWorldButton");
 
         Assert.Equal(1, PlayerPrefs.GetInt("hard_level_key"));

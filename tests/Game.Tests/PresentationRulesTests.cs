@@ -15,7 +15,7 @@ public class PresentationRulesTests
         Transform main = RulesScene.Field<UIWidget>(panel, "mainWidget").transform;
         UIWidget shade = RulesScene.Field<UIWidget>(panel, "transparentWidget");
 
-        panel.Init(Race.TERRAN, 1);
+        panel.Init(Race.TERRAN, 0);
         Assert.Equal("Planet: First planet\nRace: Terrans", RulesScene.Field<UILabel>(panel, "titleLabel").text);
         Assert.Equal("The terran army walks the roads of this planet.", RulesScene.Field<UILabel>(panel, "descriptionLabel").text);
 
