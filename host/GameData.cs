@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 /// <summary>The game's data (the editor's assets), created in its plainest working form.</summary>
 public static class GameData
 {
-    /// <summary>Every concrete module kind; each is made at levels 1 to 3 as "Kind_level".</summary>
+    /// <summary>Every concrete module kind; each is made at levels 1 to 5 (the laboratory fuses up to 5) as "Kind_level".</summary>
     static readonly Type[] ModuleKinds =
     {
         typeof(DamageUp), typeof(RangeUp), typeof(AttackSpeedUp), typeof(AOEUp), typeof(LevelUp), typeof(Mirror),
@@ -67,7 +67,7 @@ public static class GameData
     static void CreateAssets()
     {
         Elements = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(NewElement).ToList();
-        Modules = ModuleKinds.SelectMany(k => new[] { 1, 2, 3 }.Select(level => NewModule(k, level))).ToList();
+        Modules = ModuleKinds.SelectMany(k => Enumerable.Range(1, 5).Select(level => NewModule(k, level))).ToList();
         Bases = new[] { "BaseBasis", "Arrows", "Laser", "Rocket", "Gauss", "Mortar", "Disruptor" }.Select(NewBasis).ToList();
         Upgrades = new[] { NewUpgrade("Damage", 0.05f, 0, 0), NewUpgrade("Range", 0, 0.05f, 0), NewUpgrade("AtkSpeed", 0, 0, 0.05f) };
         Skills = Enum.GetValues(typeof(SkillType)).Cast<SkillType>().Select(NewSkill).ToList();

@@ -173,15 +173,19 @@ public class MenuTests
         Assert.True(Player.PrototypeLevelIsMax(0));
     }
 
+    /// <summary>Two level-3 modules fuse into a level-4 one that a tower's slot takes into battle; then stabilize and atomize.</summary>
     [Fact]
     public void J14_Laboratory_FusesAtomizesAndStabilizes()
     {
-        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES,
-            JsonHelper.ToJson(new[] { "Burn_1", "FearUnstable_1" }, new[] { 2, 1 })));
+        TestKit.Menu(() =>
+        {
+            PlayerPrefs.SetInt(PlayerDataHolder.KEY_DUST, 500);
+            PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES, JsonHelper.ToJson(new[] { "Burn_3", "FearUnstable_1" }, new[] { 2, 1 }));
+        });
         TestKit.Click("LabButton", "LabMod1", "LabMod1", "FusionButton");
-        Assert.Equal(1, Player.Modules["Burn_2"]);
-        Assert.False(Player.Modules.ContainsKey("Burn_1"));
-        Assert.Equal(GameData.StartDust - ScriptableObjectDatabase.GetModuleLevelUpCost(1), Player.Dust);
+        Assert.Equal(1, Player.Modules["Burn_4"]);
+        Assert.False(Player.Modules.ContainsKey("Burn_3"));
+        Assert.Equal(500 - ScriptableObjectDatabase.GetModuleLevelUpCost(3), Player.Dust);
 
         int dust = Player.Dust;
         TestKit.Click("LabStabilizeTab", "LabMod2", "StabilizeButton");
@@ -190,9 +194,14 @@ public class MenuTests
         Assert.Equal(dust - ScriptableObjectDatabase.GetStabilizationCost(1), Player.Dust);
 
         dust = Player.Dust;
-        TestKit.Click("LabAtomizeTab", "LabMod1", "AtomizeButton");
-        Assert.False(Player.Modules.ContainsKey("Burn_2"));
-        Assert.Equal(dust + 75 + 2 * 25, Player.Dust);
+        TestKit.Click("LabAtomizeTab", "LabMod2", "AtomizeButton");
+        Assert.False(Player.Modules.ContainsKey("Fear_1"));
+        Assert.Equal(dust + 75 + 25, Player.Dust);
+
+        TestKit.Click("ModuleActionPanelClose", "PrototypesButton", "Prototype1", "Slot1", "ProtoMod1");
+        Assert.Equal("Burn_4", Player.Prototypes[0].MyModes[0]);
+        DataHolder.Link.LoadMission(GameData.Missions[1]);
+        Assert.Equal(4, DataHolder.Link.prototypes[0].MyModes[0].module.level);
     }
 
     /// <summary>Fusion: the same module gives one level above the higher; too little dust fuses nothing.</summary>
