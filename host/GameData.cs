@@ -21,11 +21,17 @@ public static class GameData
         typeof(AOESlowOnKill), typeof(AOEStunOnKill),
     };
 
-    /// <summary>Sounds the code asks for by name (blank clips).</summary>
+    /// <summary>Every sound the code plays by name (Play_sound, Play_music, PlayLoopSound, PlaySoundAtTime): blank clips.</summary>
     static readonly string[] ClipNames =
     {
         "menu_music", "win_music", "lose_music", "Modern_App_UI_Button_1", "Mech_Gear_Clunk_Lock_21", "reward01",
         "Start_Game_2", "soul_lost_sound", "plane_red_explo", "lightning_loop", "fireloop",
+        "Abstract_Electric_Power_Up", "Abstract_Game_Item_Hit_2", "Alien_Sac_Explode_3", "Big_Warehouse_Game_Hit", "BloodExplosion",
+        "DP-116-STEELFINGER_shot_21", "Dark_Matter_Power_Up", "FireExplosion6", "FireIn", "Fly2", "Game_Twisted_Power_Down_4",
+        "Game_Water_Pressure_Burst", "LightningImpact1", "Male_Pain_28", "Male_Pain_64", "Mech_Gear_Clunk_Lock_1",
+        "Phaser_Game_UI_Tap", "Sci-fi_Epic_Power_Up", "aura01", "bomb_timer", "bubble_red_tap", "gaus_gun", "m08_death_short_04",
+        "mystic_explosion_blackhole2", "mystic_explosion_lightning", "mystic_explosion_nuke3", "mystic_explosion_small3",
+        "mystic_shoot_nuke", "orbital02", "orbital_hit", "reaload_1", "reaload_12", "reaload_2", "rocket_impact3", "rocket_loop2",
     };
 
     public const int MissionsPerPlanet = 10;

@@ -66,14 +66,16 @@ public class ServiceTests
     {
         TestKit.Menu();
         Assert.True(Playing("menu_music"));
+        Messenger<string, float>.Broadcast("Play_sound", "Phaser_Game_UI_Tap", 0.2f);
+        Assert.True(Playing("Phaser_Game_UI_Tap"));
         TestKit.Click("SettingsButton", "MusicButton", "SoundButton", "RuButton");
 
         Assert.Equal("ru", PlayerPrefs.GetString("LANGUAGE"));
         Assert.Equal("Настройки", GameObject.Find("Title").GetComponent<UILabel>().text);
         Assert.Equal(0, PlayerPrefs.GetInt(AudioManager.MUSICPREFS_ENABLE));
         Assert.False(Playing("menu_music"));
-        Messenger<string, float>.Broadcast("Play_sound", "reward01", 1f);
-        Assert.False(Playing("reward01"));
+        Messenger<string, float>.Broadcast("Play_sound", "Phaser_Game_UI_Tap", 0.2f);
+        Assert.False(Playing("Phaser_Game_UI_Tap"));
 
         TestKit.Restart();
         Engine.Run(3);
