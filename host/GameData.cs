@@ -93,13 +93,19 @@ public static class GameData
         return asset;
     }
 
-    /// <summary>DamageK is indexed by the attacker's element: an element takes double from its opposite, half from itself.</summary>
+    /// <summary>What the units (Element_None) take by the attacker's element: None, Air, Fire, Water, Earth.</summary>
+    static readonly float[] NoneTakes = { 1f, 1.2f, 0.9f, 1.1f, 0.8f };
+
+    /// <summary>
+    /// DamageK is indexed by the attacker's element: Element_None (the units') as NoneTakes; an element takes double from its
+    /// opposite, half from itself, 1 from the others.
+    /// </summary>
     static Element NewElement(ElementType type)
     {
         Element e = Named<Element>("Element_" + type);
         e.EType = type;
-        e.DamageK = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(atk => type == ElementType.None || atk == ElementType.None ? 1f
-            : atk == Element.GetOppositeElement(type) ? 2f : atk == type ? 0.5f : 1f).ToArray();
+        e.DamageK = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(atk => type == ElementType.None ? NoneTakes[(int)atk]
+            : atk == ElementType.None ? 1f : atk == Element.GetOppositeElement(type) ? 2f : atk == type ? 0.5f : 1f).ToArray();
         if (type != ElementType.None) e.DamageBonus = e.AtkSpeedBonus = e.CostBonus = 0.1f;
         return e;
     }

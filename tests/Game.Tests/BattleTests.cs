@@ -271,30 +271,30 @@ public class BattleTests
         Assert.Null(GameObject.Find("resultLabel"));
     }
 
-    /// <summary>Element_None's table (by the attacker's element) scales a unit's damage, then armour; a shield takes only big hits.</summary>
+    /// <summary>Element_None's table (by the attacker's element: fire 0.9, water 1.1) scales a unit's damage, then armour; a shield takes only big hits.</summary>
     [Fact]
     public void UnitDamage_ByAttackElementAndArmour_ShieldStopsSmallHits()
     {
         StartMission2();
         Engine.Run(6);
         UnitTarget unit = Units()[0].GetComponent<UnitTarget>();
-        GameData.Elements[0].DamageK[(int)ElementType.Fire] = 2;
         float hp = unit.MaxHP = unit.HP = 100;
 
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Fire);
+        Assert.Equal(hp - 9, unit.HP, 3);
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Water);
-        Assert.Equal(hp - 30, unit.HP, 3);
+        Assert.Equal(hp - 20, unit.HP, 3);
 
         unit.Armor = 100;
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Fire);
         unit.TakeDamage(4, DamageType.FIX_DAMAGE, ElementType.Fire);
-        Assert.Equal(hp - 44, unit.HP, 3);
+        Assert.Equal(hp - 28.5f, unit.HP, 3);
 
         unit.MaxShield = 2;
         unit.AddShield(2);
         unit.TakeDamage(100, DamageType.NORMAL, ElementType.None);
         unit.TakeDamage(200, DamageType.NORMAL, ElementType.None);
-        Assert.Equal(hp - 44, unit.HP, 3);
+        Assert.Equal(hp - 28.5f, unit.HP, 3);
         Assert.Equal(1, unit.ShieldCount);
     }
 
