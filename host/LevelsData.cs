@@ -33,7 +33,7 @@ public static class LevelsData
         foreach (Mission mission in GameData.Missions)
         {
             Levels.Add(Layout(mission.LevelName));
-            Waves.Add(WavesOf(mission.LevelName));
+            Waves.Add(WavesOf(mission.LevelName, mission.Level == GameData.Missions.Count ? Units[1] : Units[0]));
             if (mission.levelRace == MapRaceType.Zerg)
                 Zerg.Add(new ZergLevelData { LevelId = mission.LevelName, data = ZergDebuffs() });
             else
@@ -156,15 +156,18 @@ public static class LevelsData
             new ZergDebuffDate { level = 3, debuffType = ZergGlobalDebuffType.Energy, duration = 8 } };
     }
 
-    /// <summary>Three waves on path 0: marines, then a shielded unit among them, then more of both.</summary>
-    static WaveItemObject WavesOf(string id)
+    /// <summary>
+    /// Three waves on path 0: marines, then a big unit among them, then more of both. The big unit is the shielded one on the
+    /// last mission (the final level, whose tower alone hits over a shield's 150), a marine on the others.
+    /// </summary>
+    static WaveItemObject WavesOf(string id, UnitStats big)
     {
         WaveItemObject waves = ScriptableObject.CreateInstance<WaveItemObject>();
         waves.name = id;
         waves.StringId = id;
         waves.WaveList.Add(Wave(5, Units[0], Units[0], Units[0]));
-        waves.WaveList.Add(Wave(10, Units[0], Units[1], Units[0], Units[0]));
-        waves.WaveList.Add(Wave(10, Units[1], Units[0], null, Units[1], Units[0]));
+        waves.WaveList.Add(Wave(10, Units[0], big, Units[0], Units[0]));
+        waves.WaveList.Add(Wave(10, big, Units[0], null, big, Units[0]));
         return waves;
     }
 

@@ -222,8 +222,9 @@ public class BattleTests
     }
 
     /// <summary>
-    /// Mission 2 won with three towers and early waves: shielded units carry three souls off, so 7 of 10 kept
-    /// give two stars; the first win pays, is stored and opens prototype 1 and the energy skill. Main menu follows.
+    /// Mission 2 won with three towers and early waves: every unit dies, so all 10 souls kept give three stars; the first
+    /// win pays gold (x1.2), dust, crystals and the mission's module, is stored and opens prototype 1 and the energy skill.
+    /// Main menu follows.
     /// </summary>
     [Fact]
     public void J10_WinPaysStarsAndRewards_UnlocksAndGoesToTheMainMenu()
@@ -231,6 +232,8 @@ public class BattleTests
         StartMission2();
         foreach (string plot in new[] { "DropArea_1", "DropArea_3", "DropArea_4" }) Build(plot);
         int gold = PlayerDataHolder.Link.Gold;
+        string module = GameData.Missions[1].modules[0];
+        int modules = PlayerDataHolder.Link.Modules.GetValueOrDefault(module);
         for (int i = 0; i < 60 && GameObject.Find("resultLabel") == null; i++)
         {
             Click("NextWaveButton");
@@ -238,9 +241,10 @@ public class BattleTests
         }
 
         Assert.Equal("Victory", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
-        Assert.Equal(2, PlayerDataHolder.Link.GetMissionStarsByLevel(2));
+        Assert.Equal(3, PlayerDataHolder.Link.GetMissionStarsByLevel(2));
         Assert.Contains("2", PlayerPrefs.GetString(PlayerDataHolder.KEY_MISSIONS));
-        Assert.Equal(gold + GameData.Missions[1].FirstGold, PlayerDataHolder.Link.Gold);
+        Assert.Equal(gold + (int)(GameData.Missions[1].FirstGold * 1.2f), PlayerDataHolder.Link.Gold);
+        Assert.Equal(modules + 1, PlayerDataHolder.Link.Modules[module]);
         Assert.Equal(GameData.StartDust + GameData.Missions[1].Dust, PlayerDataHolder.Link.Dust);
         Assert.Equal(GameData.StartCrystals + GameData.Missions[1].Crystals, PlayerDataHolder.Link.Crystals);
         Assert.False(PlayerDataHolder.Link.Prototypes[1].isLock);

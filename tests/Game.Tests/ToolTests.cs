@@ -28,15 +28,16 @@ public class ToolTests
     }
 
     /// <summary>
-    /// J22: the balancer, loaded with mission 2, builds and upgrades towers in its battle from the recorded damage table;
-    /// when a wave takes more souls than it may, it makes that wave easier and replays the level with it.
+    /// J22: the balancer, loaded with mission 40 (its shielded units pass the plain towers), builds and upgrades towers in its
+    /// battle from the recorded damage table; when a wave takes more souls than it may, it makes that wave easier and replays
+    /// the level with it.
     /// </summary>
     [Fact]
     public void J22_TheBalancerPlaysTheLevelAndReplaysItWithAnEasierWave()
     {
         TestKit.Start();
         Engine.Run(4);
-        DataHolder.Link.LoadMission(GameData.Missions[1]);
+        DataHolder.Link.LoadMission(GameData.Missions[39]);
         SceneManager.LoadScene(ToolScenes.BalancerScene, LoadSceneMode.Additive);
         Engine.Run(6);
         float LevelHp() => Object.FindObjectOfType<SpawnManager>().CurrentLevelData.SelectMany(w => w.SpawnDatas).SelectMany(s => s.Units).Sum(u => u?.MaxHp ?? 0);
