@@ -217,8 +217,11 @@ public static class MenuScene
         Menu(knowledge, "modulesMenu", new[] { new[] { "Encyclopedia/About_modules" },
             GameData.Modules.Select(m => "Modules/module_title_" + ModImageFiller.GetClearModuleName(m.name)).Distinct().ToArray() });
         Menu(knowledge, "towersMenu", new[] { Enum.GetNames(typeof(TowerType)).Select(t => "Encyclopedia/Towername_" + t).ToArray() });
-        Menu(knowledge, "enemiesMenu", new[] { new[] { "Encyclopedia/Mapobject_Terrandoors", "Encyclopedia/Mapobject_Terranrooms",
-            "Encyclopedia/Mapobject_Terrangun", "Encyclopedia/Mapobject_Eclipse", "Encyclopedia/Mapobject_Sandstorm" } });
+        // Enemies: an entry a unit model the levels spawn (SpawnManager opens it), then the map objects DataHolder opens by level.
+        Menu(knowledge, "enemiesMenu", new[] { LevelsData.Units.Select(u => "Encyclopedia/Unitname_" + u.model).Distinct().ToArray(),
+            new[] { "Terrandoors", "Terranrooms", "Terrangun", "Eclipse", "Sandstorm", "Electromagneticstorm", "SimpleTeleport",
+                "ShieldGate", "SpeedBlocks", "CloneTeleport", "RankGate" }.Select(o => "Encyclopedia/Mapobject_" + o)
+                .Append("Encyclopedia/About_protos_shields").ToArray() });
         SceneKit.Fill(knowledge);
         foreach (var (field, name) in new[] { ("modulesButton", "KnowledgeModulesTab"), ("towersButton", "KnowledgeTowersTab"), ("enemiesButton", "KnowledgeEnemiesTab") })
         {

@@ -224,7 +224,7 @@ public class BattleTests
     /// <summary>
     /// Mission 2 won with three towers and early waves: every unit dies, so all 10 souls kept give three stars; the first
     /// win pays gold (x1.2), dust, crystals and the mission's module, is stored and opens prototype 1 and the energy skill.
-    /// Main menu follows.
+    /// Main menu follows, its encyclopedia on the unit met.
     /// </summary>
     [Fact]
     public void J10_WinPaysStarsAndRewards_UnlocksAndGoesToTheMainMenu()
@@ -255,6 +255,13 @@ public class BattleTests
         Engine.Run(8);
         Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, Time.timeScale);
+
+        // The marines met are a new encyclopedia entry; the encyclopedia opens on it in the enemies menu and it is read.
+        EncyclopediaDataItem marine = EncyclopediaHolder.Link.items.Single(i => i.stringId == "Encyclopedia/Unitname_TerranMarine");
+        Assert.Equal(EncyclopediaStages.New, marine.stage);
+        TestKit.Click("KnowledgeButton");
+        Assert.Equal("Marine", GameObject.Find("enemiesDesc").GetComponentsInChildren<UILabel>().First(l => l.name == "title").text);
+        Assert.Equal(EncyclopediaStages.Know, marine.stage);
     }
 
     [Fact]

@@ -241,7 +241,7 @@ public class MenuTests
         Player.AddModule("Fear_1");
         TestKit.Click("GiftOkButton", "KnowledgeButton");
 
-        Assert.NotNull(GameObject.Find("modDesc"));
+        Assert.Equal("About the module [78fff7]Fear[-]", Text("modDesc", "title"));
         Assert.Equal("Modules/module_title_Fear", PlayerPrefs.GetString("ENCYCLOPEDIA_LAST_WATCH_ITEM"));
         EncyclopediaDataItem item = EncyclopediaHolder.Link.items.Single(i => i.stringId == "Modules/module_title_Fear");
         Assert.Equal(EncyclopediaStages.Know, item.stage);
