@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 /// <summary>The game's data (the editor's assets), created in its plainest working form.</summary>
 public static class GameData
 {
-    /// <summary>Every concrete module kind; each is made at levels 1 to 3 as "Kind_level".</summary>
+    /// <summary>Every concrete module kind; each is made at levels 1 to 5 (the laboratory fuses up to 5) as "Kind_level".</summary>
     static readonly Type[] ModuleKinds =
     {
         typeof(DamageUp), typeof(RangeUp), typeof(AttackSpeedUp), typeof(AOEUp), typeof(LevelUp), typeof(Mirror),
@@ -21,11 +21,17 @@ public static class GameData
         typeof(AOESlowOnKill), typeof(AOEStunOnKill),
     };
 
-    /// <summary>Sounds the code asks for by name (blank clips).</summary>
+    /// <summary>Every sound the code plays by name (Play_sound, Play_music, PlayLoopSound, PlaySoundAtTime): blank clips.</summary>
     static readonly string[] ClipNames =
     {
         "menu_music", "win_music", "lose_music", "Modern_App_UI_Button_1", "Mech_Gear_Clunk_Lock_21", "reward01",
         "Start_Game_2", "soul_lost_sound", "plane_red_explo", "lightning_loop", "fireloop",
+        "Abstract_Electric_Power_Up", "Abstract_Game_Item_Hit_2", "Alien_Sac_Explode_3", "Big_Warehouse_Game_Hit", "BloodExplosion",
+        "DP-116-STEELFINGER_shot_21", "Dark_Matter_Power_Up", "FireExplosion6", "FireIn", "Fly2", "Game_Twisted_Power_Down_4",
+        "Game_Water_Pressure_Burst", "LightningImpact1", "Male_Pain_28", "Male_Pain_64", "Mech_Gear_Clunk_Lock_1",
+        "Phaser_Game_UI_Tap", "Sci-fi_Epic_Power_Up", "aura01", "bomb_timer", "bubble_red_tap", "gaus_gun", "m08_death_short_04",
+        "mystic_explosion_blackhole2", "mystic_explosion_lightning", "mystic_explosion_nuke3", "mystic_explosion_small3",
+        "mystic_shoot_nuke", "orbital02", "orbital_hit", "reaload_1", "reaload_12", "reaload_2", "rocket_impact3", "rocket_loop2",
     };
 
     public const int MissionsPerPlanet = 10;
@@ -37,7 +43,7 @@ public static class GameData
     public static List<SkillData> Skills;
     public static DropAreaBonus BonusData;
     public static List<Chest> Chests;
-    /// <summary>Level 1 to 30: planet 0 Terran (1-10), 1 Zerg (11-20), 2 Protoss (21-30); LevelName "Level_N".</summary>
+    /// <summary>Level 1 to 40: planet 0 Terran (1-10), 1 Zerg (11-20), 2 Protoss (21-30), 3 Terran (31-40, 40 the final level); LevelName "Level_N".</summary>
     public static List<Mission> Missions;
     public static List<PlanetSciptableObject> Planets;
     public static List<AudioClip> Clips;
@@ -67,15 +73,15 @@ public static class GameData
     static void CreateAssets()
     {
         Elements = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(NewElement).ToList();
-        Modules = ModuleKinds.SelectMany(k => new[] { 1, 2, 3 }.Select(level => NewModule(k, level))).ToList();
+        Modules = ModuleKinds.SelectMany(k => Enumerable.Range(1, 5).Select(level => NewModule(k, level))).ToList();
         Bases = new[] { "BaseBasis", "Arrows", "Laser", "Rocket", "Gauss", "Mortar", "Disruptor" }.Select(NewBasis).ToList();
         Upgrades = new[] { NewUpgrade("Damage", 0.05f, 0, 0), NewUpgrade("Range", 0, 0.05f, 0), NewUpgrade("AtkSpeed", 0, 0, 0.05f) };
         Skills = Enum.GetValues(typeof(SkillType)).Cast<SkillType>().Select(NewSkill).ToList();
         BonusData = Named<DropAreaBonus>("DropAreaBonus");
         BonusData.DamageBonus = BonusData.AtkSpeedBonus = BonusData.RangeBonus = 0.2f;
         Chests = new List<Chest> { NewChest("SmallChest", 40, SizeOfTarget.SMALL, 1), NewChest("BigChest", 120, SizeOfTarget.BIG, 3) };
-        Missions = Enumerable.Range(1, 3 * MissionsPerPlanet).Select(NewMission).ToList();
-        Planets = Enumerable.Range(0, 3).Select(NewPlanet).ToList();
+        Missions = Enumerable.Range(1, 4 * MissionsPerPlanet).Select(NewMission).ToList();
+        Planets = Enumerable.Range(0, 4).Select(NewPlanet).ToList();
         Clips = ClipNames.Select(n => AudioClip.Create(n, 44100, 1, 44100, false)).ToList();
         StartModules = new List<string> { "DamageUp_1", "RangeUp_1", "AttackSpeedUp_1", "Burn_1" };
     }
@@ -87,13 +93,19 @@ public static class GameData
         return asset;
     }
 
-    /// <summary>DamageK is indexed by the attacker's element: an element takes double from its opposite, half from itself.</summary>
+    /// <summary>What the units (Element_None) take by the attacker's element: None, Air, Fire, Water, Earth.</summary>
+    static readonly float[] NoneTakes = { 1f, 1.2f, 0.9f, 1.1f, 0.8f };
+
+    /// <summary>
+    /// DamageK is indexed by the attacker's element: Element_None (the units') as NoneTakes; an element takes double from its
+    /// opposite, half from itself, 1 from the others.
+    /// </summary>
     static Element NewElement(ElementType type)
     {
         Element e = Named<Element>("Element_" + type);
         e.EType = type;
-        e.DamageK = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(atk => type == ElementType.None || atk == ElementType.None ? 1f
-            : atk == Element.GetOppositeElement(type) ? 2f : atk == type ? 0.5f : 1f).ToArray();
+        e.DamageK = Enum.GetValues(typeof(ElementType)).Cast<ElementType>().Select(atk => type == ElementType.None ? NoneTakes[(int)atk]
+            : atk == ElementType.None ? 1f : atk == Element.GetOppositeElement(type) ? 2f : atk == type ? 0.5f : 1f).ToArray();
         if (type != ElementType.None) e.DamageBonus = e.AtkSpeedBonus = e.CostBonus = 0.1f;
         return e;
     }
@@ -175,7 +187,7 @@ public static class GameData
         Mission m = Named<Mission>("Mission_" + level);
         m.Level = level;
         m.LevelName = "Level_" + level;
-        m.levelRace = level <= MissionsPerPlanet ? MapRaceType.Terran : level <= 2 * MissionsPerPlanet ? MapRaceType.Zerg : MapRaceType.Protos;
+        m.levelRace = new[] { MapRaceType.Terran, MapRaceType.Zerg, MapRaceType.Protos, MapRaceType.Terran }[(level - 1) / MissionsPerPlanet];
         m.StartEnergy = 90 + 5 * level;
         m.modules.Add(ModuleKinds[level % ModuleKinds.Length].Name + "_1");
         return m;
@@ -185,7 +197,7 @@ public static class GameData
     {
         PlanetSciptableObject p = Named<PlanetSciptableObject>("Planet_" + index);
         p.PlanetIndex = index;
-        p.PlanetRace = new[] { Race.TERRAN, Race.ZERG, Race.PROTOS }[index];
+        p.PlanetRace = new[] { Race.TERRAN, Race.ZERG, Race.PROTOS, Race.TERRAN }[index];
         p.MissionsStats = Missions.Skip(index * MissionsPerPlanet).Take(MissionsPerPlanet).ToArray();
         p.Positions = p.MissionsStats.Select((m, i) => new Vector3(100 * i, 50 * (i % 2), 0)).ToArray();
         p.LinePosition = new MissionLinePosition[MissionsPerPlanet];

@@ -225,8 +225,9 @@ public class BattleTests
     }
 
     /// <summary>
-    /// Mission 2 won with three towers and early waves: shielded units carry three souls off, so 7 of 10 kept
-    /// give two stars; the first win pays, is stored and opens prototype 1 and the energy skill. Main menu follows.
+    /// Mission 2 won with three towers and early waves: every unit dies, so all 10 souls kept give three stars; the first
+    /// win pays gold (x1.2), dust, crystals and the mission's module, is stored and opens prototype 1 and the energy skill.
+    /// Main menu follows, its encyclopedia on the unit met.
     /// </summary>
     [Fact]
     public void J10_WinPaysStarsAndRewards_UnlocksAndGoesToTheMainMenu()
@@ -234,6 +235,8 @@ public class BattleTests
         StartMission2();
         foreach (string plot in new[] { "DropArea_1", "DropArea_3", "DropArea_4" }) Build(plot);
         int gold = PlayerDataHolder.Link.Gold;
+        string module = GameData.Missions[1].modules[0];
+        int modules = PlayerDataHolder.Link.Modules.GetValueOrDefault(module);
         for (int i = 0; i < 60 && GameObject.Find("resultLabel") == null; i++)
         {
             Click("NextWaveButton");
@@ -241,9 +244,10 @@ public class BattleTests
         }
 
         Assert.Equal("Victory", GameObject.Find("resultLabel").GetComponent<UILabel>().text);
-        Assert.Equal(2, PlayerDataHolder.Link.GetMissionStarsByLevel(2));
+        Assert.Equal(3, PlayerDataHolder.Link.GetMissionStarsByLevel(2));
         Assert.Contains("2", PlayerPrefs.GetString(PlayerDataHolder.KEY_MISSIONS));
-        Assert.Equal(gold + GameData.Missions[1].FirstGold, PlayerDataHolder.Link.Gold);
+        Assert.Equal(gold + (int)(GameData.Missions[1].FirstGold * 1.2f), PlayerDataHolder.Link.Gold);
+        Assert.Equal(modules + 1, PlayerDataHolder.Link.Modules[module]);
         Assert.Equal(GameData.StartDust + GameData.Missions[1].Dust, PlayerDataHolder.Link.Dust);
         Assert.Equal(GameData.StartCrystals + GameData.Missions[1].Crystals, PlayerDataHolder.Link.Crystals);
         Assert.False(PlayerDataHolder.Link.Prototypes[1].isLock);
@@ -254,6 +258,13 @@ public class BattleTests
         Engine.Run(8);
         Assert.Equal("MainMenuScene", SceneManager.GetActiveScene().name);
         Assert.Equal(1f, Time.timeScale);
+
+        // The marines met are a new encyclopedia entry; the encyclopedia opens on it in the enemies menu and it is read.
+        EncyclopediaDataItem marine = EncyclopediaHolder.Link.items.Single(i => i.stringId == "Encyclopedia/Unitname_TerranMarine");
+        Assert.Equal(EncyclopediaStages.New, marine.stage);
+        TestKit.Click("KnowledgeButton");
+        Assert.Equal("Marine", GameObject.Find("enemiesDesc").GetComponentsInChildren<UILabel>().First(l => l.name == "title").text);
+        Assert.Equal(EncyclopediaStages.Know, marine.stage);
     }
 
     [Fact]
@@ -274,30 +285,30 @@ public class BattleTests
         Assert.Null(GameObject.Find("resultLabel"));
     }
 
-    /// <summary>Element_None's table (by the attacker's element) scales a unit's damage, then armour; a shield takes only big hits.</summary>
+    /// <summary>Element_None's table (by the attacker's element: fire 0.9, water 1.1) scales a unit's damage, then armour; a shield takes only big hits.</summary>
     [Fact]
     public void UnitDamage_ByAttackElementAndArmour_ShieldStopsSmallHits()
     {
         StartMission2();
         Engine.Run(6);
         UnitTarget unit = Units()[0].GetComponent<UnitTarget>();
-        GameData.Elements[0].DamageK[(int)ElementType.Fire] = 2;
         float hp = unit.MaxHP = unit.HP = 100;
 
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Fire);
+        Assert.Equal(hp - 9, unit.HP, 3);
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Water);
-        Assert.Equal(hp - 30, unit.HP, 3);
+        Assert.Equal(hp - 20, unit.HP, 3);
 
         unit.Armor = 100;
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Fire);
         unit.TakeDamage(4, DamageType.FIX_DAMAGE, ElementType.Fire);
-        Assert.Equal(hp - 44, unit.HP, 3);
+        Assert.Equal(hp - 28.5f, unit.HP, 3);
 
         unit.MaxShield = 2;
         unit.AddShield(2);
         unit.TakeDamage(100, DamageType.NORMAL, ElementType.None);
         unit.TakeDamage(200, DamageType.NORMAL, ElementType.None);
-        Assert.Equal(hp - 44, unit.HP, 3);
+        Assert.Equal(hp - 28.5f, unit.HP, 3);
         Assert.Equal(1, unit.ShieldCount);
     }
 

@@ -23,18 +23,32 @@ public class MenuTests
         TestKit.Click("Planet1");
         Assert.Null(GameObject.Find("planetPanel"));
 
-        TestKit.Click("Planet0", "Mission1", "StartMissionButton");
+        TestKit.Click("Planet0");
+        Assert.StartsWith("Planet: First planet", Text("desc", "titleLabel"));
+        TestKit.Click("Mission1", "StartMissionButton");
         Assert.Equal(Mission.TestLoadingScene, SceneManager.GetActiveScene().name);
         Engine.Run(4);
         Assert.Equal(Mission.BattleSceneNameTerran, SceneManager.GetActiveScene().name);
         Assert.Equal(1, DataHolder.Link.mission.Level);
     }
 
+    /// <summary>Missions 1-39 won: mission 40 on the fourth planet runs the final level (slot 0 alone, 50 upgrades); its win opens hard mode.</summary>
     [Fact]
     public void J3_HardMode_OpensAfterFortyMissions_TogglesAndScalesTheMission()
     {
         TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MISSIONS,
-            JsonHelper.ToJson(Enumerable.Range(1, 40).ToArray(), Enumerable.Repeat(1, 40).ToArray())));
+            JsonHelper.ToJson(Enumerable.Range(1, 40).ToArray(), Enumerable.Repeat(1, 39).Append(0).ToArray())));
+        Assert.Null(GameObject.Find("ChangeWorldButton"));
+        TestKit.Click("Planet3");
+        Assert.StartsWith("Planet: Fourth planet", Text("desc", "titleLabel"));
+        Engine.Run(3);
+        TestKit.Click("Mission10", "StartMissionButton");
+        Engine.Run(8);
+        Assert.Equal(50, DataHolder.Link.prototypes[0].MyUpgrades.Count);
+        Assert.Null(DataHolder.Link.prototypes[1].MyBasis);
+        Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
+        TestKit.Click("MainMenuButton");
+        Engine.Run(6);
         TestKit.Click("ChangeWorldButton");
 
         Assert.Equal(1, PlayerPrefs.GetInt("hard_level_key"));
@@ -164,19 +178,25 @@ public class MenuTests
         Assert.True(Player.PrototypeLevelIsMax(0));
     }
 
-    /// <summary>Each action runs when its button is held for its time; a shorter hold cancels.</summary>
+    /// <summary>
+    /// Each action runs when its button is held for its time, a shorter hold cancels: two level-3 modules fuse into a
+    /// level-4 one that a tower's slot takes into battle; then stabilize and atomize.
+    /// </summary>
     [Fact]
     public void J14_Laboratory_FusesAtomizesAndStabilizes()
     {
-        TestKit.Menu(() => PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES,
-            JsonHelper.ToJson(new[] { "Burn_1", "FearUnstable_1" }, new[] { 2, 1 })));
+        TestKit.Menu(() =>
+        {
+            PlayerPrefs.SetInt(PlayerDataHolder.KEY_DUST, 500);
+            PlayerPrefs.SetString(PlayerDataHolder.KEY_MODULES, JsonHelper.ToJson(new[] { "Burn_3", "FearUnstable_1" }, new[] { 2, 1 }));
+        });
         TestKit.Click("LabButton", "LabMod1", "LabMod1");
         TestKit.Hold("FusionButton", 1);
-        Assert.Equal(2, Player.Modules["Burn_1"]);
+        Assert.Equal(2, Player.Modules["Burn_3"]);
         TestKit.Hold("FusionButton", 2);
-        Assert.Equal(1, Player.Modules["Burn_2"]);
-        Assert.False(Player.Modules.ContainsKey("Burn_1"));
-        Assert.Equal(GameData.StartDust - ScriptableObjectDatabase.GetModuleLevelUpCost(1), Player.Dust);
+        Assert.Equal(1, Player.Modules["Burn_4"]);
+        Assert.False(Player.Modules.ContainsKey("Burn_3"));
+        Assert.Equal(500 - ScriptableObjectDatabase.GetModuleLevelUpCost(3), Player.Dust);
 
         int dust = Player.Dust;
         TestKit.Click("LabStabilizeTab", "LabMod2");
@@ -186,10 +206,15 @@ public class MenuTests
         Assert.Equal(dust - ScriptableObjectDatabase.GetStabilizationCost(1), Player.Dust);
 
         dust = Player.Dust;
-        TestKit.Click("LabAtomizeTab", "LabMod1");
+        TestKit.Click("LabAtomizeTab", "LabMod2");
         TestKit.Hold("AtomizeButton", 2);
-        Assert.False(Player.Modules.ContainsKey("Burn_2"));
-        Assert.Equal(dust + 75 + 2 * 25, Player.Dust);
+        Assert.False(Player.Modules.ContainsKey("Fear_1"));
+        Assert.Equal(dust + 75 + 25, Player.Dust);
+
+        TestKit.Click("ModuleActionPanelClose", "PrototypesButton", "Prototype1", "Slot1", "ProtoMod1");
+        Assert.Equal("Burn_4", Player.Prototypes[0].MyModes[0]);
+        DataHolder.Link.LoadMission(GameData.Missions[1]);
+        Assert.Equal(4, DataHolder.Link.prototypes[0].MyModes[0].module.level);
     }
 
     /// <summary>Fusion: the same module gives one level above the higher; too little dust fuses nothing.</summary>
@@ -229,7 +254,7 @@ public class MenuTests
         Player.AddModule("Fear_1");
         TestKit.Click("GiftOkButton", "KnowledgeButton");
 
-        Assert.NotNull(GameObject.Find("modDesc"));
+        Assert.Equal("About the module [78fff7]Fear[-]", Text("modDesc", "title"));
         Assert.Equal("Modules/module_title_Fear", PlayerPrefs.GetString("ENCYCLOPEDIA_LAST_WATCH_ITEM"));
         EncyclopediaDataItem item = EncyclopediaHolder.Link.items.Single(i => i.stringId == "Modules/module_title_Fear");
         Assert.Equal(EncyclopediaStages.Know, item.stage);
