@@ -198,6 +198,10 @@ public class DataHolder : MonoBehaviour
             }
 
             prototypes[0].MyModes = new ModulePrototypeInterLayer[5];
+            for (int k = 0; k < prototypes[0].MyModes.Length; k++)
+            {
+                prototypes[0].MyModes[k] = new ModulePrototypeInterLayer();
+            }
             prototypes[0].MyElement = ScriptableObjectDatabase.Link.GetElement(ElementType.None);
 
 
@@ -210,6 +214,10 @@ public class DataHolder : MonoBehaviour
                 prototypes[j].MyUpgradeTypes.Clear();
 
                 prototypes[j].MyModes = new ModulePrototypeInterLayer[5];
+                for (int k = 0; k < prototypes[j].MyModes.Length; k++)
+                {
+                    prototypes[j].MyModes[k] = new ModulePrototypeInterLayer();
+                }
                 prototypes[j].MyElement = ScriptableObjectDatabase.Link.GetElement(ElementType.None);
 
 

@@ -32,7 +32,7 @@ public class MenuTests
         Assert.Equal(1, DataHolder.Link.mission.Level);
     }
 
-    /// <summary>Missions 1-39 won: mission 40 on the fourth planet runs the final level (slot 0 alone, 50 upgrades); its win opens hard mode.</summary>
+    /// <summary>Missions 1-39 won: mission 40 on the fourth planet runs the final level (slot 0 alone, 50 upgrades), whose tower levels up and sells; its win opens hard mode.</summary>
     [Fact]
     public void J3_HardMode_OpensAfterFortyMissions_TogglesAndScalesTheMission()
     {
@@ -46,6 +46,16 @@ public class MenuTests
         Engine.Run(8);
         Assert.Equal(50, DataHolder.Link.prototypes[0].MyUpgrades.Count);
         Assert.Null(DataHolder.Link.prototypes[1].MyBasis);
+        // Its tower opens the tower panel: a level-up, then the sale.
+        TestKit.Click("DropArea_3");
+        Object.FindObjectOfType<TowerCreator>().OnTowerViewClick("Prototype_0");
+        Engine.Run(2);
+        TestKit.Click("Tower_BaseBasis(Clone)", "upgradeWithoutMods");
+        Assert.Equal("Level 2", Text("levellabel"));
+        TowerBase tower = Object.FindObjectOfType<TowerBase>();
+        float energy = EnergyGenerator.Link.Energy;
+        Program.Execute(new[] { "click", "SellButton" });
+        Assert.Equal(energy + tower.GetSellCost, EnergyGenerator.Link.Energy);
         Program.Execute(new[] { "call", "GameSceneButtons.WinAction" });
         TestKit.Click("MainMenuButton");
         Engine.Run(6);
