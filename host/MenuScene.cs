@@ -216,13 +216,18 @@ public static class MenuScene
         // Encyclopedia: a menu a type, a group a kind of entry, an item an entry's term.
         Menu(knowledge, "modulesMenu", new[] { new[] { "Encyclopedia/About_modules" },
             GameData.Modules.Select(m => "Modules/module_title_" + ModImageFiller.GetClearModuleName(m.name)).Distinct().ToArray() });
-        Menu(knowledge, "towersMenu", new[] { Enum.GetNames(typeof(TowerType)).Select(t => "Encyclopedia/Towername_" + t).ToArray() });
+        // Towers, then the elements' pages a prototype's element button opens (the icon's sprite name, lower case).
+        Menu(knowledge, "towersMenu", new[] { Enum.GetNames(typeof(TowerType)).Select(t => "Encyclopedia/Towername_" + t).ToArray(),
+            Enum.GetNames(typeof(ElementType)).Select(e => "Encyclopedia/Element_" + e.ToLower()).ToArray() });
         // Enemies: an entry a unit model the levels spawn (SpawnManager opens it), then the map objects DataHolder opens by level.
         Menu(knowledge, "enemiesMenu", new[] { LevelsData.Units.Select(u => "Encyclopedia/Unitname_" + u.model).Distinct().ToArray(),
             new[] { "Terrandoors", "Terranrooms", "Terrangun", "Eclipse", "Sandstorm", "Electromagneticstorm", "SimpleTeleport",
                 "ShieldGate", "SpeedBlocks", "CloneTeleport", "RankGate" }.Select(o => "Encyclopedia/Mapobject_" + o)
                 .Append("Encyclopedia/About_protos_shields").ToArray() });
         SceneKit.Fill(knowledge);
+        // An element's page: one percent a DamageK entry, an attacker's element each.
+        EncyclopediaTowerDesc towersDesc = Get<EncyclopediaTowerDesc>(knowledge, "towersDesc");
+        Set(towersDesc, "percents", Many<UILabel>(Get<GameObject>(towersDesc, "elementsDesc").transform, "percent", Enum.GetNames(typeof(ElementType)).Length, 0));
         foreach (var (field, name) in new[] { ("modulesButton", "KnowledgeModulesTab"), ("towersButton", "KnowledgeTowersTab"), ("enemiesButton", "KnowledgeEnemiesTab") })
         {
             UIWidget tab = Get<UIWidget>(knowledge, field);

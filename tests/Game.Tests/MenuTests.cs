@@ -167,6 +167,11 @@ public class MenuTests
         Assert.Equal(GameData.StartGold - Upgrade.GetUpgradeCost(1), Player.Gold);
         Assert.Equal(string.Empty, Player.Prototypes[0].MyModes[2]);
         Assert.Contains("\"CountReRoll\":0", PlayerPrefs.GetString(PlayerDataHolder.KEY_PROTOTYPES));
+
+        // The element button opens the element's page in the towers tab: Element_None's row, Fire's column 90%.
+        TestKit.Click("ProtoElementButton");
+        Assert.Equal("No element", Text("towersDesc", "title"));
+        Assert.Equal("90%", Text("elementsDesc", "percent3"));
     }
 
     /// <summary>Reroll prices double from 15 after the free one; upgrades open slots 3-5 at 1, 3 and 7 and stop one short of the cap.</summary>
