@@ -178,6 +178,9 @@ public partial class AIBalancer : MonoBehaviour {
         for (short waveNum = 0; waveNum < startingBalance.Waves.Count; waveNum++) {
             foreach (StartingBalance.Helper2 path in startingBalance.Waves[waveNum].Spawns) {
                 basePacksAmount = GetBasicCombination (waveNum, path);
+                if (basePacksAmount == null) {
+                    continue;
+                }
                 ApplyCombinationToCurrentPacks (basePacksAmount, CurrentSpawner.CurrentLevelData[waveNum].GetSpawnDataByPath ((short)path.SpawnId), path.Packs);
             }
             SetWaveTime (waveNum);
@@ -295,6 +298,9 @@ public partial class AIBalancer : MonoBehaviour {
                 NextActionTime = Time.time + TimeBetweenActions;
                 if (NextAction == null) {
                     PickAction ();
+                }
+                if (NextAction == null) {
+                    return;
                 }
                 // Energy is held back for every gate that will be ready within 20 seconds, so
                 // gates can still be closed. The reserve is dropped when the action is itself a
@@ -437,9 +443,12 @@ public partial class AIBalancer : MonoBehaviour {
     }
 
     /// <summary>
-    /// Takes the first choice with the highest FinalEffectiveness. An empty list throws.
+    /// Takes the first choice with the highest FinalEffectiveness. An empty list gives null.
     /// </summary>
     Choice PickBestchoice (List<Choice> choices) {
+        if (choices.Count == 0) {
+            return null;
+        }
         Choice best = choices[0];
         foreach (var item in choices) {
             if (item.FinalEffectiveness > best.FinalEffectiveness) {
@@ -1238,8 +1247,8 @@ public partial class AIBalancer : MonoBehaviour {
         }
 
         /// <summary>
-        /// Picks among units whose hp exceeds the best replacement found so far. The returned
-        /// newUnit is the last one looked up, which need not belong to targetI.
+        /// Picks among units whose hp exceeds the best replacement found so far. The swap uses
+        /// the replacement found for targetI.
         /// </summary>
         private bool DowngradeUnit () {
             int targetI = -1;
@@ -1247,8 +1256,9 @@ public partial class AIBalancer : MonoBehaviour {
             float targetHp = -1;
             for (int i = 0; i < units.Count; i++) {
                 if (targetHp < units[i].MaxHp) {
-                    newUnit = UnitsClassScriptableObject.Link.GetWeakerUnit (units[i]);
-                    if (newUnit != null) {
+                    UnitStats candidate = UnitsClassScriptableObject.Link.GetWeakerUnit (units[i]);
+                    if (candidate != null) {
+                        newUnit = candidate;
                         targetHp = newUnit.MaxHp;
                         targetI = i;
                     }
@@ -1277,8 +1287,9 @@ public partial class AIBalancer : MonoBehaviour {
             float targetHp = float.MaxValue;
             for (int i = 0; i < units.Count; i++) {
                 if (targetHp > units[i].MaxHp) {
-                    newUnit = UnitsClassScriptableObject.Link.GetStrongerUnit (units[i]);
-                    if (newUnit != null) {
+                    UnitStats candidate = UnitsClassScriptableObject.Link.GetStrongerUnit (units[i]);
+                    if (candidate != null) {
+                        newUnit = candidate;
                         targetHp = newUnit.MaxHp;
                         targetI = i;
                     }
