@@ -221,7 +221,7 @@ public class AIPlayer : MonoBehaviour
             }
             // With FirstTowerCredit the first tower is paid on credit (the extra true argument)
             // regardless of current energy.
-            if (FirstTowerCredit && AllTowers.Count == 0)
+            if (FirstTowerCredit && AllTowers.Count == 0 && NextAction.actionType == AIBalancer.ActionType.BuildTower)
             {
                 EnergyGenerator.Link.SpendEnergy(NextAction.Cost, true);
                 ExecuteAction();
@@ -280,9 +280,9 @@ public class AIPlayer : MonoBehaviour
             var m = Mathf.Min(diff);
             for (int i = 0; i < diff.Length; i++)
             {
-                // Adds the minimum to every entry, then divides by the maximum. Example: diffs {4,
+                // Adds the minimum's magnitude to every entry, then divides by the maximum. Example: diffs {4,
                 // 2} give m = 2, so {6, 4}, normalised to {1, 0.67}.
-                diff[i] += m;
+                diff[i] += Mathf.Abs(m);
                 if (float.IsNaN(diff[i])) { Debug.LogError("problem in damage diffs"); }
             }
             Normalize(diff);
@@ -415,9 +415,8 @@ public class AIPlayer : MonoBehaviour
         var Sums = new float[CurrentSpawner.path.Count];
         foreach (var item in CurrentSpawner.CurrentLevelData[waveNum].SpawnDatas)
         {
-            // Each spawn entry replaces its path's total, so two spawns on one path keep only the
-            // last.
-            Sums[item.Path] = GetSpawnHp(item);
+            // Each spawn entry adds to its path's total, so two spawns on one path are summed.
+            Sums[item.Path] += GetSpawnHp(item);
         }
         return Sums;
     }
