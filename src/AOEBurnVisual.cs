@@ -29,13 +29,16 @@ public class AOEBurnVisual : MonoBehaviour {
 		mWatcher.Clear();
 		CastBuff = onDPS;
 		gameObject.SetActive(true);
-		// Also fires onDPS once when a unit passes; each activation adds another handler to
-		// UnitPassed.
-		mWatcher.UnitPassed += (IBaseControl bc, bool passed) => {
-			if(passed)
-				onDPS(bc.myTarget);
-		};
+		// Also fires onDPS once when a unit passes; the handler is subscribed only once per
+		// activation.
+		mWatcher.UnitPassed -= OnUnitPassed;
+		mWatcher.UnitPassed += OnUnitPassed;
 		deactivateCor = StartCoroutine(Disable(actualDuration));
+	}
+
+	private void OnUnitPassed(IBaseControl bc, bool passed) {
+		if(passed)
+			CastBuff?.Invoke(bc.myTarget);
 	}
 
 	private void FixedUpdate() {
@@ -53,6 +56,7 @@ public class AOEBurnVisual : MonoBehaviour {
 	private IEnumerator Disable(float seconds) {
 		yield return new WaitForSeconds(seconds);
 		mWatcher.Clear();
+		mWatcher.UnitPassed -= OnUnitPassed;
 		CastBuff = null;
 		gameObject.SetActive(false);
 		if (EffectsVisualManager.Link == null)
