@@ -31,7 +31,8 @@ public class AOEHealerVisual : MonoBehaviour
 		
 		isActive = true;
 		gameObject.SetActive(true);
-		StartCoroutine(Disable());
+		if (deactivateCor != null) StopCoroutine(deactivateCor);
+		deactivateCor = StartCoroutine(Disable());
 	}
 	void FixedUpdate()
 	{
