@@ -84,7 +84,7 @@ public abstract class AOEOnKillModule : ModulePrototype
             }
             if (m.module is KnockBackOnHit)
             {
-                if (!usedModulesTypes.Contains(typeof(AOEKnockBackOnKill)))
+                if (!usedModulesTypes.Exists(t => typeof(AOEKnockBackOnKill).IsAssignableFrom(t)))
                     del += (myTB, myKilledT, myT, myModifier) => (m.module as KnockBackOnHit).CalculateEffects(modules, out _, out List<MTrine<Type, Type, bool>> temp1)(myTB, myT, 0, myModifier * KnockBackOnHitModifier);
             }
             if (m.module is AOEUp)
