@@ -20,8 +20,9 @@ public class AttackOnVector3FSMAI : FSMAI
                     _currentState.OnExit(GetAiState(value), this);
                 }
 
+                AIStatesEnum fromState = GetAiState(_currentState);
                 _currentState = value;
-                SwitchState(_currentState.OnEnter(GetAiState(value), this));
+                SwitchState(_currentState.OnEnter(fromState, this));
             }
         }
     }
