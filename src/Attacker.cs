@@ -328,6 +328,8 @@ public class Attacker : MonoBehaviour, IAttacker, IAttackerInfo
         // Same-side colliders were never added on enter, so they are ignored here as well.
         if (target.Side != Side)
         {
+            target.DieStartEvent -= OnTargetDieEvent;
+            target.StateChangedEvent -= OnTargetStateChanged;
             if (TargetsInRangeThatCouldBeAttacked.Contains(target))
             {
                 TargetsInRangeThatCouldBeAttacked.Remove(target);
