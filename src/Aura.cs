@@ -177,10 +177,10 @@ public class Aura : MonoBehaviour
             // were buffed.
             foreach (IBaseControl tower in watcher.units)
             {
+                if (LastCount >= countTowers) break;
+
                 if (tower is TowerBase && !(tower as TowerBase).IsAura && AddAura((TowerBase)tower))
                     LastCount++;
-                
-                if (LastCount >= countTowers) break;
             }
             // Each cast costs the caster about a sixth of 100 stability.
             towerBase.Stability -= 16.666666f;
