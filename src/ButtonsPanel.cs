@@ -121,6 +121,7 @@ public class ButtonsPanel : MonoBehaviour, IPanelControl
         // Clearing isloading forces a new load before the next offer.
         yield return new WaitForSeconds(0.5f);  
         isloading = false;
+        LoadReward();
         PlayerDataHolder.Link.AddCrystals(temp);
         Messenger.Broadcast("watch_video_achiv");
     }
