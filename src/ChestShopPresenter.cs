@@ -96,6 +96,7 @@ public class ChestShopPresenter : MonoBehaviour
         chestIcon2.gameObject.SetActive(true);
         costLabel.gameObject.SetActive(true);
         currencyIcon.gameObject.SetActive(true);
+        buttonSprite.gameObject.SetActive(true);
         ErrorConnection.SetActive(false);
 
         // Only SMALL, MEDIUM and BIG are handled, and any other size keeps the previous textures
