@@ -39,7 +39,7 @@ public class DefaultTowerVisual : TowerVisual {
     private void DoDamage(ITarget target, Action<float, float, Vector3,ITarget> OnAttackConnected) {
         // When the projectile arrives, the target or this tower may already be gone, so the impact
         // effect is skipped in that case while the damage callback still runs.
-        if(EffectsVisualManager.Link != null && target != null && target.AttackPoint != null && transform != null) {
+        if(EffectsVisualManager.Link != null && target != null && target.AttackPoint != null && this != null) {
             EffectsVisualManager.Link.SetImpact(target.AttackPoint.position, Quaternion.LookRotation(target.AttackPoint.position - transform.position), EffectType, myElement, 0);
         }
         if(OnAttackConnected != null) {
