@@ -182,7 +182,7 @@ public class DiscreteOrbitalPlatformTowerVisual : TowerVisual
     }
     protected override void UnSubscribe()
     {
-        base.AddEvents();
+        base.UnSubscribe();
         (MyBase as OrbitalPlatformBase).TargetsPickedEvent -= OnTargetsPicked;
     }
 }
