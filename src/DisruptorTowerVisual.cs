@@ -210,21 +210,22 @@ public class DisruptorTowerVisual : TowerVisual
         if (BestTarget != null)
         {
             // BestTarget and a are fields, so a later search or attack overwrites them before this
-            // callback runs. The callback reads the field at invocation time.
+            // callback runs. The callback uses a local copy of the target taken here.
+            ITarget nextTarget = BestTarget;
             a = () => 
             {
                 // If the next target dies before the hop connects, the chain ends.
-                if (BestTarget.HP <= 0)
+                if (nextTarget.HP <= 0)
                 {
                     return;
                 }
-                OnAttackConnected?.Invoke(0, 1, Vector3.zero, BestTarget);
+                OnAttackConnected?.Invoke(0, 1, Vector3.zero, nextTarget);
                 // affectedTargets is shared down the chain, so no enemy is hit twice. count falls
                 // by one per hop and stops at 0.
-                DoChainAttack(tB, BestTarget, actualDistMax, --count, affectedTargets);
+                DoChainAttack(tB, nextTarget, actualDistMax, --count, affectedTargets);
             };
 
-            EffectsVisualManager.Link.DrawAdditionalAttack(tB.MyElement, "Tesla", a, target, 0,BestTarget);
+            EffectsVisualManager.Link.DrawAdditionalAttack(tB.MyElement, "Tesla", a, target, 0,nextTarget);
         }
 
     }
