@@ -48,6 +48,7 @@ public class DronesTowerVisual : TowerVisual
         }
         else
         {
+            SetMaterial(myElement);
             SetUpEffects();
             MyBase.SpawnEnd();
         }
