@@ -157,10 +157,10 @@ public class EffectsVisualManager : MonoBehaviour
                 {
                     laserTower.laserLineList.Add(GetLaserLineRederer(element));
                     laserTower.LaserEnd.Add(GetEndLaserObject(element));
-                    // Every target adds Time.time again, so with two targets the end time is 0.2 +
-                    // 2 * Time.time, not Time.time + 0.2.
-                    laserTower.time += Time.time;
                 }
+                // Time.time is added once, so the end time is Time.time + 0.2 whatever the target
+                // count.
+                laserTower.time += Time.time;
                 // Lines are placed at once so they appear this frame; Update keeps redrawing them
                 // until laserTower.time passes.
                 DrawLine(laserTower);
@@ -177,8 +177,8 @@ public class EffectsVisualManager : MonoBehaviour
                 {
                     laserTower.laserLineList.Add(GetLaserLineRederer(element));
                     laserTower.LaserEnd.Add(GetEndLaserObject(element));
-                    laserTower.time += Time.time;
                 }
+                laserTower.time += Time.time;
                 DrawLine(laserTower);
                 LaserList.Add(laserTower);
                 OnComplete();
@@ -254,15 +254,13 @@ public class EffectsVisualManager : MonoBehaviour
             case "Tesla":
                 laserTower.time = 0.2f;
                 laserTower.isLightning = true;
-                int count = 0;
                 foreach (var target in laserTower.targets)
                 {
-                    count++;
                     laserTower.laserLineList.Add(GetLightningLineRenderer(element));
-                    // For the n-th target, time becomes time * n + Time.time, so the total grows
-                    // with both the target count and the current time.
-                    laserTower.time = laserTower.time * count + Time.time;
                 }
+                // Time.time is added once, so the end time is Time.time + 0.2 whatever the target
+                // count.
+                laserTower.time += Time.time;
                 DrawLine(laserTower);
                 LaserList.Add(laserTower);
                 OnComplete();
@@ -315,12 +313,12 @@ public class EffectsVisualManager : MonoBehaviour
 
     public AOEHealerVisual GetFreeEffect(Vector3 position)
     {
-        // A free pooled effect is returned unmoved; only a new instance gets this position and
-        // rotation.
+        // A free pooled effect is moved to this position; only a new instance gets the rotation.
         foreach (var effect in effects)
         {
             if (!effect.isActive)
             {
+                effect.transform.position = position;
                 return effect;
             }
         }
@@ -923,6 +921,10 @@ public class EffectsVisualManager : MonoBehaviour
     internal void DoPaladinEfect(Transform unitTransform)
     {
 
+        if (FreePaladinEffect == null)
+        {
+            FreePaladinEffect = new Stack<GameObject>();
+        }
         GameObject effect;
         if (FreePaladinEffect != null && FreePaladinEffect.Count > 0)
         {
@@ -936,6 +938,7 @@ public class EffectsVisualManager : MonoBehaviour
         effect.transform.parent = unitTransform;
         effect.SetActive(true);
         effect.transform.position = unitTransform.position + unitTransform.up * 2;
+        StartCoroutine(ReturnPaladinEffect(effect));
     }
 
     IEnumerator ReturnPaladinEffect(GameObject eff)
@@ -1157,17 +1160,24 @@ public class EffectsVisualManager : MonoBehaviour
     private GameObject GetEndLaserObject(ElementType element)
     {
         GameObject laser = null;
-        // The end-object pool is not split by element: a pooled object made for one element can be
-        // handed out for another.
-        if (tempEndLasers.Count <= 0)
+        // Matches by clone name, so a pooled end object is reused only for the same element.
+        foreach (var end in tempEndLasers)
+        {
+            if (end.name.Contains(LaserDestruction[(int)element].name))
+            {
+                laser = end;
+                break;
+            }
+        }
+        if (laser == null)
         {
             tempEndLasers.Add(Instantiate(LaserDestruction[(int)element], transform));
             tempEndLasers[tempEndLasers.Count-1].transform.localScale = tempEndLasers[tempEndLasers.Count-1].transform.localScale / 2;
+            laser = tempEndLasers[tempEndLasers.Count-1];
         }
 
-        // The first free object is taken and removed from the pool; Update adds it back when the
+        // The matching object is taken and removed from the pool; Update adds it back when the
         // laser expires.
-        laser = tempEndLasers[0];
         tempEndLasers.Remove(laser);
 
         return laser;
@@ -1299,6 +1309,14 @@ public class EffectsVisualManager : MonoBehaviour
                     if (!lineRenderer.gameObject.activeInHierarchy)
                     {
                         lineRenderer.gameObject.SetActive(true);
+                    }
+                    if (laserTower.LaserEnd.Count > i)
+                    {
+                        laserTower.LaserEnd[i].transform.position = laserTower.targets[i].AttackPoint.position;
+                        if (!laserTower.LaserEnd[i].activeSelf)
+                        {
+                            laserTower.LaserEnd[i].SetActive(true);
+                        }
                     }
                 }
             }
