@@ -136,27 +136,23 @@ public class EncyclopediaHolder : MonoBehaviour
             }
         }
 
-        // Outcome: new entry is added as New; a read entry becomes New again; an entry already New
+        // Outcome: new entry is added as New; an entry already present, read or New,
         // leaves id at -1 so nothing is saved or announced.
         if (id < 0)
         {
             items.Add(new EncyclopediaDataItem { stringId = itemId, stage = EncyclopediaStages.New, type = type });
             id = items.Count - 1;
         }
-        else if (items[id].stage == EncyclopediaStages.Know)
-        {
-            items[id].stage = EncyclopediaStages.New;
-        }
         else
         {
             id = -1;
         }
-        // The combo count is broadcast on every call, even when nothing changed, and counts only
-        // unread tower entries.
+        // The combo count is broadcast on every call, even when nothing changed, and counts all
+        // opened tower entries.
         int towerComboCount = 0;
         for (int i = 0; i < items.Count; i++)
         {
-            if (items[i].stringId.Contains("Encyclopedia/Towername_") && items[i].stage != EncyclopediaStages.Know)
+            if (items[i].stringId.Contains("Encyclopedia/Towername_"))
             {
                 towerComboCount++;
             }

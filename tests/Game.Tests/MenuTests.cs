@@ -274,6 +274,8 @@ public class MenuTests
         EncyclopediaDataItem item = EncyclopediaHolder.Link.items.Single(i => i.stringId == "Modules/module_title_Fear");
         Assert.Equal(EncyclopediaStages.Know, item.stage);
         Assert.Contains("\"Modules/module_title_Fear\",\"stage\":1", PlayerPrefs.GetString("encyclopedia_key_"));
+        Messenger<string>.Broadcast("encyclopedia_new_module", "Fear");
+        Assert.Equal(EncyclopediaStages.Know, item.stage);
         Assert.True(EncyclopediaHolder.Link.HasUnReadItems);
     }
 
