@@ -151,6 +151,11 @@ public class FindPrefabRoot : MonoBehaviour
         {
             path = FindMoreDopPathPoint(point.listMovePoints[i], point.name, i, path, checklist);
         }
+        // Every child has been visited by now, so its name is final; store the names actually given.
+        for (int i = 0; i < point.listMovePoints.Count; i++)
+        {
+            dopPathPoint.dopPathPoints[i] = point.listMovePoints[i].name;
+        }
         return path;
     }
 
