@@ -178,7 +178,7 @@ public class GlobalUnlocker : MonoBehaviour
 
 			if (LevelsUnlock.Count > 0)
 			{
-				foreach (int level in LevelsUnlock)
+				foreach (int level in LevelsUnlock.ToList())
 				{
 					// Each call uses the current completed count, so the whole loop grants the
 					// same reward check.
