@@ -253,7 +253,7 @@ public class LaserOrbitalPlatformTowerVisual : TowerVisual
 
     protected override void UnSubscribe()
     {
-        base.AddEvents();
+        base.UnSubscribe();
         ((OrbitalPlatformBase) MyBase).TargetsPickedEvent -= OnTargetsPicked;
 
     }
