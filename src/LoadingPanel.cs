@@ -22,6 +22,16 @@ public class LoadingPanel : MonoBehaviour, IPanelControl
 
     private const float timeToSmallOpen = 0.7f;
 
+    private Vector3 upClosedPosition;
+
+    private Vector3 downClosedPosition;
+
+    private void Awake()
+    {
+        upClosedPosition = up.localPosition;
+        downClosedPosition = down.localPosition;
+    }
+
     #endregion
     #region IPanelControl
 
@@ -59,6 +69,11 @@ public class LoadingPanel : MonoBehaviour, IPanelControl
     {
         myPanel.depth = widgetDepth;
         gameObject.SetActive(true);
+        StopAllCoroutines();
+        up.DOKill();
+        down.DOKill();
+        up.localPosition = upClosedPosition;
+        down.localPosition = downClosedPosition;
     }
     #endregion
 }

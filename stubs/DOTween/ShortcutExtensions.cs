@@ -1,6 +1,6 @@
 // Stand-in for DOTween's ShortcutExtensions: tweens of a Transform's position, rotation and scale, of a
-// material's float, of a light's colour, paths and a rotation shake. Each tween's target is its object, so the
-// tween ends when that object is destroyed.
+// material's float, of a light's colour, paths and a rotation shake, and killing a component's tweens. Each tween's
+// target is its object, so the tween ends when that object is destroyed.
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;
@@ -18,6 +18,8 @@ namespace DG.Tweening
 
         private static Tweener Rotation(object target, DOGetter<Quaternion> getter, DOSetter<Quaternion> setter, Quaternion end, float duration) =>
             new ValueTweener<Quaternion>(target, getter, setter, end, duration, Lerp.Rotation, Quaternion.Angle);
+
+        public static void DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false) =>
             Vector(target, () => target.position,
