@@ -178,8 +178,8 @@ public class MapDataVisualizer : MonoBehaviour
                     {
                         case DamageDisplay.Relative:
                             // Maps min..max linearly to 1..10 cubes; the max zone gives 10. If all
-                            // zones are equal, max - min is 0 and the result is NaN.
-                            DrawDamage(item, Mathf.FloorToInt(1 + 9 * ((damages[item.id] - min) / (max - min))));
+                            // zones are equal, each is the max and gets 10.
+                            DrawDamage(item, max > min ? Mathf.FloorToInt(1 + 9 * ((damages[item.id] - min) / (max - min))) : 10);
                             break;
                         case DamageDisplay.Absolute:
                             DrawDamageAbsolute(item, damages[item.id]);
@@ -240,7 +240,7 @@ public class MapDataVisualizer : MonoBehaviour
         Color currentColor;
         for (int j = 0; j < v.Length; j++)
         {
-            while (cnt < v[j])
+            for (int k = 0; k < v[j]; k++)
             {
                 try
                 {
