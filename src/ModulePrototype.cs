@@ -111,7 +111,7 @@ public abstract class ModulePrototype : ScriptableObject
         foreach (var mInter in mods)
         {
             // Only slots holding the same concrete module type as this asset are summed.
-            if (mInter.module != null && mInter.GetType() == GetType())
+            if (mInter != null && mInter.module != null && mInter.GetType() == GetType())
             {
                 bD += mInter.module.TowerDamageBonus;
                 bR += mInter.module.TowerRangeBonus;
@@ -153,7 +153,7 @@ public abstract class ModulePrototype : ScriptableObject
             var mInter = modules[i];
             // A Mirror is counted as the module it points at, so a mirrored copy of this type adds
             // its cost here too.
-            if (modules[i].module is Mirror)
+            if (modules[i] != null && modules[i].module is Mirror)
             {
                 int mirrorValue = (modules[i].module as Mirror).GetMirrorValue(modules, i);
                 if (mirrorValue != -1)
@@ -162,7 +162,7 @@ public abstract class ModulePrototype : ScriptableObject
                 }
 
             }
-            if (mInter.module != null && mInter.GetType() == GetType())
+            if (mInter != null && mInter.module != null && mInter.GetType() == GetType())
             {
                 cost += mInter.AddOnCost;
             }
