@@ -116,6 +116,7 @@ public class MortarTowerVisual : TowerVisual
         case 2:
             break;
         case 1:
+        case 0:
             break;
         default:
             tb.MyAttackers[0].Damage    += tb.MyAttackers[0].BaseDamage * 30 * 0.01f;
