@@ -21,7 +21,7 @@ public class MortarV2TowerVisual : MortarTowerVisual
                 attackSpeedLvl = modul.level;
         }
 
-        // Level 1 adds nothing and levels above 5 or 0 fall to default and get the top 30 percent
+        // Levels 0 and 1 add nothing and levels above 5 fall to default and get the top 30 percent
         // bonus.
         switch (attackSpeedLvl) {
         case 5:
@@ -37,6 +37,7 @@ public class MortarV2TowerVisual : MortarTowerVisual
             tb.MyAttackers[0].AttackSpeed += tb.MyAttackers[0].BaseAttackSpeed * 7.5f * 0.01f;
             break;
         case 1:
+        case 0:
             break;
         default:
             tb.MyAttackers[0].AttackSpeed += tb.MyAttackers[0].BaseAttackSpeed * 30 * 0.01f;
@@ -78,6 +79,7 @@ public class MortarV2TowerVisual : MortarTowerVisual
             break;
         case 2:
             break;
+        case 0:
         case 1:
             break;
         default:
