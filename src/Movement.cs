@@ -125,8 +125,8 @@ public class Movement : MonoBehaviour, IMovement
 			// the yields.
 			if (agent.enabled)
 			{
-				// The path is recalculated toward the last sampled waypoint using area mask 1.
-				NavMesh.CalculatePath(transform.position, lastPosition, 1, path);
+				// The path is recalculated toward the last sampled waypoint using the agent's area mask.
+				NavMesh.CalculatePath(transform.position, lastPosition, agent.areaMask, path);
 				yield return new WaitForEndOfFrame();
 				agent.SetPath(path);
 				agent.isStopped = false;
@@ -173,10 +173,10 @@ public class Movement : MonoBehaviour, IMovement
 			return;
 
 		// If sampling fails, the path from the previous call is reapplied unchanged.
-		if (NavMesh.SamplePosition(MoveToExit ? tmpPath.ExitPath[index].position : tmpPath.BasePath[index].position, out hit, 1.0f, 1))
+		if (NavMesh.SamplePosition(MoveToExit ? tmpPath.ExitPath[index].position : tmpPath.BasePath[index].position, out hit, 1.0f, agent.areaMask))
 		{
 			lastPosition = hit.position;
-			NavMesh.CalculatePath(transform.position, lastPosition, 1, path);
+			NavMesh.CalculatePath(transform.position, lastPosition, agent.areaMask, path);
 			index++;
 		}
 
@@ -222,7 +222,7 @@ public class Movement : MonoBehaviour, IMovement
 			// The last ExitPath entry is used as the spawner end and the first entry as the core
 			// end.
 			lastPosition = tmpPath.ExitPath[tmpPath.ExitPath.Count - 1].position;
-			NavMesh.CalculatePath(transform.position, lastPosition, 1, path);
+			NavMesh.CalculatePath(transform.position, lastPosition, agent.areaMask, path);
 
 			agent.SetPath(path);
 		}
@@ -234,7 +234,7 @@ public class Movement : MonoBehaviour, IMovement
 			agent.ResetPath();
 
 			lastPosition = tmpPath.ExitPath[0].position;
-			NavMesh.CalculatePath(transform.position, lastPosition, 1, path);
+			NavMesh.CalculatePath(transform.position, lastPosition, agent.areaMask, path);
 
 			agent.SetPath(path);
 		}
@@ -263,10 +263,10 @@ public class Movement : MonoBehaviour, IMovement
 		if (agent.isActiveAndEnabled && Vector3.Distance(agent.nextPosition, hit.position) < MinDistance)
 		{
 			index = MoveToExit ? Math.Min(tmpPath.ExitPath.Count - 1, index) : Math.Min(tmpPath.BasePath.Count - 1, index);
-			if (NavMesh.SamplePosition(MoveToExit ? tmpPath.ExitPath[index].position : tmpPath.BasePath[index].position, out hit, 1.0f, 1))
+			if (NavMesh.SamplePosition(MoveToExit ? tmpPath.ExitPath[index].position : tmpPath.BasePath[index].position, out hit, 1.0f, agent.areaMask))
 			{
 				lastPosition = hit.position;
-				NavMesh.CalculatePath(transform.position, lastPosition, 1, path);
+				NavMesh.CalculatePath(transform.position, lastPosition, agent.areaMask, path);
 				index++;
 			}
 			agent.SetPath(path);
