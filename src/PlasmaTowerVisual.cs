@@ -99,10 +99,13 @@ public class PlasmaTowerVisual : TowerVisual
                 MoveTower.DOLocalMove(Vector3.zero, Mathf.Min(0.3f, cd / 2));
             });
 
-        if(mTarget != null)
-            EffectsVisualManager.Link.ShootProjectile(asc.position, asc.rotation, mTarget.AttackPoint.position,
-                projectileSpeed, () => { OnPlasmaHit(mTarget.AttackPoint.position, OnAttackConnected); }, TowerType.Plasma,
+        if(target != null)
+        {
+            var destPosition = target.AttackPoint.position;
+            EffectsVisualManager.Link.ShootProjectile(asc.position, asc.rotation, destPosition,
+                projectileSpeed, () => { OnPlasmaHit(destPosition, OnAttackConnected); }, TowerType.Plasma,
                 myElement);
+        }
     }
     
     private void OnPlasmaHit(Vector3 destPosition, System.Action<float, float, Vector3, ITarget> OnAttackConnected)
