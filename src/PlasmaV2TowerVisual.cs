@@ -77,8 +77,9 @@ public class PlasmaV2TowerVisual : TowerVisual
     {
         if (mTarget != null) {
             var positions = new List<Vector3>();
-            // Loops until three raycasts hit layer 12, so if nothing on that layer lies under the
-            // scatter circle this never exits.
+            var targetHeight = mTarget.AttackPoint.position.y;
+            // Collects three points, using the layer 12 hit below each scattered point, or the
+            // scattered point itself when the raycast finds nothing.
             while (positions.Count < 3)
             {
                 var point = Random.insideUnitCircle * randomize;
@@ -88,6 +89,10 @@ public class PlasmaV2TowerVisual : TowerVisual
                 if (Physics.Raycast(potentialPos + Vector3.up * 10, Vector3.down, out RaycastHit hit, 20, 1 << 12))
                 {
                     positions.Add(hit.point);
+                }
+                else
+                {
+                    positions.Add(potentialPos);
                 }
             }
             for (var i = 0; i < 3; i++)
@@ -104,7 +109,7 @@ public class PlasmaV2TowerVisual : TowerVisual
                 {
                     MoveTower.DOLocalMove(Vector3.zero, Mathf.Min(0.3f, cd / 6));
                 });
-                var destPosition = new Vector3(positions[i].x, mTarget.AttackPoint.position.y, positions[i].z);
+                var destPosition = new Vector3(positions[i].x, targetHeight, positions[i].z);
                 EffectsVisualManager.Link.ShootProjectile(attackPoints[i].position, attackPoints[i].rotation,
                     destPosition, projectileSpeed,
                     () => { OnPlasmaHit(destPosition, OnAttackConnected); }, TowerType.Plasma, myElement);
