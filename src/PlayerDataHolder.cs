@@ -1113,7 +1113,7 @@ public class PlayerDataHolder : MonoBehaviour
       }
 
       /// <summary>
-      /// Writes every part of the progress, but not consumables or the last-win flag.
+      /// Writes every part of the progress, but not the last-win flag.
       /// </summary>
       private void FullSave()
       {
@@ -1125,6 +1125,7 @@ public class PlayerDataHolder : MonoBehaviour
             SaveGold();
             SaveSkills();
             SaveSelectSkill();
+            PlayerPrefs.SetInt("consumable_items", ConsumableItems);
             Save();
       }
       #endregion

@@ -43,6 +43,7 @@ public class BootTests
         Assert.True(PlayerDataHolder.Link.IsLoaded);
         Assert.Equal(GameData.StartGold + 250, PlayerDataHolder.Link.Gold);
         Assert.Equal(3, PlayerDataHolder.Link.GetMissionStarsByLevel(1));
+        Assert.Equal(GameData.StartConsumables, PlayerDataHolder.Link.ConsumableItems);
         Assert.Equal("3/30", GameObject.Find("Planet0").GetComponentsInChildren<UILabel>().Single(l => l.name == "progress").text);
         Assert.Equal((GameData.StartGold + 250).ToString(), Label("goldLabel").text);
         Assert.Equal(GameData.StartCrystals.ToString(), Label("crystalLabel").text);
