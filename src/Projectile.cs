@@ -17,6 +17,7 @@ public class Projectile : MonoBehaviour
     {
         if (isActive)
         {
+            StopAllCoroutines();
             if (Model != null)
                 Model.SetActive(true);
             if (Trail != null)
