@@ -77,11 +77,13 @@ public class PrototypePanel : MonoBehaviour, IPanelControl
     public void Init()
     {
         Dictionary<int,PrototypeData> save = PlayerDataHolder.Link.Prototypes;
-        // Each saved key is used as a preview index, so every key must be smaller than
-        // prototypePreviews.Length.
+        // Each saved key is used as a preview index; keys with no preview are skipped.
         foreach (int index in save.Keys)
         {
-            prototypePreviews[index].Init(save[index], index);
+            if (prototypePreviews.Length > index)
+            {
+                prototypePreviews[index].Init(save[index], index);
+            }
         }
     }
 
