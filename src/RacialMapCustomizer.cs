@@ -182,11 +182,13 @@ public class RacialMapCustomizer : MonoBehaviour
 
     private void SetDebuff(bool nextDebuff, ZergGlobalDebuffType type, float duration, int level)
     {
-        // A new debuff cancels the pending energy unblock from the previous one.
+        // A new debuff cancels the pending energy unblock from the previous one and lifts the
+        // energy block at once.
         if (twr != null)
         {
             StopCoroutine(twr);
             twr = null;
+            generator.EnergyBlock = false;
         }
         if (type != ZergGlobalDebuffType.None && !nextDebuff)
         {
