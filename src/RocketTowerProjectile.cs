@@ -213,7 +213,7 @@ public class RocketTowerProjectile : MonoBehaviour
                     GoToGround();
                 }
             }
-            transform.Translate(transform.TransformDirection(Vector3.forward) * speed * Time.deltaTime);
+            transform.Translate(transform.TransformDirection(Vector3.forward) * speed * Time.deltaTime, Space.World);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Transform: the parent/child tree and local position, rotation and scale,
+// Stand-in for UnityEngine.Transform and the Space enum: the parent/child tree and local position, rotation and scale,
 // with world values worked out through the parents.
 using System.Collections;
 using System.Collections.Generic;
@@ -91,5 +91,13 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
         public void Translate(Vector3 translation) => position = position + TransformDirection(translation);
+        public void Translate(Vector3 translation, Space relativeTo) =>
+            position = position + (relativeTo == Space.World ? translation : TransformDirection(translation));
+    }
+
+    public enum Space
+    {
+        World,
+        Self
     }
 }
