@@ -91,11 +91,13 @@ public class SabateurAI : MonoBehaviour, IUnitAI
         base.enabled = turned;
         if (base.enabled)
         {
-            StateChangedEvent(AIStatesEnum.TurnedOffState, AIStatesEnum.AttackState);
+            if (StateChangedEvent != null)
+                StateChangedEvent(AIStatesEnum.TurnedOffState, AIStatesEnum.AttackState);
         }
         else
         {
-            StateChangedEvent(AIStatesEnum.AttackState, AIStatesEnum.TurnedOffState);
+            if (StateChangedEvent != null)
+                StateChangedEvent(AIStatesEnum.AttackState, AIStatesEnum.TurnedOffState);
         }
         IsTurnedOn = turned;
     }
