@@ -173,7 +173,7 @@ public class DiscreteOrbitalPlatformTowerVisual : TowerVisual
     {
         if (visible)
         {
-            SetMaterial(ElementType.None);
+            SetMaterial(myElement);
         }
         else
         {

@@ -138,7 +138,7 @@ public class DualAttackerTowerVisual : TowerVisual
     {
         if (visible)
         {
-            SetMaterial(ElementType.None);
+            SetMaterial(myElement);
         }
         else
         {

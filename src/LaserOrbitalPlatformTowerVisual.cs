@@ -236,7 +236,7 @@ public class LaserOrbitalPlatformTowerVisual : TowerVisual
     {
         if (visible)
         {
-            SetMaterial(ElementType.None);
+            SetMaterial(myElement);
         }
         else
         {

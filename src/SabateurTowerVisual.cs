@@ -285,7 +285,7 @@ public class SabateurTowerVisual : TowerVisual
     {
         if (visible)
         {
-            SetMaterial(ElementType.None);
+            SetMaterial(myElement);
         }
         else
         {

@@ -309,9 +309,9 @@ public class TowerVisual : UnitVisual
     /// </summary>
     /// <param name="visible">true - показать башню</param>
     public virtual void SetVisible(bool visible) {
-        // Visible resets to the non-element materials, not to the tower's own element.
+        // Visible puts back the tower's own element materials.
         if (visible) {
-            SetMaterial(ElementType.None);
+            SetMaterial(myElement);
         }
         else {
             SetMaterial(StealthMaterial);
