@@ -79,7 +79,7 @@ public class SawbladeTowerVisual : TowerVisual {
             }
         }
         (tb.MyAttackers[0] as ModuleAttacker).CritChance = CriticleChance;
-        (tb.MyAttackers[0] as ModuleAttacker).CritMultiplier = MinCritModifier;
+        (tb.MyAttackers[0] as ModuleAttacker).CritMultiplier = CriticleModifier;
         // The handler is added on every spawn end, so repeated calls stack duplicate handlers.
         OnAttackAction += (TowerBase tower, ITarget target) => {
             var buff = Buff.AddBuff(target, tower, typeof(PercentDamage), float.MaxValue, 1);
