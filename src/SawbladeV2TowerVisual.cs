@@ -118,7 +118,7 @@ public class SawbladeV2TowerVisual : TowerVisual
             }
         }
         (tb.MyAttackers[0] as ModuleAttacker).CritChance = CriticleChance;
-        (tb.MyAttackers[0] as ModuleAttacker).CritMultiplier = MinCritModifier;
+        (tb.MyAttackers[0] as ModuleAttacker).CritMultiplier = CriticleModifier;
         // Each call adds another handler, so a second SetTowerData call makes OnAttackAction run
         // the percent-damage logic twice per hit.
         OnAttackAction += delegate(TowerBase tower, ITarget target)
