@@ -209,6 +209,11 @@ public class SelectModHelper : MonoBehaviour
 			// unsubscribes those in allElements.
 			item.ModSelected += OnModeClick;
 		}
+
+		foreach (var item in towerElements)
+		{
+			item.ModSelected += OnModeClick;
+		}
 	}
 
 	private void OnDestroy()
@@ -413,17 +418,17 @@ public class SelectModHelper : MonoBehaviour
 			towerModsGrid.Reposition();
 			towerModsGrid.transform.localPosition = new Vector3(0, -190, 0);
 
-			// The operator precedence makes the ternary test the whole sum against 1, so the
-			// separator offset is 0 or one cell height, halved.
-			upLineSearator.transform.localPosition = new Vector3(0, towerModsGrid.transform.localPosition.y  +5 + towerModsGrid.cellHeight *((towerModsGrid.maxPerLine / modsInTowers.Count + towerModsGrid.maxPerLine % modsInTowers.Count == 1?0:1))/2, 0);
-			downLineSeparator.transform.localPosition = new Vector3(0, towerModsGrid.transform.localPosition.y  - 5 - towerModsGrid.cellHeight * ((towerModsGrid.maxPerLine / modsInTowers.Count + towerModsGrid.maxPerLine % modsInTowers.Count == 1 ? 0 : 1)) / 2, 0);
+			// One row of in-tower modules gives no separator offset; more rows give one cell height,
+			// halved.
+			upLineSearator.transform.localPosition = new Vector3(0, towerModsGrid.transform.localPosition.y  +5 + towerModsGrid.cellHeight *((second / towerModsGrid.maxPerLine + (second % towerModsGrid.maxPerLine == 0 ? 0 : 1) == 1?0:1))/2, 0);
+			downLineSeparator.transform.localPosition = new Vector3(0, towerModsGrid.transform.localPosition.y  - 5 - towerModsGrid.cellHeight * ((second / towerModsGrid.maxPerLine + (second % towerModsGrid.maxPerLine == 0 ? 0 : 1) == 1 ? 0 : 1)) / 2, 0);
 		}
 		
 		// With visible in-tower modules the main grid is pushed further down below them; otherwise
 		// it sits at the fixed offset of 220.
 		allModsGrid.transform.localPosition =
 			new Vector3(0, modsInTowersShow && second != 0 ?
-			-(mainGridYOffset + towerModsGrid.cellHeight * (towerModsGrid.maxPerLine / modsInTowers.Count + towerModsGrid.maxPerLine % modsInTowers.Count == 1 ? 0 : 1)) :
+			-(mainGridYOffset + towerModsGrid.cellHeight * (second / towerModsGrid.maxPerLine + (second % towerModsGrid.maxPerLine == 0 ? 0 : 1) == 1 ? 0 : 1)) :
 			-mainGridYOffset, 0);
 		noModules.SetActive(first + second == 0);
 	}
