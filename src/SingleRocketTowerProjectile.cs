@@ -103,9 +103,10 @@ public class SingleRocketTowerProjectile : MonoBehaviour
                 // Cleared before Explode so Update does not trigger the explosion again next
                 // frame.
                 isMove = false;
+                myTarget.DieStartEvent -= OnTargetDie;
                 Explode();
             }
-            transform.Translate(transform.TransformDirection(Vector3.forward) * speed * Time.deltaTime);
+            transform.Translate(Vector3.forward * speed * Time.deltaTime);
         }
     }
 
