@@ -139,9 +139,10 @@ public class SingleRocketTowerVisual : TowerVisual
             // Muzzle and rocket use the barrel pose at the moment of firing, before the recoil
             // tweens move it.
             EffectsVisualManager.Link.SetMuzzle(barrel.position, barrel.rotation,TowerType.Rocket,myElement,0);
+            ITarget firedTarget = mTarget;
             EffectsVisualManager.Link.ShootProjectile(barrel.position, barrel.rotation, mTarget.AttackPoint,
                 rocketSpeed,
-                () => OnRocketHit(mTarget), TowerType.Rocket, myElement,0);
+                () => OnRocketHit(firedTarget), TowerType.Rocket, myElement,0);
         }
     }
 
