@@ -235,7 +235,7 @@ public class SpawnManager : MonoBehaviour {
     {
         // Only a clear of the current wave or a later one moves on, so old clear messages are
         // ignored.
-        if (waveNum >= waveIndex && allUnitsAreDead)
+        if (waveNum >= waveIndex && allUnitsAreDead && ActivePathsCount <= 0)
         {
             GoToNextWave();
         }
