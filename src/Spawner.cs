@@ -56,6 +56,7 @@ public class Spawner : MonoBehaviour, ISpawner
             _isSpawning = value;
             if (value)
             {
+                StopAutoSpawn();
                 AutoSpawnUnit();
             }
             else
