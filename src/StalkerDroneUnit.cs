@@ -392,6 +392,9 @@ public class StalkerDroneUnit : MonoBehaviour
         {
             State = DroneUnit.DroneUnitState.Homing;
         }
+        // A previous attack leaves the agent stopped; resume it so the drone can move to the new target.
+        if (agent.isActiveAndEnabled)
+            agent.isStopped = false;
     }
 
     public void OnTargetDie(ITarget t)
