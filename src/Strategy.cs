@@ -110,7 +110,7 @@ public class Strategy : ScriptableObject
 
     /// <summary>
     /// Caps levels at the lowest owned level plus MaxLevelDifference, never above 15; with no
-    /// towers int.MaxValue plus the difference overflows.
+    /// towers the cap is 15.
     /// </summary>
     public int GetMaxLevel(Dictionary<short, TowerBase> allTowers)
     {
@@ -122,7 +122,7 @@ public class Strategy : ScriptableObject
                 minLevel = tower.Level;
             }
         }
-        return Mathf.Min(minLevel + MaxLevelDifference, 15);
+        return (int)Math.Min((long)minLevel + MaxLevelDifference, 15);
     }
 
     public enum StrategyType
