@@ -54,6 +54,10 @@ public class TacticalPointBase : TowerBase
 
                 for (int i = 0; i < myAttackers.Length; i++)
                 {
+                    if (myAttackers[i] == null)
+                    {
+                        continue;
+                    }
                     if (myAttackers[i].AttackSpeed < min)
                     {
                         min = myAttackers[i].AttackSpeed;
@@ -63,9 +67,10 @@ public class TacticalPointBase : TowerBase
 
                 List<string> successfulEffects; 
                 List<MTrine<Type, Type, bool>> combosActivated;
-                (myAttackers[number] as ModuleAttacker).OnHit += (target, dmg, modifier) => 
-                (mod.module as PercentDamage).CalculateEffects(new ModulePrototypeInterLayer[] { modInt }, 
-                    out successfulEffects, out combosActivated)(this, target, dmg, modifier);
+                if (myAttackers[number] != null)
+                    (myAttackers[number] as ModuleAttacker).OnHit += (target, dmg, modifier) => 
+                    (mod.module as PercentDamage).CalculateEffects(new ModulePrototypeInterLayer[] { modInt }, 
+                        out successfulEffects, out combosActivated)(this, target, dmg, modifier);
             }
         }
 
