@@ -30,8 +30,9 @@ public class TeranHealerVisual : MonoBehaviour
 
     void OnDestroy()
     {
-        // Throws if no heal was ever started, since the tweener is still unset.
-        tweener.Complete();
+        // The tweener stays unset if no heal was ever started.
+        if (tweener != null)
+            tweener.Complete();
         healer.Ready -= HealTarget;
         if (cr != null)
             StopCoroutine(cr);
