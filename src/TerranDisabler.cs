@@ -69,7 +69,8 @@ public class TerranDisabler : MonoBehaviour
                 if (item as TowerBase)
                 {
                     newTb = (TowerBase)item;
-                    if (newTb != null && Vector3.Distance(transform.position, newTb.Position) < minDist)
+                    if (newTb != null && newTb.isSpawned && newTb.MyAI.Enabled && !TowerManager.HasConsumableBuff(newTb)
+                        && Vector3.Distance(transform.position, newTb.Position) < minDist)
                     {
                         minDist = Vector3.Distance(transform.position, newTb.Position);
                         tb = newTb;
