@@ -165,17 +165,17 @@ public class TeslaV2TowerVisual : TowerVisual
         this.OnAttackConnected = OnAttackConnected;
         LightningBall.localScale = Vector3.zero;
         LightningBall.localPosition = Vector3.zero;
+        // The chain visited list is emptied before ShowShoot starts this shot's chains.
+        affectedTargets.Clear();
         StartCoroutine(ShowShoot(attacker, target, OnAttackConnected));
         RestartLightningBall(attacker.AttackDelay);
-        // The chain visited list is emptied after ShowShoot has already run to its first yield, so
-        // it clears the entries just added by this shot's chains.
-        affectedTargets.Clear();
     }
 
     protected override IEnumerator ShowShoot(IAttacker attacker, ITarget target, Action<float, float, Vector3, ITarget> OnAttackConnected)
     {
         pos = target;
         attackerTargets = attacker.TargetsInRange();
+        EnsureLightnings(targetsCount);
         int index = 1;
         // Arc 0 always goes to the main target; the extra arcs use indices from 1 to targetsCount
         // - 1.
@@ -266,16 +266,17 @@ public class TeslaV2TowerVisual : TowerVisual
 
         if (BestTarget != null)
         {
-            // The lambda reads the shared BestTarget field when it runs, so a later DoChainAttack
-            // call can change which target it acts on.
+            // The lambda keeps its own copy of the chosen target, so later DoChainAttack calls do
+            // not change which target it acts on.
+            var next = BestTarget;
             a = () =>
             {
                 // A target that has died before the effect arrives ends this chain.
-                if (BestTarget.HP <= 0) return;
+                if (next.HP <= 0) return;
 
-                OnAttackConnected?.Invoke(0, 1, Vector3.zero, BestTarget);
+                OnAttackConnected?.Invoke(0, 1, Vector3.zero, next);
 
-                DoChainAttack(tB, BestTarget, actualDistMax, --count);
+                DoChainAttack(tB, next, actualDistMax, --count);
             };
 
             EffectsVisualManager.Link.DrawAdditionalAttack(tB.MyElement, "TeslaV2", a, target, 0, new[] { BestTarget });
@@ -346,11 +347,24 @@ public class TeslaV2TowerVisual : TowerVisual
             tempLighting.gameObject.SetActive(false);
     }
 
+    private void EnsureLightnings(int count)
+    {
+        if (lightnings.Length >= count)
+            return;
+        int old = lightnings.Length;
+        Array.Resize(ref lightnings, count);
+        for (int i = old; i < count; i++)
+        {
+            lightnings[i] = NGUITools.AddChild(lightning.transform.parent.gameObject, lightning.gameObject).GetComponent<LineRenderer>();
+            lightnings[i].transform.localPosition = lightning.transform.localPosition;
+            lightnings[i].gameObject.SetActive(false);
+        }
+    }
+
     protected override void Start()
     {
         base.Start();
-        // Sized from targetsCount once here, so later rises in targetsCount from level-ups are not
-        // reflected in the array length.
+        // Sized from targetsCount here; ShowShoot grows it when level-ups raise targetsCount later.
         lightnings = new LineRenderer[targetsCount];
     }
 
