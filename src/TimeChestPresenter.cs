@@ -92,7 +92,7 @@ public class TimeChestPresenter : MonoBehaviour
 
                 if (currentChestCount < 2)
                 {
-                    // Seconds since the last chest was opened. With no saved value it is measured
+                    // Seconds since the saved reference time. With no saved value it is measured
                     // from 0, so a first run fills both slots.
                     double tmpDiff = System.Convert.ToInt64(www.text) - System.Convert.ToInt64(PlayerPrefs.GetString("LAST_CHESTS_UPDATE", "0"));
                     // Days since the Unix epoch, at 86400 s per day.
@@ -133,6 +133,7 @@ public class TimeChestPresenter : MonoBehaviour
         using (WWW www = new WWW(urlTime))
         {
             yield return www;
+            isOpening = false;
             
             if (string.IsNullOrEmpty(www.error))
             {
@@ -203,11 +204,14 @@ public class TimeChestPresenter : MonoBehaviour
 
                 Messenger<object[]>.Broadcast("show_gift_panel", new object[] { addData }, MessengerMode.DONT_REQUIRE_LISTENER);
 
-                // The count is saved only as the open time. Next launch it is recomputed from
-                // elapsed time rather than from PlayerPrefs.
+                // The count is saved with the start of the current timer period. Next launch
+                // chests for the time elapsed since then are added to it.
                 currentChestCount--;
                 SetChestSprite(currentChestCount);
-                PlayerPrefs.SetString("LAST_CHESTS_UPDATE", www.text);
+                PlayerPrefs.SetInt("TIME_CHESTS_COUNT", currentChestCount);
+                long now = Convert.ToInt64(www.text);
+                PlayerPrefs.SetString("LAST_CHESTS_UPDATE", cooldown == null ? www.text
+                    : (now - (now - Convert.ToInt64(PlayerPrefs.GetString("LAST_CHESTS_UPDATE", "0"))) % (long)timeBetweenChestsInSec).ToString());
                 Messenger.Broadcast("open_time_chest_achiv", MessengerMode.DONT_REQUIRE_LISTENER);
 
                 // A timer is started only if none is running, so coroutines never stack.
@@ -253,6 +257,13 @@ public class TimeChestPresenter : MonoBehaviour
 
     private Coroutine cooldown;
 
+    private bool isOpening;
+
+    private void OnDisable()
+    {
+        isOpening = false;
+    }
+
     private void OnClick()
     {
         if (isActive)
@@ -260,7 +271,11 @@ public class TimeChestPresenter : MonoBehaviour
             // A chest needs both the server time and at least one stored chest.
             if (currentChestCount > 0)
             {
-                StartCoroutine(OpenChestAndSetTimeCorotine());
+                if (!isOpening)
+                {
+                    isOpening = true;
+                    StartCoroutine(OpenChestAndSetTimeCorotine());
+                }
             }
             else
             {
