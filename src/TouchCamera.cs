@@ -39,6 +39,7 @@ public class TouchCamera : MonoBehaviour
 	Vector3 origin;
 	public const float TimeToZoomAnimate = 0.3f;
 	bool isAnimate = false;
+	bool isZooming = false;
     public GameObject hitIndicator;
 
 	public void StartUp()
@@ -316,7 +317,7 @@ public class TouchCamera : MonoBehaviour
 
 	void Zoom(bool up)
 	{
-		if (isAnimate)
+		if (isAnimate || isZooming)
 		{
 			return;
 		}
@@ -331,15 +332,16 @@ public class TouchCamera : MonoBehaviour
 			return;
 		}
 
-		// Blocks further zoom requests until the tween finishes and ConstrainCamera clears the
-		// flag.
-		isAnimate = true;
+		// Blocks further zoom requests until the tween finishes.
+		isZooming = true;
 		camera1.transform.DOLocalMoveY(camera1.transform.localPosition.y + (up ? 10 : -10), TimeToZoomAnimate).OnComplete(
 			delegate
 			{
 				// New limits are computed first, then the position is clamped to them.
 				Init();
+				isAnimate = true;
 				ConstrainCamera(camera1.transform.localPosition);
+				isZooming = false;
 			}
 		);
 	}
