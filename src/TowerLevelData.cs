@@ -132,8 +132,8 @@ public class Row
     public short SpawnId;
 
     /// <summary>
-    /// Line format: dropId,wave,type,spawn,damage. Parsing follows the current culture, so decimal
-    /// separators must match the culture that wrote the file.
+    /// Line format: dropId,wave,type,spawn,damage. Damage is written and parsed with the invariant
+    /// culture, so the decimal separator is always a period.
     /// </summary>
     public Row(string line)
     {
@@ -142,7 +142,7 @@ public class Row
         WaveNum = short.Parse(values[1]);
         type = (TowerType)System.Enum.Parse(typeof(TowerType), values[2]);
         SpawnId = short.Parse(values[3]);
-        DamageCount = float.Parse(values[4]);
+        DamageCount = float.Parse(values[4], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public Row(short id, short waveNum, TowerType type, short spawnId)
@@ -155,6 +155,6 @@ public class Row
 
     public override string ToString()
     {
-        return string.Join(",", new object[] { DropId, WaveNum, type, SpawnId, DamageCount });
+        return string.Join(",", new object[] { DropId, WaveNum, type, SpawnId, DamageCount.ToString(System.Globalization.CultureInfo.InvariantCulture) });
     }
 }
