@@ -203,8 +203,8 @@ public class UnitBase : Base
     }
 
     /// <summary>
-    /// Resets pooled state; stats may be null for the target and speed, but the model call at the
-    /// end reads stats unguarded.
+    /// Resets pooled state; stats may be null, in which case the target, speed and model are left
+    /// as they are.
     /// </summary>
     public void Init(UnitStats stats, short waveNum, bool needStartMove = true)
     {
@@ -248,7 +248,7 @@ public class UnitBase : Base
             visualOffsetCount ++;
             if (visualOffsetCount >= 3) visualOffsetCount = 0;
         }
-        MyModel.ActivateModel(stats.model, stats.Level);
+        if (stats != null) MyModel.ActivateModel(stats.model, stats.Level);
     }
 
     private IEnumerator check;
