@@ -158,7 +158,8 @@ public class UnitTarget : BasicTarget
         }
         else
         {
-            damage = ScriptableObjectDatabase.Link.GetElement(ElementType.None).CalculateIncomingDamage(damage, atkElement);
+            var element = MyElement != null ? MyElement : ScriptableObjectDatabase.Link.GetElement(ElementType.None);
+            damage = element.CalculateIncomingDamage(damage, atkElement);
             TakeDamage(damage, type);
         }
     }

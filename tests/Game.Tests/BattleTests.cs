@@ -285,7 +285,7 @@ public class BattleTests
         Assert.Null(GameObject.Find("resultLabel"));
     }
 
-    /// <summary>Element_None's table (by the attacker's element: fire 0.9, water 1.1) scales a unit's damage, then armour; a shield takes only big hits.</summary>
+    /// <summary>The unit's element table (Element_None's by the attacker's element: fire 0.9, water 1.1; Element_Fire's: water 2) scales its damage, then armour; a shield takes only big hits.</summary>
     [Fact]
     public void UnitDamage_ByAttackElementAndArmour_ShieldStopsSmallHits()
     {
@@ -298,17 +298,22 @@ public class BattleTests
         Assert.Equal(hp - 9, unit.HP, 3);
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Water);
         Assert.Equal(hp - 20, unit.HP, 3);
+        Element own = unit.MyElement;
+        unit.MyElement = ScriptableObjectDatabase.Link.GetElement(ElementType.Fire);
+        unit.TakeDamage(10, DamageType.NORMAL, ElementType.Water);
+        Assert.Equal(hp - 40, unit.HP, 3);
+        unit.MyElement = own;
 
         unit.Armor = 100;
         unit.TakeDamage(10, DamageType.NORMAL, ElementType.Fire);
         unit.TakeDamage(4, DamageType.FIX_DAMAGE, ElementType.Fire);
-        Assert.Equal(hp - 28.5f, unit.HP, 3);
+        Assert.Equal(hp - 48.5f, unit.HP, 3);
 
         unit.MaxShield = 2;
         unit.AddShield(2);
         unit.TakeDamage(100, DamageType.NORMAL, ElementType.None);
         unit.TakeDamage(200, DamageType.NORMAL, ElementType.None);
-        Assert.Equal(hp - 28.5f, unit.HP, 3);
+        Assert.Equal(hp - 48.5f, unit.HP, 3);
         Assert.Equal(1, unit.ShieldCount);
     }
 
