@@ -35,7 +35,7 @@ public class UnitVisual : MonoBehaviour, IUnitVisual {
     /// Resolved lazily from the grandparent transform. The explicit Equals(null) check catches a
     /// destroyed Unity object, which the ?. operators do not.
     /// </summary>
-    [SerializeField] protected IBaseControl MyBase {
+    protected IBaseControl MyBase {
         get {
             if (_myBase == null && !transform.Equals(null))
                 _myBase = transform?.parent?.parent?.GetComponent<IBaseControl>();
@@ -332,7 +332,7 @@ public class UnitVisual : MonoBehaviour, IUnitVisual {
 
         // The AOE sphere is built only when AOE is above zero. It is 2 units tall, lasts 0.1 s,
         // and needs a non-null target to be placed.
-        if (AOE > 0) {
+        if (AOE > 0 && pos != null) {
             go = GameObject.CreatePrimitive(PrimitiveType.Sphere);
             go.GetComponent<Renderer>().material = AoeMAt;
             go.transform.position = pos.GlobalPosition;
@@ -351,7 +351,7 @@ public class UnitVisual : MonoBehaviour, IUnitVisual {
         OnAttackConnected?.Invoke(0, 1, Vector3.zero, null);
         yield return new WaitForSeconds(0.1f);
 
-        if (AOE > 0) {
+        if (go != null) {
             Destroy(go);
         }
 
