@@ -50,9 +50,9 @@ public class ViewRelayForTestTower : MonoBehaviour
         if (other.GetComponent<UnitForTesting>() != null)
         {
             if (!other.GetComponent<ITarget>().EnabledToAttack) return;
-            // Exit reports name while enter reports Name, so both keys must match for TestTower to
+            // Exit reports Name as enter does, so both keys match for TestTower to
             // group them.
-            OnTriggerExitRelayed?.Invoke(MyBasis.name);
+            OnTriggerExitRelayed?.Invoke(MyBasis.Name);
         }
     }
 
