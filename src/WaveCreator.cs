@@ -95,9 +95,9 @@ public class WaveCreator : MonoBehaviour {
     public void SetWaveItemToLevel(int index,SpawnManager.WaveItem item)
     {
         Debug.LogError("index: "+ index);
-        if (index<=waveList.Count)
+        if (index>=waveList.Count)
         {
-            int tmp = waveList.Count + 1 - index;
+            int tmp = index + 1 - waveList.Count;
             for (int i = 0; i < tmp; i++)
             {
                 waveList.Add(new SpawnManager.WaveItem());
