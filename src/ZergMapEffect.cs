@@ -21,6 +21,8 @@ public class ZergMapEffect : MonoBehaviour {
 
     public ZergDebuffDate MyData;
 
+    private bool timerStarted;
+
 
     public event Action DebuffComplete;
 
@@ -43,6 +45,7 @@ public class ZergMapEffect : MonoBehaviour {
         // Shows the debuff's level here, while UpdateCurrentWave later shows the waves remaining.
         wavesCounter.text = I2.Loc.ScriptLocalization.Get("Panels/After_waves").Replace("%wave%", zergData.level.ToString()); 
         foreground.fillAmount = 0;
+        timerStarted = false;
         gameObject.SetActive(true);
     }
 
@@ -58,8 +61,9 @@ public class ZergMapEffect : MonoBehaviour {
         {
 
             // A hidden slot starts no timers, so an empty slot never raises DebuffComplete.
-            if (gameObject.activeSelf)
+            if (gameObject.activeSelf && !timerStarted)
             {
+                timerStarted = true;
                 int time = MyData.duration;
                 // Counts the label from duration seconds down to 0 in step with the fill.
                 DOTween.To(() => time, x => wavesCounter.text = GetBeautifulTime(x) , 0, MyData.duration).SetEase(Ease.Linear);  
