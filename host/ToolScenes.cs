@@ -142,8 +142,8 @@ public static class ToolScenes
         balancer.CurrentStrategy = Strategy();
         balancer.startingBalance = ScriptableObject.CreateInstance<StartingBalance>();
         balancer.startingBalance.Waves = LevelsData.Waves.Find(x => x.StringId == DataHolder.Link.StringId).WaveList.Select(wave =>
-            new StartingBalance.Helper3 { Spawns = wave.SpawnDatas.Select(spawn => new StartingBalance.Helper2 { SpawnId = spawn.Path,
-                Packs = new List<StartingBalance.Helper1> { new StartingBalance.Helper1 { Percentage = 1,
+            new StartingBalance.WaveBalance { Spawns = wave.SpawnDatas.Select(spawn => new StartingBalance.SpawnBalance { SpawnId = spawn.Path,
+                Packs = new List<StartingBalance.PackShare> { new StartingBalance.PackShare { Percentage = 1,
                     Pack = new UnitPack { Units = spawn.Units.Where(x => x != null).ToList() } } } }).ToList() }).ToList();
         balancer.MaxWaveLength = 12;
         balancer.MaxError = 0.2f;

@@ -176,7 +176,7 @@ public partial class AIBalancer : MonoBehaviour {
         // Picks a pack mix aimed at the middle of the allowed wave length for each spawn, then
         // recomputes wave timings.
         for (short waveNum = 0; waveNum < startingBalance.Waves.Count; waveNum++) {
-            foreach (StartingBalance.Helper2 path in startingBalance.Waves[waveNum].Spawns) {
+            foreach (StartingBalance.SpawnBalance path in startingBalance.Waves[waveNum].Spawns) {
                 basePacksAmount = GetBasicCombination (waveNum, path);
                 if (basePacksAmount == null) {
                     continue;
@@ -658,7 +658,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// Among mixes no longer than the middle length, this returns the longest one whose pack shares
     /// stay within MaxError of the configured percentages. It returns null if none qualifies.
     /// </summary>
-    private List<int> GetBasicCombination (short waveNum, StartingBalance.Helper2 spawnInitialData) {
+    private List<int> GetBasicCombination (short waveNum, StartingBalance.SpawnBalance spawnInitialData) {
         List<List<int>> Combinations = new List<List<int>> ();
         GetAllPossibleCombinations (spawnInitialData.Packs, ref Combinations, (MaxWaveLength + MinWaveLength) / 2);
         List<int> result = null;
@@ -761,7 +761,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// Applies the mix whose total hp best moves from current toward desired, and only if its
     /// rating beats 0.5, meaning it covers more than half the gap.
     /// </summary>
-    private bool AdjustBalanceWithLength (SpawnManager.SpawnPointData spawn, float desiredHp, StartingBalance.Helper2 spawnInitialData, short waveNum) {
+    private bool AdjustBalanceWithLength (SpawnManager.SpawnPointData spawn, float desiredHp, StartingBalance.SpawnBalance spawnInitialData, short waveNum) {
         List<List<int>> combinations = new List<List<int>> ();
         GetAllPossibleCombinations (spawnInitialData.Packs, ref combinations, MaxWaveLength);
         float rating;
@@ -786,7 +786,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// Rebuilds the unit list by interleaving packs round-robin. With counts {2,1}, the order is
     /// A,B,A. Null separators go between packs.
     /// </summary>
-    private void ApplyCombinationToCurrentPacks (List<int> combination, SpawnManager.SpawnPointData spawn, List<StartingBalance.Helper1> basePacks) {
+    private void ApplyCombinationToCurrentPacks (List<int> combination, SpawnManager.SpawnPointData spawn, List<StartingBalance.PackShare> basePacks) {
         int min = 0;
         foreach (var x in combination) {
             min += x;
@@ -807,16 +807,16 @@ public partial class AIBalancer : MonoBehaviour {
         }
 
     }
-    private void AddPack (SpawnManager.SpawnPointData spawn, StartingBalance.Helper1 helper1) {
+    private void AddPack (SpawnManager.SpawnPointData spawn, StartingBalance.PackShare packShare) {
         if (spawn.Units.Count != 0) {
             spawn.Units.Add (null);
         }
-        foreach (var item in helper1.Pack.Units) {
+        foreach (var item in packShare.Pack.Units) {
             spawn.Units.Add (item);
         }
     }
 
-    private void ApplyCombinationToCurrentPacks (List<int> combination, SpawnData spawn, List<StartingBalance.Helper1> basePacks) {
+    private void ApplyCombinationToCurrentPacks (List<int> combination, SpawnData spawn, List<StartingBalance.PackShare> basePacks) {
         int min = 0;
         foreach (var x in combination) {
             min += x;
@@ -836,7 +836,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// <returns> -1 - invalid (too numy packs, too long or too short, destructive oposite of desired) 
     /// 0...1 - ghe closer the better  
     /// </returns>
-    private float EvaluateCombination (List<StartingBalance.Helper1> packs, List<int> combination, float desiredHp, float currentHp) {
+    private float EvaluateCombination (List<StartingBalance.PackShare> packs, List<int> combination, float desiredHp, float currentHp) {
         int packCount = 0;
         float MRea = 0;
         for (int i = 0; i < combination.Count; i++) {
@@ -880,7 +880,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// length stays under RemainingLength. Only those of at least MinWaveLength are kept. Each
     /// deeper level subtracts one BetweenSpawnsDelay for the gap after the previous type.
     /// </summary>
-    private void GetAllPossibleCombinations (List<StartingBalance.Helper1> StartingPacks, ref List<List<int>> result, float RemainingLength, List<int> baseCombination = null) {
+    private void GetAllPossibleCombinations (List<StartingBalance.PackShare> StartingPacks, ref List<List<int>> result, float RemainingLength, List<int> baseCombination = null) {
         if (baseCombination == null) {
             baseCombination = new List<int> ();
         }
@@ -907,7 +907,7 @@ public partial class AIBalancer : MonoBehaviour {
     /// Length is the sum of the packs' lengths plus one delay between consecutive packs. Two packs
     /// of length 5 with a delay of 1 give 11.
     /// </summary>
-    private float ComboLength (List<int> combination, List<StartingBalance.Helper1> startingPacks) {
+    private float ComboLength (List<int> combination, List<StartingBalance.PackShare> startingPacks) {
         float result = 0;
         int totalPackAmount = 0;
         for (int i = 0; i < combination.Count; i++) {

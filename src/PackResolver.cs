@@ -53,7 +53,7 @@ public class PackResolver : MonoBehaviour
     /// picked again among those at least that strong. A null combination counts one of each pack,
     /// a short one counts none of the rest.
     /// </summary>
-    public void PickBestPacks(List<StartingBalance.Helper1> startingPacks, List<int> combination, float desiredHp, float diversity)
+    public void PickBestPacks(List<StartingBalance.PackShare> startingPacks, List<int> combination, float desiredHp, float diversity)
     {
         float currentHp = 0;
         for (int i = 0; i < startingPacks.Count; i++)

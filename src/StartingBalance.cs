@@ -9,36 +9,36 @@ using UnityEngine;
 public class StartingBalance : ScriptableObject
 {
     //Waves -> spawns -> packs
-    public List<Helper3> Waves;
+    public List<WaveBalance> Waves;
 
 
 
     /// <summary>
     /// Returns null when the wave has no spawn with that id; an out-of-range wave index throws.
     /// </summary>
-    public Helper2 GetSpawn(short waveNum, short SpawnId)
+    public SpawnBalance GetSpawn(short waveNum, short SpawnId)
     {
         return Waves[waveNum].Spawns.Find(x => x.SpawnId == SpawnId);
     }
 
     [Serializable]
-    public class Helper1
+    public class PackShare
     {
         public UnitPack Pack;
         public float Percentage;
     }
 
     [Serializable]
-    public class Helper2
+    public class SpawnBalance
     {
         public float Delay;
         public int SpawnId;
-        public List<Helper1> Packs;
+        public List<PackShare> Packs;
     }
 
     [Serializable]
-    public class Helper3
+    public class WaveBalance
     {
-        public List<Helper2> Spawns;
+        public List<SpawnBalance> Spawns;
     }
 }
