@@ -27,7 +27,7 @@ public class EnergyOnKill : OnKillModule
         modRelationships = new List<MTrine<Type, Type, bool>>();
         bool fl = false;
         desc = new List<string>();
-        string unused_unused = string.Empty; int unused = 0;
+        string preString = string.Empty; int ModLevelsSum = 0;
 
         float actualEnergyIncrease = EnergyIncrease;
 
@@ -64,7 +64,7 @@ public class EnergyOnKill : OnKillModule
                     modRelationships.Add(new MTrine<Type, Type, bool>(mode.GetType(), typeof(EnergyOnHit), true));
                 }
 
-                LevelUp.MakeDescStringForMe(mode, ref unused, ref unused_unused);
+                LevelUp.MakeDescStringForMe(mode, ref ModLevelsSum, ref preString);
             }
         }
 

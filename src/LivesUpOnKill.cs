@@ -15,7 +15,7 @@ public class LivesUpOnKill : OnKillModule
         modRelationships = new List<MTrine<Type, Type, bool>>();
         bool fl = false;
         desc = new List<string>();
-        string unused_unused = string.Empty; int unused = 0;
+        string preString = string.Empty; int ModLevelsSum = 0;
 
         float actualLivesPerKill = LivesPerKill;
 
@@ -39,7 +39,7 @@ public class LivesUpOnKill : OnKillModule
                     actualLivesPerKill += (mode.module as LivesUpOnKill).LivesPerKill * SelfStackPercent;
                 }
 
-                LevelUp.MakeDescStringForMe(mode, ref unused, ref unused_unused);
+                LevelUp.MakeDescStringForMe(mode, ref ModLevelsSum, ref preString);
             }
         }
 

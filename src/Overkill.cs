@@ -26,7 +26,7 @@ public class Overkill : OnKillModule
         modRelationships = new List<MTrine<Type, Type, bool>>();
         bool fl = false;
         desc = new List<string>();
-        string unused_unused = string.Empty; int unused = 0;
+        string preString = string.Empty; int ModLevelsSum = 0;
 
         float actualEnergyIncrease = EnergyIncrease;
 
@@ -63,7 +63,7 @@ public class Overkill : OnKillModule
                     modRelationships.Add(new MTrine<Type, Type, bool>(mode.GetType(), typeof(EnergyOnHit), true));
                 }
 
-                LevelUp.MakeDescStringForMe(mode, ref unused, ref unused_unused);
+                LevelUp.MakeDescStringForMe(mode, ref ModLevelsSum, ref preString);
             }
         }
 

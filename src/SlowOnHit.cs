@@ -22,7 +22,7 @@ public class SlowOnHit : OnHitBuffModule
         desc = new List<string>();
         float actualSlow = SlowPercentage;
         float actualDuration = Duration;
-        string unused_unused = string.Empty; int unused = 0;
+        string preString = string.Empty; int ModLevelsSum = 0;
         for (int m = 0; m < modules.Length; m++)
         {
             if (!fl && modules[m].GetType() == GetType())
@@ -54,7 +54,7 @@ public class SlowOnHit : OnHitBuffModule
                     actualDuration += (mode.module as SlowOnHit).Duration * SelfStackPercent;
                 }
 
-                LevelUp.MakeDescStringForMe(mode, ref unused, ref unused_unused);
+                LevelUp.MakeDescStringForMe(mode, ref ModLevelsSum, ref preString);
             }
         }
 

@@ -21,7 +21,7 @@ public class StunOnHit : OnHitBuffModule
         bool fl = false;
         desc = new List<string>();
         float actualDuration = Duration;
-        string unused_unused = string.Empty; int unused = 0;
+        string preString = string.Empty; int ModLevelsSum = 0;
         for (int m = 0; m < modules.Length; m++)
         {
             if (!fl && modules[m].GetType() == GetType())
@@ -47,7 +47,7 @@ public class StunOnHit : OnHitBuffModule
                     actualDuration += (mode.module as StunOnHit).Duration * SelfStackPercent;
                 }
 
-                LevelUp.MakeDescStringForMe(mode, ref unused, ref unused_unused);
+                LevelUp.MakeDescStringForMe(mode, ref ModLevelsSum, ref preString);
             }
         }
 
