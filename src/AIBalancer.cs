@@ -822,12 +822,17 @@ public partial class AIBalancer : MonoBehaviour {
             min += x;
         }
         short currentPack = 0, newPackIndex = 0;
+        var newComb = new List<int> (combination);
         while (min > 0) {
-            var pack = spawn.UniquePacks.Find (x => PackResolver.Link.IsSameType (x.units, basePacks[currentPack].Pack.Units));
-            spawn.Packs.Add (currentPack, new PackData (pack, spawn.SpawnId, newPackIndex));
-            newPackIndex++;
+            if (newComb[currentPack] != 0) {
+                var pack = spawn.UniquePacks.Find (x => PackResolver.Link.IsSameType (x.units, basePacks[currentPack].Pack.Units));
+                spawn.Packs.Add (newPackIndex, new PackData (pack, spawn.SpawnId, newPackIndex));
+                newPackIndex++;
+                newComb[currentPack]--;
+                min--;
+            }
             currentPack++;
-            if (currentPack > combination.Count) {
+            if (currentPack >= combination.Count) {
                 currentPack = 0;
             }
         }
