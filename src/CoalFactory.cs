@@ -16,6 +16,7 @@ public class CoalFactory : ICoalFactory{
 		// factory's side.
 		Messenger<int, float>.AddListener("AddCoal", AddCoal);
 		Messenger.AddListener ("Game_Start", OnGameStart);
+		Messenger<int>.AddListener ("Game_End", OnGameEnd);
 
 		this.side = side;
 		this.MaxCoal = maxCoal;
@@ -73,7 +74,11 @@ public class CoalFactory : ICoalFactory{
 		timeOfTheLastUpdate = Time.time;
 	}
 
-	void OnGameEnd(){
+	void OnGameEnd(int value){
+		// The messenger holds this factory, so the finalizer cannot release it: the game's end does.
+		Messenger.RemoveListener ("Game_Start", OnGameStart);
+		Messenger<int, float>.RemoveListener("AddCoal", AddCoal);
+		Messenger<int>.RemoveListener ("Game_End", OnGameEnd);
 	}
 	void OnGameResult(GameResultEnum gre)
 	{
