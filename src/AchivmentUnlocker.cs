@@ -288,8 +288,8 @@ public class AchivmentUnlocker : MonoBehaviour
 				{
 					Debug.Log("Got " + achievements.Length + " achievement instances");
 				}
+				CheckAllChivements();
 			});
-			CheckAllChivements();
 
 			if (!unlockUchevement.Contains(Experienced) || !unlockUchevement.Contains(Pyromaniac))
 			{
